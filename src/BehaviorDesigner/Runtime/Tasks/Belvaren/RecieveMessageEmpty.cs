@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime.Tasks.Belvaren {
+	[TaskCategory("Belvaren/Communication")]
+	[TaskDescription("Returns success if a message with the target id has been recieved.")]
+	public class RecieveMessageEmpty : CommunicationMessageConditionalBase {
+		public SharedTargetInterface SetSender;
+
+		public override TaskStatus OnUpdate() {
+			// Rechecks the inbox because the flag may be stale if another task already read the
+			// message.
+			if (this._messageNotification && IsMessageForMe()) {
+				Message message = this._messageClient.ReadMessage((string)this.MessageID);
+
+				if (this.SetSender != null) {
+					this.SetSender.Value = (TargetInterface)message.Sender;
+				}
+
+				// Clearing the flag makes one notification yield one success.
+				this._messageNotification = false;
+				return TaskStatus.Success;
+			} else {
+				return TaskStatus.Failure;
+			}
+		}
+	}
+}

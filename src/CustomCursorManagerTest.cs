@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder component.
+/// </summary>
+public class CustomCursorManagerTest : MonoBehaviour
+{
+}

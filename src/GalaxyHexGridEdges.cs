@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Concrete non-generic type so the grid can be serialized.
+/// </summary>
+[Serializable]
+public class GalaxyHexGridEdges : GalaxyHexGrid<GalaxyHexEdge>
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Base for managers set up by SingletonInvoker.
+/// </summary>
+public abstract class SingletonBehaviour : MonoBehaviour
+{
+    //======================================================================================
+
+    public abstract void SInitialize();
+
+    //======================================================================================
+}

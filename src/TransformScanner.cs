@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Cone scanning applied to plain transforms.
+/// </summary>
+public class TransformScanner : TriggerConeScanner<Transform>
+{
+}

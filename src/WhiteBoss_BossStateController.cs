@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour beyond the base state controller.
+/// </summary>
+public class WhiteBoss_BossStateController : BossStateController
+{
+}
