@@ -950,9 +950,9 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
         #region Pierce
         if (isDamage)
         {
-            // Only OnHit piercing ends on zero; other piercing types keep decrementing, so
+            // Only Count piercing ends on zero; other piercing types keep decrementing, so
             // infinite piercing passes minus one and goes further negative.
-            if (Stats.GetPiercingDefinition().Type == PiercingDefinition.PiercingType.OnHit && _pierceRemaining <= 0)
+            if (Stats.GetPiercingDefinition().Type == PiercingDefinition.PiercingType.Count && _pierceRemaining <= 0)
             {
                 if (!playOnEndAsWell && Data.Material != null)
                 {
@@ -1037,7 +1037,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
             DidUseBounceReceive = false;
 
             if (MyPool == null)
-                Utilities.Pool.Instance.Despawn(_myTransform, shouldSetParentToNull: true);
+                Utilities.Pool.Instance.Despawn(_myTransform);
             else
             {
                 for (int i = 0; i < VisualModifiers.Count; i++)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ObjectPooling;
 using UnityEngine.Events;
 
 /// <summary>

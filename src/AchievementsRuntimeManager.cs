@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvaren.Data.GameplaySettings;
-using Belvaren.SteamAPI;
 
 public class AchievementsRuntimeManager : MonoBehaviour {
 	#region Singleton

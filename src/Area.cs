@@ -1,4 +1,3 @@
-using Belvaren.ScriptAssets;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -106,7 +106,7 @@ public class AudioMusicEngagementController : MonoBehaviour
     /// </summary>
     private void OnEngagementStateChangedListener(PlayerEngagementStateType oldState, PlayerEngagementStateType newState)
     {
-        if(oldState == PlayerEngagementStateType.None && newState == PlayerEngagementStateType.Engaged)
+        if(oldState == PlayerEngagementStateType.Exploration && newState == PlayerEngagementStateType.Engaged)
         {
             ClearCrt();
 
@@ -124,7 +124,7 @@ public class AudioMusicEngagementController : MonoBehaviour
 
             _crtList.Add(StartCoroutine(Crt(EngagementStateID, DelayPostEngagedToEngaged)));
         }
-        else if(oldState == PlayerEngagementStateType.PostEngaged && newState == PlayerEngagementStateType.None)
+        else if(oldState == PlayerEngagementStateType.PostEngaged && newState == PlayerEngagementStateType.Exploration)
         {
             ClearCrt();
 
@@ -156,7 +156,7 @@ public class AudioMusicEngagementController : MonoBehaviour
         {
             AudioMusicController.ChangeState(EngagementStateID);
         }
-        else if(state == PlayerEngagementStateType.None)
+        else if(state == PlayerEngagementStateType.Exploration)
         {
             AudioMusicController.ChangeState(ExplorationStateID);
         }

@@ -49,7 +49,7 @@ public class AutoReviveLevelManager : MonoBehaviour
                     if (_currentPlayer != -1)
                     {
                         var ps = PlayerReferenceManager.Instance.GetPlayer(_currentPlayer).SessionData;
-                        if (ps.State == PlayerStateEnum.Alive)
+                        if (ps.State == PlayerData.PlayerState.Alive)
                         {
                             IsReviving = false;
                         }

@@ -329,7 +329,7 @@ public class CameraManager : MonoBehaviour
 
         if (SceneDataManager.Instance.IsLobbyScene())
         {
-            zDistanceCache = CameraSettingsDataManager.GetCameraData().CameraDistance;
+            zDistanceCache = CameraSettingsDataManager.GetCameraData(null).CameraDistance;
         }
         else
         {

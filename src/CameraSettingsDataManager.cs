@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
-using Deform;
 using Belvaren;
-using Belvaren.Systems.FinaleSequence;
 
 
 [CreateAssetMenu(fileName = "CameraSettingsDataManager", menuName = "Settings/Camera Settings Data Manager")]

@@ -1,10 +1,7 @@
 using UnityEngine;
 
-using Belvaren.Systems.EnemyAI;
-using Belvaren.Systems.StatSystem;
 using Belvaren.Systems.TriggerEffect;
 using Utilities;
-using Utilities.Audio;
 
 public class CircleCastTrigger : AbstractTrigger {
 

@@ -456,7 +456,7 @@ public class ComponentWeaponSystem : BaseWeaponSystem
             _shapeRealiser.MyTransform.rotation = _firingRotation;
         }
         var status = _shapeRealiser.OnUpdate(deltaTime);
-        if (status != BaseShapeRealiser.FiringStatus.Done)
+        if (status == BaseShapeRealiser.FiringStatus.Waiting)
         {
             // While the realiser is not firing, remaining clips fire one at a time, each after
             // TimeBetweenClips.

@@ -213,13 +213,13 @@ public class ComponentWeaponSystemMuzzleAudio : ComponentWeaponSystemMuzzleBase
 
     void OnStateChangedListener(ComponentWeaponSystem.WeaponSystemState oldState, ComponentWeaponSystem.WeaponSystemState newState)
     {
-        if (newState == ComponentWeaponSystem.WeaponSystemState.Burst &&
+        if (newState == ComponentWeaponSystem.WeaponSystemState.Bursting &&
             BurstingStartPlayData != null)
         {
             BurstingStartPlayData.PlayClip(_cachedTransform.position);
         }
 
-        if (oldState == ComponentWeaponSystem.WeaponSystemState.Burst)
+        if (oldState == ComponentWeaponSystem.WeaponSystemState.Bursting)
         {
             if (BurstingDonePlayData)
             {

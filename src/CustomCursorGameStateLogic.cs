@@ -71,7 +71,7 @@ public class CustomCursorGameStateLogic : MonoBehaviour
                 {
                     CustomCursorEffectsManager.Instance.SetCursorMode(CustomCursorEffectsManager.CursorMode.Gameplay);
                 }
-                else if (PlayerReferenceManager.Instance.GetPlayer(InputManager.KeyboardPlayerNumber).SessionData.State == PlayerState.Dead || GameplaySettings.Instance.ForceMouseCursorWithNoKeyboardPlayers)
+                else if (PlayerReferenceManager.Instance.GetPlayer(InputManager.KeyboardPlayerNumber).SessionData.State == PlayerData.PlayerState.Dead || GameplaySettings.Instance.ForceMouseCursorWithNoKeyboardPlayers)
                 {
                     CustomCursorEffectsManager.Instance.SetCursorMode(CustomCursorEffectsManager.CursorMode.Gameplay);
                 }

@@ -1,4 +1,3 @@
-using EvreTecType;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Data/Input/DefaultGamepadActionMapping", fileName = "DefaultGamepadActionMapping")]

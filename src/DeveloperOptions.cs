@@ -1,4 +1,3 @@
-using Belvaren.Input;
 using System;
 using System.Collections;
 using System.Collections.Generic;

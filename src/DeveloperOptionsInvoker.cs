@@ -1,4 +1,3 @@
-using Belvaren.Input;
 using Belvaren.Systems;
 using UnityEngine;
 using Belvaren.Data.GameplaySettings;

@@ -3,7 +3,6 @@ using UnityEngine;
 using StatSystem;
 using Utilities;
 using Belvaren.Data.GameObjectTheme;
-using PerformComponentSystem;
 
 /// <summary>
 /// Sector cheats and the space-jump override, with button tints that show whether the override is

@@ -1,4 +1,3 @@
-using EnvironmentSystem;
 using StatSystem;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using Belvaren.Systems.TriggerEffect;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Vexe.Runtime.Types;
 
 /// <summary>
 /// Fires the effect lists of whichever ranges contain the sampled value.

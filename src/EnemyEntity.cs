@@ -1,6 +1,5 @@
 using StatSystem;
 using UnityEngine;
-using WeaponSystem;
 
 /// <summary>
 /// Truly just mirrors Entity.cs, but it should be used instead incase anything changed in the future and

@@ -1,7 +1,6 @@
 using System.Collections;
 using StatSystem;
 using UnityEngine;
-using WeaponSystem;
 using System.Collections.Generic;
 
 public class EnemyInterface : EntityInterface

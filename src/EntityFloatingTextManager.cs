@@ -200,7 +200,7 @@ public class EntityFloatingTextManager : PoolSpawnedMonoBehaviour, IInterfaceIni
                 _builder.Append(StatTypeConsumabilityMap.Instance.GetDisplayNameForType(buff.StatType));
 
                 // Marks buffs that change the stat's maximum instead of its current value.
-                if (buff.TargetValue == TargetValue.Maximum)
+                if (buff.TargetValue == BuffStatTargetValueType.BaseValue)
                 {
                     _builder.Append(" Total");
                 }

@@ -247,7 +247,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 				for (int i = 0; i < maxSpawn; i++)
 				{
 					var point = points[i];
-					Transform spawnObject = Pool.Instance.Spawn(prefab.transform, point);
+					Transform spawnObject = Pool.Instance.Spawn(prefab.transform, point, Quaternion.identity);
 					var parents = spawnObject.GetComponentsInChildren<IDamageCarrier>();
 					foreach (var parent in parents)
 					{
@@ -303,7 +303,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 				// Spawn without the movement effect
 				if(SpawnBulletPrefab == null)
 				{
-					var go = Pool.Instance.Spawn(prefab.transform, position);
+					var go = Pool.Instance.Spawn(prefab.transform, position, Quaternion.identity);
 					var parents = go.GetComponentsInChildren<IDamageCarrier>();
 					foreach (var parent in parents)
 					{
@@ -316,7 +316,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 				{
 					// With a bullet prefab the entity is not created here; the SpawnEffect creates
 					// it later and calls back through OnSpawnedListener.
-					var projectileObject = Pool.Instance.Spawn(SpawnBulletPrefab, _myTransform.position);
+					var projectileObject = Pool.Instance.Spawn(SpawnBulletPrefab, _myTransform.position, Quaternion.identity);
 					BulletObjects.Add(projectileObject.gameObject);
 
 					// setup the tween

@@ -345,7 +345,7 @@ public abstract class EntityWeaponSystemManager : MonoBehaviour, IInterfaceIniti
 	{
 		// With no active weapon, or one that allows aiming mid-clip, rotation always applies.
 		// Otherwise this assumes the weapon is a ComponentWeaponSystem and freezes aim while it is
-		// Waiting or Clipping.
+		// Reloading or Clipping.
 		if (ActiveWeaponSystem == null ||
 			ActiveWeaponSystem.AllowAimingBeforeClipDone)
 		{
@@ -354,7 +354,7 @@ public abstract class EntityWeaponSystemManager : MonoBehaviour, IInterfaceIniti
 		}
 		
 		var acws = ActiveWeaponSystem as ComponentWeaponSystem;
-		if (acws.CurrentSystemState != ComponentWeaponSystem.WeaponSystemState.Waiting &&
+		if (acws.CurrentSystemState != ComponentWeaponSystem.WeaponSystemState.Reloading &&
 			acws.CurrentSystemState != ComponentWeaponSystem.WeaponSystemState.Clipping)
 		{
 			WeaponInstanceParent.rotation = Quaternion.Euler(0, 0, _cachedRotationAngle);

@@ -73,7 +73,7 @@ public class EquippableItem : MonoBehaviour
 
 					switch (statBonusData.BonusType)
 					{
-						case ItemStatSingleBonusType.Value:
+						case ItemStatSingleBonusType.Absolute:
 							stat.CurrentValue += statBonusData.Amount;
 							break;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI; 
 using System.Collections.Generic;
-using InControl;
-using GameEventUtil; 
 
 /// <summary>
 /// Fills footer action hints and controller icons. It rebuilds whenever a joystick connects or

@@ -135,9 +135,9 @@ public class ForceFieldBuilder : AbstractTrigger
                 }
                 else if (GeneratorRotationType == CustomGeneratorRotationType.ToNext)
                 {
-                    // In a Full set the ends have only one neighbour, so the first faces the next
+                    // In a Chain set the ends have only one neighbour, so the first faces the next
                     // point and the last keeps the heading from its previous point.
-                    if (Waypoints.Type == WaypointSetType.Full)
+                    if (Waypoints.Type == WaypointSetType.Chain)
                     {
                         // With a single waypoint no direction exists and rotation stays identity.
                         if (i == 0)
@@ -185,7 +185,7 @@ public class ForceFieldBuilder : AbstractTrigger
                 {
                     // Middle points face along next minus prev, e.g. prev (0,0), next (2,2) gives
                     // 45 degrees plus the offset.
-                    if (Waypoints.Type == WaypointSetType.Full)
+                    if (Waypoints.Type == WaypointSetType.Chain)
                     {
                         if (i == 0)
                         {
@@ -283,7 +283,7 @@ public class ForceFieldBuilder : AbstractTrigger
 
         for (int i = 0; i < Waypoints.Points.Count; i++)
         {
-            if (Waypoints.Type != WaypointSetType.Full || i != Waypoints.Points.Count - 1)
+            if (Waypoints.Type != WaypointSetType.Chain || i != Waypoints.Points.Count - 1)
             {
                 SpawnForceField(i);
             }

@@ -227,8 +227,8 @@ public class GalaxyBiomeSceneSituationData : ScriptableObject
             {
                 var data = SituationDataList[i];
 
-                // Only Gameplay situations are indexed by their GameplayContentType.
-                if (data.ContentType == SituationContentType.Gameplay)
+                // Only Center situations are indexed by their GameplayContentType.
+                if (data.ContentType == SituationContentType.Center)
                 {
                     if (!_situationGameplayContentTypeDict.ContainsKey(data.GameplayContentType))
                     {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MapGenerator;
-using Marathon.Utils;
 using UnityEngine;
 
 public class GalaxyHexCell : GalaxyHexCellBase
@@ -24,7 +22,7 @@ public class GalaxyHexCell : GalaxyHexCellBase
     [NonSerialized] public CellDefinitionData CustomCellDefinitionData;
 
     /// <summary>
-    /// Marks this cell Visited when the player enters and lifts each neighbour from Unknown to
+    /// Marks this cell Visited when the player enters and lifts each neighbour from Undiscovered to
     /// DiscoveredUnknown. A neighbour call passes false, so it never recurses further and never
     /// downgrades a Visited cell.
     /// </summary>
@@ -44,9 +42,9 @@ public class GalaxyHexCell : GalaxyHexCellBase
         }
         else
         {
-            // Only Unknown is promoted, so a Visited or already discovered cell keeps its state
+            // Only Undiscovered is promoted, so a Visited or already discovered cell keeps its state
             // when a neighbour is entered.
-            if (DiscoverState == HexTileDiscoverStateType.Unknown)
+            if (DiscoverState == HexTileDiscoverStateType.Undiscovered)
             {
                 DiscoverState = HexTileDiscoverStateType.DiscoveredUnknown;
             }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using ElletraGames.PlanetWars;
-using TreeGenerator.Generation;
 using UnityEngine;
 
 /// <summary>

@@ -94,7 +94,7 @@ public class GalaxyHexDataManager : ScriptableObject
 
     public Vector2 GetValidationSizeForSituationContentType(SituationContentType type)
     {
-        if (type == SituationContentType.Central)
+        if (type == SituationContentType.Center)
         {
             return HexCellDecoratorOuterRadius * Vector2.one;
         }

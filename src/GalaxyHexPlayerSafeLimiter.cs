@@ -1,4 +1,3 @@
-using ElletraGames.PlanetWars;
 using UnityEngine;
 
 public class GalaxyHexPlayerSafeLimiter : MonoBehaviour

@@ -153,7 +153,7 @@ public class GalaxyMusicRuntimeManager : MonoBehaviour
                 }
             }
 
-            // Only Fade actions get their TimeSamples overridden. A source missing from
+            // Only FadeIn actions get their TimeSamples overridden. A source missing from
             // AudioSources has index -1, which matches an entry only if sample data uses -1.
             for(int i = 0; i < AudioMusicController.States.Count; i++)
             {
@@ -163,7 +163,7 @@ public class GalaxyMusicRuntimeManager : MonoBehaviour
                 {
                     AudioMusicController.AudioSourceAction source = stateData.Actions[a];
 
-                    if(source.ActionType == AudioMusicController.AudioSourceAction.ActionTypes.Fade)
+                    if(source.ActionType == AudioMusicController.AudioSourceActionType.FadeIn)
                     {
                         // Is this audio source used for any early time samples?
                         int audioSourceIndex = AudioSources.IndexOf(source.AudioSource);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ElletraGames.PlanetWars;
 using UnityEngine;
 
 public class GalaxySector : MonoBehaviour

@@ -189,7 +189,7 @@ public class GameCycleTester : MonoBehaviour {
                 // jump
                 if (_jumpCount < MaxJumpCount) {
                     yield return new WaitForSecondsRealtime(SharedDelay);
-                    GalaxySpaceJumpManager.Instance.SetOverrideJump(false);
+                    GalaxySpaceJumpManager.Instance.SetOverrideJump(false, false);
                     GameLogic.Instance.ChangeState<GameStateHub>();
                     _jumpCount++;
                 } else {

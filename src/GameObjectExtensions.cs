@@ -34,4 +34,14 @@ public static class GameObjectExtensions
 
 		return result;
 	}
+
+	/// <summary> Returns the component of type T on the Game Object, adding one when it has none. </summary>
+	public static T GetOrAddComponent<T>(this GameObject go)
+		where T : Component
+	{
+		T result = go.GetComponent<T>();
+		if (result == null)
+			result = go.AddComponent<T>();
+		return result;
+	}
 }

@@ -87,7 +87,7 @@ public class GameStateControllerDisconnected : GameState
         PlayerReferenceManager.Instance.ForeachActivePlayer(current =>
         {
             PlayerRegisterUIGroups[current.PlayerID].CurrentState = 
-                current.IsPlayerInputConnected ? PlayerRegisterUIGroup.State.Connected : PlayerRegisterUIGroup.State.Disconnected;
+                current.IsPlayerInputConnected ? PlayerRegisterUIGroup.State.Registered : PlayerRegisterUIGroup.State.Waiting;
         });
     }
     

@@ -33,6 +33,15 @@ public class GameStateDialog : BackableGameState
 
     private List<Button> _existingButtons = new List<Button>();
 
+    /// <summary>
+    /// Button layouts with their default choice as the value: YES_NO_UNDERTEN is yes and no with a
+    /// ten second countdown that ends on no.
+    /// </summary>
+    public enum OptionTemplate
+    {
+        YES_NO_UNDERTEN = 1
+    }
+
     private void Awake()
     {
         ActiveObject.SetActive(false);

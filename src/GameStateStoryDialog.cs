@@ -400,6 +400,15 @@ public class GameStateStoryDialog : GameState
     }
 
     /// <summary>
+    /// InterruptAndStay stops the game for the dialog and keeps it until it is read through, as
+    /// every dialog of this state does.
+    /// </summary>
+    public void ShowDialog(StoryDialogData dialogData, StoryDialogFlowType flowType)
+    {
+        ShowDialog(dialogData);
+    }
+
+    /// <summary>
     /// A single ScriptableObject is reused for all runtime dialogues and overwritten on each call,
     /// then released in OnDestroy.
     /// </summary>

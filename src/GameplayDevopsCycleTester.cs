@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Belvaren;
-using Belvaren.Data.Biome;
 using UnityEngine;
 
 /// <summary>

@@ -55,7 +55,7 @@ public class GraphicSettingsSubstate : BaseSettingsSubstate
         // The dialog closes on its own after 10 seconds; both paths return to the settings state,
         // so the gamma set live by the slider stays unless the base class reverts it.
         GameStateDialog.OpenDialog("Are you sure you want to make these changes?\n" + "All changes will be reverted when the time expires.",
-            GameStateDialog.OptionTemplate.YES_NO_UNDERTEN, 10f, new GameStateDialog.ButtonData
+            (int)GameStateDialog.OptionTemplate.YES_NO_UNDERTEN, 10f, new GameStateDialog.ButtonData
             {
                 Text = "Accept",
                 Callback = AcceptAppliedSettings

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Wintellect.PowerCollections;
-using MapDataBackend;
 
 public static class HexLibrary
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using EvreTecType;
-using EvreTecConstants;
 using System.Collections.Generic;
 
 [CreateAssetMenu(menuName = "Manager/InputRebindingManager", fileName = "InputRebindingManager")]

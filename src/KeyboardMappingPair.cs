@@ -1,5 +1,3 @@
-using EvreTecConstants;
-using EvreTecType;
 using UnityEngine;
 
 /// <summary>

@@ -29,7 +29,7 @@ public static class LastEncounterAnalyticsManager
     /// </summary>
     public static void WeaponPartResearched(string componentID, bool isResearch)
     {
-        AnalyticsManager.ReportEvent(isResearch ? AnalyticsEventType.ResearchWeaponPart : AnalyticsEventType.UpgradeWeaponPart, 
+        AnalyticsManager.ReportEvent(isResearch ? AnalyticsEventType.ComponentResearch : AnalyticsEventType.UpgradeWeaponPart, 
             new KeyValuePair<DataKey, object>(DataKey.WeaponPartID, componentID));
     }
 

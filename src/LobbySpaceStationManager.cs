@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using DMExtensionMethods;
-using RENRITIA;
 
 public class LobbySpaceStationManager : MonoBehaviour
 {

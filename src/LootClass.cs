@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using StateLogic;
 using StatSystem;
 using UnityEngine;
 using Utilities;

@@ -1,4 +1,3 @@
-using StateLogic;
 using UnityEngine;
 using Utilities;
 

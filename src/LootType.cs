@@ -1,7 +1,8 @@
 /// <summary>
-/// Each value is a distinct power of two, so values can be OR-combined.
+/// Each value but None is a distinct power of two, so values can be OR-combined.
 /// </summary>
 public enum LootType {
+	None = 0,
 	Pickup = 1,
 	WeaponDefinition = 2,
 	WeaponComponent = 4,

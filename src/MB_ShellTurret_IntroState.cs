@@ -21,7 +21,7 @@ public class MB_ShellTurret_IntroState : BossState
         _entityBehaviourTree.EnableBehavior();
 
         _bossEnemyEntity = bossStateController.BossEnemyEntity.gameObject;
-        CameraManager.Instance.AddTarget(_bossEnemyEntity.transform);
+        CameraManager.Instance.AddTarget(_bossEnemyEntity.transform, 1f);
 
         // This listener stays after exit, so the camera target is removed whenever the boss dies,
         // even after this state has passed.

@@ -89,7 +89,7 @@ public static class MeshExtension
 	/// neighbours wrapping around. Here the perpendicular is (-y, x), the opposite rotation of the
 	/// open-path version, so a positive thickness moves points to the other side.
 	/// </summary>
-	public static Vector2[] GetExpandedPointsLoop( Vector2[] sourceLoopPoints, float thickness )
+	public static Vector2[] GetExpandedPointsLoop( this Vector2[] sourceLoopPoints, float thickness )
 	{
 		int pointCount = sourceLoopPoints.Length;
 		Vector2[] geometryPoints = new Vector2[ pointCount ];

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
-using DG.Tweening;
 using TMPro;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -90,7 +90,7 @@ public class MinimapScreenHexManager : MonoBehaviour
         get
         {
             // For example scale 1 and 80 pixels give about 0.866 × 80 = 69.3.
-            return CanvasScale * HexLibrary.SQRT_3_OVER_2 * UIHexSizePixels;
+            return CanvasScale * HexLibrary.Sqrt3Half * UIHexSizePixels;
         }
     }
 

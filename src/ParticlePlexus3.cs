@@ -113,7 +113,7 @@ public class ParticlePlexus3 : MonoBehaviour
 			{
 				_oldColorMode = ColorMode;
 
-				if (ColorMode == ParticlePlexusColorMode.ColorOverTime)
+				if (ColorMode == ParticlePlexusColorMode.ParticleCurrent)
 				{
 					Color startColor = LineRendererPrefab.startColor;
 					Color endColor = LineRendererPrefab.endColor;

@@ -78,9 +78,9 @@ public class BoostEntityActivationCondition : AbstractEntityActivationCondition
 
 		PlayerInterface pi = ((PlayerEntity)entity).GetComponentInParent<PlayerInterface>();
 
-        // Entity mode only activates on each boost. WhileBoosting also deactivates when boosting
+        // OnBoost mode only activates on each boost. WhileBoosting also deactivates when boosting
         // stops or the player goes down.
-        if (BoostType == BoostType.Entity)
+        if (BoostType == BoostType.OnBoost)
         {
 		    pi.EntityMovement.OnEntityBoost.AddListener(OnBoostListener);
         }
@@ -101,7 +101,7 @@ public class BoostEntityActivationCondition : AbstractEntityActivationCondition
 
 		PlayerInterface pi = ((PlayerEntity)entity).GetComponentInParent<PlayerInterface>();
 
-        if (BoostType == BoostType.Entity)
+        if (BoostType == BoostType.OnBoost)
         {
 		    pi.EntityMovement.OnEntityBoost.RemoveListener(OnBoostListener);
         }
@@ -525,7 +525,7 @@ public class StatCondition
 
         float targetValue = 0;
 
-        if (TargetValueType == StatConditionTargetValueType.Amount)
+        if (TargetValueType == StatConditionTargetValueType.AbsoluteAmount)
         {
             targetValue = Amount;
         }

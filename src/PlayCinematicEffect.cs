@@ -30,7 +30,7 @@ public class PlayCinematicEffect : MonoBehaviour
         }
         else if (allPlayersDeadState != null)
         {
-            GameLogic.Instance.GetState<GameStateLoading>().OnAllPlayersDied(restart: true);
+            GameLogic.Instance.GetState<GameStateLoading>().OnAllPlayersDied(true);
         }
     }
 }

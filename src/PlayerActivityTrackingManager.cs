@@ -257,7 +257,7 @@ public class PlayerActivityTrackingManager : MonoBehaviour {
     }
 
     private void EndSession() {
-        LastEncounterAnalyticsManager.EndSession((TemporarySessionTimer.RawInstance != null && TemporarySessionTimer.RawInstance.State == TemporarySessionTimer.TimerStateType.Screen) ? SessionEndReasons.TimedOut : SessionEndReasons.AppQuit);
+        LastEncounterAnalyticsManager.EndSession((TemporarySessionTimer.RawInstance != null && TemporarySessionTimer.RawInstance.State == TemporarySessionTimer.TimerStateType.Screen) ? SessionEndReasons.Timeout : SessionEndReasons.AppQuit);
     }
 
     private void ReportComponentUsage() {

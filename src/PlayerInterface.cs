@@ -1,6 +1,4 @@
 using UnityEngine;
-using Common;
-using Common.Logging;
 using DallaTec;
 using StatSystem;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Belvaren;
 using Belvaren.Data;
 using Belvaren.UI;
 using Belvaren.Systems;
-using Extensions;
 using Belvaren.Data.Revival;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -342,7 +341,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 	/// A run that is not completed loses the full credit amount (factor 1.0) before saving.
 	/// </summary>
 	void OnRunEnded(RunManager.RunResult obj) {
-		if (obj != RunManager.RunResult.Completed)
+		if (obj != RunManager.RunResult.Win)
 		{
 			Instance.SharedPlayerCreditsManager.LoseCreditsLostAmount(1.0f);
 		}
@@ -693,7 +692,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 	    }
 	}
 
-    public int AddPlayer(int joystick, string shipDataId, int shipSpriteIndex, string pilotDataId=null) {
+    public int AddPlayer(int joystick, string shipDataId = null, int shipSpriteIndex = 0, string pilotDataId=null) {
 		Debug.LogFormat("PLAYER ADDED {0} {1} {2}", joystick, shipDataId, shipSpriteIndex);
         //create PlayerData
         PlayerData player = new PlayerData(_nextPlayerId);
@@ -1099,7 +1098,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 		}
 		
 		// Coins drop even when credits were not taken.
-		SharedPlayerCreditsManager.SpawnCoinDrops(playerData.SessionData.Interface.Position, creditsLost); 
+		SharedPlayerCreditsManager.SpawnCoinDrops(playerData.SessionData.Interface.Position, creditsLost, false); 
 	}
 
 	public void ForceRevivePlayer(int playerIndex) {

@@ -329,14 +329,14 @@ public class PlayerUIManager : MonoBehaviour
             {
                 var item = HealthHurtTweens[i];
                 item.StopTween();
-                item.ResetInstant(animateToDefault: false);
+                item.ResetInstant(false);
             }
 
             for (int i = 0; i < ShieldHurtTweens.Count; i++)
             {
                 var item = ShieldHurtTweens[i];
                 item.StopTween();
-                item.ResetInstant(animateToDefault: false);
+                item.ResetInstant(false);
             }
         }
 

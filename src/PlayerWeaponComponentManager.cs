@@ -241,7 +241,7 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
     /// of an existing pool entry (a load). The slot's previous part is given back to the pool
     /// before the new one is set, then an added or replaced event fires.
     /// </summary>
-    public PlayerOwnershipData Equip(bool isWeaponDefinition, string weaponPartID, int sharedIndex, int forcedSlotIndex = -1)
+    public PlayerOwnershipData Equip(bool isWeaponDefinition, string weaponPartID, int sharedIndex = DefaultSharedListIndex, int forcedSlotIndex = -1)
     {
         SharedPlayerWeaponComponentManager shared = PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager;
 
@@ -895,13 +895,13 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
     }
 
     /// <summary>
-    /// Death and return-only give parts back to the pool; lobby picking also deletes one instance
+    /// Death and kicks give parts back to the pool; lobby picking also deletes one instance
     /// of each from the pool.
     /// </summary>
     void OnPlayerDiedListener(PlayerInterface playerInterface, DestroyPlayerEntityReasonType reason)
     {
         if (reason == DestroyPlayerEntityReasonType.GameplayDeath || 
-            reason == DestroyPlayerEntityReasonType.ReturnOnly)
+            reason == DestroyPlayerEntityReasonType.KickPlayer)
         {
             UnequipAllReturnToShared();
         }
@@ -951,10 +951,10 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
         SharedPlayerWeaponComponentManager shared = PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager;
 
         // Uses the definition index even when no definition is equipped, in which case it is -1.
-        shared.RemoveDefinitionAtIndex(weaponDefSharedIndex, subtractOneOnly: true);
+        shared.RemoveDefinitionAtIndex(weaponDefSharedIndex, count: 1);
         for (int i = 0; i < componentSharedIndices.Count; i++)
         {
-            shared.RemoveComponentAtIndex(componentSharedIndices[i], subtractOneOnly: true);
+            shared.RemoveComponentAtIndex(componentSharedIndices[i], count: 1);
         }
     }
 

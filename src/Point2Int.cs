@@ -1,7 +1,5 @@
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Wintellect.PowerCollections;
 using System.Text;
 
 /// <summary>

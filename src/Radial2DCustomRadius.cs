@@ -56,7 +56,7 @@ public class Radial2DCustomRadius : MonoBehaviour, IDrawGizmoControl
         // The radius swings RadiusBase ± RadiusScale. The phase is in degrees and includes the
         // target's z rotation, and RepeatCount multiplies the whole phase, offset included, so 3
         // gives three swings per circle.
-        if (RadiusType == Radial2DCustomRadiusType.Sinewave)
+        if (RadiusType == Radial2DCustomRadiusType.Sine)
             localRadius = RadiusBase + RadiusScale * Mathf.Sin(
                 (AngleOffsetDegrees +
                 (TargetTransformForInitialPosition != null ?

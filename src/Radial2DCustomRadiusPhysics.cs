@@ -56,7 +56,7 @@ public class Radial2DCustomRadiusPhysics : MonoBehaviour, IDrawGizmoControl
     Vector3 GetPointForTime(float time)
     {
         float localRadius = 1.0f;
-        if (RadiusType == Radial2DCustomRadiusType.Sinewave)
+        if (RadiusType == Radial2DCustomRadiusType.Sine)
             localRadius = RadiusBase + RadiusScale * Mathf.Sin((AngleOffsetDegrees + time * TimedAngleOffsetSpeed + time * 360.0f * CirclesPerSecond) * Mathf.Deg2Rad * RepeatCount);
         else
             localRadius = RadiusBase + RadiusScale * RadiusCurve.Evaluate(Mathf.Repeat(time * CirclesPerSecond * RepeatCount + AngleOffsetDegrees, 1.0f));

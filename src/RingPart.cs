@@ -1,7 +1,6 @@
 using Belvaren.Systems.TriggerEffect;
 using UnityEngine;
 using UnityEngine.Events;
-using SpawnManager;
 using System.Collections.Generic;
 
 /// <summary>

@@ -77,7 +77,7 @@ public class RunManager : MonoBehaviour
             // Pause or resume statistics tracking
             if (IsPaused)
             {
-                StatisticsTrackingManager.Instance.StopRunTracking(commitBeforeReset: false);
+                StatisticsTrackingManager.Instance.StopRunTracking(false);
             }
             else
             {

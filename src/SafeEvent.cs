@@ -153,3 +153,123 @@ public class SafeEvent<T1, T2, T3>
 		_listeners.Clear();
 	}
 }
+
+public class SafeEvent<T1, T2>
+{
+	private HashSet<Action<T1, T2>> _listeners = new HashSet<Action<T1, T2>>();
+	private event Action<T1, T2> _onEvent;
+
+	public int GetListenerCount()
+	{
+		return _listeners.Count;
+	}
+
+	public bool HasListener( Action<T1, T2> listener )
+	{
+		return _listeners.Contains( listener );
+	}
+
+	public void AddListener(Action<T1, T2> listener)
+	{
+		if(!_listeners.Contains(listener))
+		{
+			_onEvent += listener;
+			_listeners.Add(listener);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_ListenerExists();
+		}
+	}
+
+	public void RemoveListener(Action<T1, T2> listener)
+	{
+		if(_listeners.Contains(listener))
+		{
+			_onEvent -= listener;
+			_listeners.Remove(listener);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_ListenerDoesNotExist();
+		}
+	}
+
+	public void Invoke(T1 parameter1, T2 parameter2)
+	{
+		if(_onEvent != null)
+		{
+			_onEvent(parameter1, parameter2);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_EmptyEventInvoke();
+		}
+	}
+
+	public void ClearDelegate()
+	{
+		_onEvent = null;
+		_listeners.Clear();
+	}
+}
+
+public class SafeEvent<T>
+{
+	private HashSet<Action<T>> _listeners = new HashSet<Action<T>>();
+	private event Action<T> _onEvent;
+
+	public int GetListenerCount()
+	{
+		return _listeners.Count;
+	}
+
+	public bool HasListener( Action<T> listener )
+	{
+		return _listeners.Contains( listener );
+	}
+
+	public void AddListener(Action<T> listener)
+	{
+		if(!_listeners.Contains(listener))
+		{
+			_onEvent += listener;
+			_listeners.Add(listener);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_ListenerExists();
+		}
+	}
+
+	public void RemoveListener(Action<T> listener)
+	{
+		if(_listeners.Contains(listener))
+		{
+			_onEvent -= listener;
+			_listeners.Remove(listener);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_ListenerDoesNotExist();
+		}
+	}
+
+	public void Invoke(T parameter)
+	{
+		if(_onEvent != null)
+		{
+			_onEvent(parameter);
+		}
+		else
+		{
+			SafeEventMessages.ReportWarning_EmptyEventInvoke();
+		}
+	}
+
+	public void ClearDelegate()
+	{
+		_onEvent = null;
+		_listeners.Clear();
+	}
+}

@@ -523,7 +523,7 @@ public class SharedPlayerWeaponComponentManager
     /// <summary>
     /// Use when we change the ownership (other player took our slot or we took someone else's)
     /// </summary>
-    public void SetWeaponDefinitionOwner(PlayerOwnershipData playerData, int playerIndex, int slotIndex)
+    public void SetWeaponDefinitionOwner(PlayerOwnershipData playerData, int playerIndex, int slotIndex = -1)
     {
         // Only the owner changes here; the copy's indices, and so the caller's
         // PlayerOwnershipData, stay the same.
@@ -535,7 +535,7 @@ public class SharedPlayerWeaponComponentManager
     /// <summary>
     /// Use when we change the ownership (other player took our slot or we took someone else's)
     /// </summary>
-    public void SetWeaponComponentOwner(PlayerOwnershipData playerData, int playerIndex, int slotIndex)
+    public void SetWeaponComponentOwner(PlayerOwnershipData playerData, int playerIndex, int slotIndex = -1)
     {
         WeaponComponentList[playerData.SharedListIndex].UpdateOwnershipData(playerData.ComponentOwnershipDataIndex, playerIndex, slotIndex);
 

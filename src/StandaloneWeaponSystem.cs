@@ -1,5 +1,4 @@
 using UnityEngine;
-using StateMachineUtility;
 
 public class StandaloneWeaponSystem : ComponentWeaponSystem
 {

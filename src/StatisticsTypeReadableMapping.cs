@@ -50,12 +50,12 @@ public static class StatisticsTrackingTypeExtensions
 
 	public static StatisticsValueType ValueType(this RunStatisticType t)
 	{
-		return (t == RunStatisticType.Time) ? StatisticsValueType.Timespan : StatisticsValueType.Integer;
+		return (t == RunStatisticType.TimePlayed) ? StatisticsValueType.Timespan : StatisticsValueType.Integer;
 	}
 
 	public static StatisticsValueType ValueType(this PlayerRunStatisticType t)
 	{
-		if (t == PlayerRunStatisticType.TravelDistance) {
+		if (t == PlayerRunStatisticType.DistanceTravelled) {
 			return StatisticsValueType.Distance;
 		} else if (t == PlayerRunStatisticType.DamageDealt || t == PlayerRunStatisticType.DamageHealed || t == PlayerRunStatisticType.DamageTaken) {
 			return StatisticsValueType.Float;
@@ -65,7 +65,7 @@ public static class StatisticsTrackingTypeExtensions
 	}
 	public static StatisticsValueType ValueType(this PerEntityStatisticType t)
 	{
-		return (t == PerEntityStatisticType.Killed) ? StatisticsValueType.Integer : StatisticsValueType.Float;
+		return (t == PerEntityStatisticType.KilledCount) ? StatisticsValueType.Integer : StatisticsValueType.Float;
 	}
 	
 	/// <summary>

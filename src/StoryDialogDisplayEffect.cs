@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Belvaren.Systems.TriggerEffect;
 using System.Collections.Generic;
-using Belvaren.Systems.Engagement;
 
 /// <summary>
 /// Effect that shows the first displayable story dialog from TriggerDataList, limited by a trigger

@@ -390,7 +390,7 @@ public class StoryDirectorRuntimeManager : MonoBehaviour
     private void NewCellEnterListener(Point2Int oldCell, Point2Int newCell)
     {
         GalaxyHexCell newPlayerCell = GalaxyHexCellDiscoveryTracker.Instance.GetCurrentPlayerCell();
-        if (newPlayerCell.ContentType == SituationGameplayContentType.PortalOnly || newPlayerCell.ContentType == SituationGameplayContentType.PortalAndArrival)
+        if (newPlayerCell.ContentType == SituationGameplayContentType.Portal || newPlayerCell.ContentType == SituationGameplayContentType.PortalAndArrival)
         {
             CallStoryDataForPortalDiscovery();
         }

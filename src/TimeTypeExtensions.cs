@@ -74,4 +74,12 @@ public static class CoroutineUtil
             yield return null;
         }
     }
+
+    /// <summary>
+    /// Rearms a wait that is yielded again, so each yield waits its whole time anew.
+    /// </summary>
+    public static void CustomReset(this WaitForSecondsRealtime wait)
+    {
+        wait.Reset();
+    }
 }

@@ -187,7 +187,7 @@ public class TrackingLightningLineRendererController : DamageCarrier {
 
     void ExecuteSpawnLightning()
     {
-        if (TrackingType == TrackingLightningType.First)
+        if (TrackingType == TrackingLightningType.FirstEntry)
         {
             int validCounter = 0;
             for (int i = 0; i < RaycastedEntities.Count; i++)
@@ -360,7 +360,7 @@ public class TrackingLightningLineRendererController : DamageCarrier {
         {
             // Same list object, not a copy; SortByDistance mode reorders RaycastedEntities itself.
             List<IDamageReceiver> entityList = RaycastedEntities;
-            if (TrackingType == TrackingLightningType.First)
+            if (TrackingType == TrackingLightningType.FirstEntry)
             {
                 int validCounter = 0;
                 for (int i = 0; i < entityList.Count; i++)

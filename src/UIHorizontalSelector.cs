@@ -1,4 +1,3 @@
-using ElletraGames.PlanetWars;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

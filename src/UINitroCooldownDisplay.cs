@@ -50,7 +50,7 @@ public class UINitroCooldownDisplay : MonoBehaviour
             IconGraphic.color = InactiveIconColor;
             
             AlphaTweenFull.StopTween();
-            AlphaTweenFull.ResetInstant();
+            AlphaTweenFull.ResetInstant(true);
         }
         else if (percentageValue >= 1)
         {

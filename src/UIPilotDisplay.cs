@@ -1,4 +1,3 @@
-using Lobby;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,13 +11,13 @@ public class UISliderLagValue : MonoBehaviour
 
     public float UpdateSpeed = 0.5f;
 
-    public void SetNewTargetValue(float value, bool shouldUpdate)
+    public void SetNewTargetValue(float value, bool immediate)
     {
         TargetValue = value;
-        ShouldUpdate = shouldUpdate;
+        ShouldUpdate = !immediate;
 
         // With no lag wanted the slider jumps at once and Update does nothing.
-        if (!shouldUpdate)
+        if (immediate)
         {
             Slider.value = TargetValue; //instant value is faster when we dont need a bias
         }

@@ -184,8 +184,8 @@ public class WeaponComponentManager : ScriptableObject, ICompositeDataManager<Ba
             return WeaponPartType.Definition;
         }
 
-        // Only BulletComponent parts count as modifiers; every other component type is Special.
-        return component.Type == WeaponComponentType.BulletComponent
+        // Only Modifier parts count as modifiers; every other component type is Special.
+        return component.Type == WeaponComponentType.Modifier
             ? WeaponPartType.Modifier
             : WeaponPartType.Special;
     }

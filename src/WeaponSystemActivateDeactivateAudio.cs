@@ -1,5 +1,4 @@
 using Belvaren.Systems.TriggerEffect;
-using Belvaren.Utils.Pooling;
 using UnityEngine;
 #if UNITY_EDITOR
 using UnityEditor;

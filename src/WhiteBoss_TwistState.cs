@@ -73,7 +73,7 @@ public class WhiteBoss_TwistState : BossState
             for (int i = 0; i < PlayerReferenceManager.Instance.ActivePlayerCount; i++)
             {
                 var player = PlayerReferenceManager.Instance.GetPlayer(i);
-                if (player.SessionData.State == ProjectResources.MenuScene.PlayerSessionData.PlayerState.InGame)
+                if (player.SessionData.State == PlayerData.PlayerState.Alive)
                 {
                     _laserIndicators[i].transform.position = player.SessionData.Interface.PlayerEntity.transform.position;
                     _laserIndicators[i].SetActive(true);

@@ -7,6 +7,6 @@ namespace Belvaren.Analytics {
 	public enum AnalyticsEventType
 	{
 		SessionStart, EnterLobby, EnterRun, EnterBiome, EnterSituation, PlayerDown, ItemAcquired, PickupAcquired, 
-		GameOver, SessionEnd, NewPlayer, ComponentResearch, ComponentFind, ComponentDamageReport, ComponentTimeReport
+		GameOver, SessionEnd, NewPlayer, ComponentResearch, ComponentFind, ComponentDamageReport, ComponentTimeReport, UpgradeWeaponPart
 	}
 }

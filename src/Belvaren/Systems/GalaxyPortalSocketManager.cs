@@ -132,7 +132,7 @@ namespace Belvaren.Systems
 							* Quaternion.Euler(0,0,RotateSocketsAngleOffset);
 					}
 
-					GizmoUtilities.DrawArrow(myPos + offset, (rotation * Vector3.right));
+					GizmoUtilities.DrawArrow(myPos + offset, (rotation * Vector3.right), Gizmos.color);
 				}
 			}
 		}

@@ -16,7 +16,7 @@ namespace Belvaren.Systems {
             base.OnSpawnEnable();
 
             if (SpawnedEffectPrefab != null) {
-                Belvaren.Utilities.Pool.Instance.Spawn(SpawnedEffectPrefab.transform, this.transform.position, Quaternion.identity);
+                Utilities.Pool.Instance.Spawn(SpawnedEffectPrefab.transform, this.transform.position, Quaternion.identity);
             }
         }
         public override void Trigger(GameObject gameObject) {
@@ -31,7 +31,7 @@ namespace Belvaren.Systems {
 
             // spawn a effect
             if (this.PickedUpEffectPrefab != null) {
-                Belvaren.Utilities.Pool.Instance.Spawn(PickedUpEffectPrefab.transform, this.transform.position, Quaternion.identity);
+                Utilities.Pool.Instance.Spawn(PickedUpEffectPrefab.transform, this.transform.position, Quaternion.identity);
             }
         }
     }

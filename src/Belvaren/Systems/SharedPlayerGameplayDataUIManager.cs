@@ -24,14 +24,14 @@ namespace Belvaren.Systems
 
         [Header("Keys")]
         public Text KeysCountText;
-        public TweenGraphicColor KeysBackgroundColor;
+        public SinglePhaseTweenColorGraphic KeysBackgroundColor;
         public TextMeshProUGUI KeyPickupPopupText;
         public ExternalCallTrigger OnKeysChangeTrigger = new ExternalCallTrigger();
         public ExternalCallTrigger OnKeysChangeToGreaterTrigger = new ExternalCallTrigger();
 
         [Header("Credits")]
         public Text CreditsCountText;
-        public TweenGraphicColor CreditsBackgroundColor;
+        public SinglePhaseTweenColorGraphic CreditsBackgroundColor;
         public ExternalCallTrigger OnCreditsChangeTrigger = new ExternalCallTrigger();
         public ExternalCallTrigger OnCreditsChangeToGreaterTrigger = new ExternalCallTrigger();
 

@@ -80,9 +80,9 @@ namespace Advance.Unity.GoTweenExtension
             // Negative Iterations loop until stopped; zero runs no pass.
             while (currentIteration < PositionData.Iterations || PositionData.Iterations < 0) //negative means loop
             {
-                // With IterationMode Start every pass runs forward; otherwise passes alternate, so
+                // With IterationMode Loop every pass runs forward; otherwise passes alternate, so
                 // even passes run forward and odd passes backward.
-                isForward = PositionData.IterationMode == TweenIterationType.Start ? true : currentIteration%2 == 0;
+                isForward = PositionData.IterationMode == IterationMode.Loop ? true : currentIteration%2 == 0;
                 // Only a single-iteration tween snaps to its start pose before running.
                 if (PositionData.Iterations == 1)
                 {

@@ -1,5 +1,3 @@
-using Belvaren.Data.Abstract;
-using Belvaren.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Belvaren.Data.ColorTheme;
-using Belvaren.Utils;
 
 namespace Belvaren.Data.ColorTheme
 {

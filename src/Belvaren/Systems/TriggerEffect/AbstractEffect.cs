@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Belvaren.Systems.AI;
 
 namespace Belvaren.Systems.TriggerEffect
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using Belvaren.Systems.StatSystem;
 
 namespace Belvaren.Systems.TriggerEffect
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.Events;
-using Belvaren.Systems.StatSystem;
 
 namespace Belvaren.Systems.TriggerEffect
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using Belvaren.Systems.TriggerEffect;
-using Belvaren.Systems.StatSystem;
+using StatSystem;
 
 namespace Belvaren.Systems.TriggerEffect
 {

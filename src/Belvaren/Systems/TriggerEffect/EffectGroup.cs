@@ -3,9 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using Belvaren.Systems.StatSystem;
 using Belvaren.Systems.TriggerEffect;
-using Belvaren.Systems.Animation;
 
 namespace Belvaren.Systems.TriggerEffect
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.Events;
 using Belvaren.Systems.TriggerEffect;
-using Belvaren.Systems.EnemyAI.Navigation;
-using Belvaren.Systems.AI;
 
 namespace Belvaren.Systems.TriggerEffect
 {

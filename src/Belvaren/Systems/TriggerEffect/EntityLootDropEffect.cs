@@ -242,7 +242,7 @@ namespace Belvaren.Systems.TriggerEffect
                 {
                     // This fallback dereferences the result of GetByID directly, so an id unknown
                     // there throws before the null check below is reached.
-                    instance = Pool.Instance.Spawn(GameObjectThemeDataManager.Instance.GetByID(ids[i]).transform, spawnPosition, Quaternion.identity, params_: null).gameObject;
+                    instance = Pool.Instance.Spawn(GameObjectThemeDataManager.Instance.GetByID(ids[i]).transform, spawnPosition, Quaternion.identity).gameObject;
                     
                     Debug.LogError("I had to search in GameObjectThemeDataManager for id \"" + ids[i] + "\"", gameObject);
                     

@@ -1,4 +1,3 @@
-using Belvaren.Systems.StatSystem;
 using UnityEngine;
 using Belvaren.Systems.TriggerEffect;
 

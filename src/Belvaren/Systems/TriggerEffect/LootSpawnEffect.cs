@@ -74,7 +74,7 @@ namespace Belvaren.Systems.TriggerEffect
                 {
                     // If GetByID finds nothing, this line throws before the null check below can
                     // run.
-                    instance = Pool.Instance.Spawn(Belvaren.Data.GameObjectTheme.GameObjectThemeDataManager.Instance.GetByID(ID).transform, spawnPosition, Quaternion.identity, params_: null).gameObject;
+                    instance = Pool.Instance.Spawn(Belvaren.Data.GameObjectTheme.GameObjectThemeDataManager.Instance.GetByID(ID).transform, spawnPosition, Quaternion.identity).gameObject;
 
                     Debug.LogError("I had to search in GameObjectThemeDataManager for id \"" + ID + "\"", gameObject);
 

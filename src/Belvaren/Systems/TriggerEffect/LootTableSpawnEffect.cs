@@ -180,7 +180,7 @@ namespace Belvaren.Systems.TriggerEffect
 
                 if (instance == null)
                 {
-                    instance = Utilities.Pool.Instance.Spawn(Belvaren.Data.GameObjectTheme.GameObjectThemeDataManager.Instance.GetByID(ids[i]).transform, spawnPosition, Quaternion.identity, params_: null).gameObject;
+                    instance = Utilities.Pool.Instance.Spawn(Belvaren.Data.GameObjectTheme.GameObjectThemeDataManager.Instance.GetByID(ids[i]).transform, spawnPosition, Quaternion.identity).gameObject;
 
                     Debug.LogError("I had to search in GameObjectThemeDataManager for id \"" + ids[i] + "\"", gameObject);
 

@@ -1,5 +1,3 @@
-using Belvaren.Systems.AI;
-using Belvaren.Systems.EnemyAI;
 using UnityEngine;
 
 namespace Belvaren.Systems.TriggerEffect

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Vexe.Runtime.Types;
 using System.Collections.Generic;
 
 namespace Belvaren.Systems.TriggerEffect

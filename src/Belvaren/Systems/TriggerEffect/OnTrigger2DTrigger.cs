@@ -3,8 +3,6 @@ using UnityEngine;
 
 using StatSystem;
 using Belvaren.Systems.TriggerEffect;
-using Belvaren.Systems.BulletPattern;
-using ObjectPooling;
 
 namespace Belvaren.Systems.TriggerEffect
 {

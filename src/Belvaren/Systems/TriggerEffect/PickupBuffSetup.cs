@@ -29,7 +29,7 @@ namespace Belvaren.Systems.TriggerEffect {
         /// all of those types are at maximum.
         /// </summary>
         public bool CheckApplication(StatEntity entity) {
-            if (BuffToApply.Data.ApplicationType == BuffApplication.Instant && BuffToApply.Data.TargetValue == BuffStatTargetValueType.CurrentValue) {
+            if (BuffToApply.Data.ApplicationType == BuffApplicationType.Instant && BuffToApply.Data.TargetValue == BuffStatTargetValueType.CurrentValue) {
                 NonConsumableStat stat = entity.GetStatOfType(BuffToApply.Data.StatType);
                 return !stat.IsAtMaxValue();
             }

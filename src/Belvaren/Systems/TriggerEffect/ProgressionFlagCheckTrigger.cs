@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Belvaren;
-using Global;
 using System;
 
 namespace Belvaren.Systems.TriggerEffect

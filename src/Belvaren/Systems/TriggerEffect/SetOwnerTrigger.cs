@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Global;
-using Dsg;
-using ObjectPooling;
 
 namespace Belvaren.Systems.TriggerEffect
 {

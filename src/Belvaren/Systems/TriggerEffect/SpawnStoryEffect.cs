@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using StatSystem;
-using Belvaren.StageMap;
 
 namespace Belvaren.Systems.TriggerEffect
 {

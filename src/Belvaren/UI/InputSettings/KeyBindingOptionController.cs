@@ -109,7 +109,7 @@ namespace Belvaren.UI.InputSettings
         {
             // The joystick side is used only for actions with no subcontext or with the Joystick
             // subcontext.
-            if (_definition.Sub == SubcontextAction.NoSub || _definition.Sub == SubcontextAction.Joystick)
+            if (_definition.Sub == SubcontextAction.Button || _definition.Sub == SubcontextAction.Joystick)
             {
                 Joystick.interactable = true;
                 JoystickText.gameObject.SetActive(true);

@@ -7,7 +7,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Cooldown
     [TaskDescription("Resets the linked cooldown.")]
     [TaskIcon("{SkinColor}WaitIcon.png")]
     public class ResetCooldown : Action {
-        public global::Cooldown[] LinkedCooldownTasks;
+        public Cooldown[] LinkedCooldownTasks;
 
         // Called when the task is started
         public override void OnStart() {

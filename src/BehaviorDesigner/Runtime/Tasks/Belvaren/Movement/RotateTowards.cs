@@ -1,5 +1,4 @@
 using BehaviorDesigner.Runtime.Tasks;
-using Steersuite.Utils;
 using UnityEngine;
 using SharedInt = BehaviorDesigner.Runtime.SharedInt;
 using SharedFloat = BehaviorDesigner.Runtime.SharedFloat;

@@ -1,0 +1,14 @@
+// Stand-in for Spine's AtlasPage: a texture page of an atlas, as TextureLoader receives it.
+using System;
+
+namespace Spine
+{
+	public class AtlasPage
+	{
+		public string name;
+		public TextureWrap uWrap;
+		public TextureWrap vWrap;
+		public object rendererObject;
+		public int width, height;
+	}
+}

@@ -1,0 +1,73 @@
+// Stand-in for Spine-Unity's SkeletonAnimation: a SkeletonRenderer with an AnimationState advanced each Update.
+using System;
+using UnityEngine;
+
+namespace Spine.Unity
+{
+	public class SkeletonAnimation : SkeletonRenderer, ISkeletonAnimation, IAnimationStateComponent
+	{
+		[NonSerialized] public AnimationState state;
+
+		public event UpdateBonesDelegate UpdateLocal;
+		public event UpdateBonesDelegate UpdateWorld;
+		public event UpdateBonesDelegate UpdateComplete;
+
+		[SerializeField] protected string _animationName;
+		public bool loop;
+		public float timeScale = 1f;
+
+		public AnimationState AnimationState { get { return state; } }
+
+		/// <summary>The animation on track 0; setting it starts that animation (looping as loop says), an empty name clears the track.</summary>
+		public string AnimationName
+		{
+			get
+			{
+				if (!valid) return _animationName;
+				TrackEntry entry = state.GetCurrent(0);
+				return entry == null ? null : entry.Animation.Name;
+			}
+			set
+			{
+				if (_animationName == value && valid && state.GetCurrent(0) != null) return;
+				_animationName = value;
+				if (!valid) return;
+				if (string.IsNullOrEmpty(value)) state.ClearTrack(0);
+				else state.SetAnimation(0, value, loop);
+			}
+		}
+
+		public override void ClearState()
+		{
+			base.ClearState();
+			if (state != null) state.ClearTracks();
+		}
+
+		protected override void OnSkeletonBuilt()
+		{
+			state = new AnimationState(skeleton.Data);
+			if (!string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
+		}
+
+		/// <summary>
+		/// Advances the skeleton and its animation state by Time.deltaTime (times timeScale) and updates the bones.
+		/// (Spine's Update(float) overload is left out: the stand-in's message lookup would take it for the Update message.)
+		/// </summary>
+		public virtual void Update()
+		{
+			float deltaTime = Time.deltaTime;
+			if (!valid) return;
+			deltaTime *= timeScale;
+			skeleton.Update(deltaTime);
+			state.Update(deltaTime);
+			if (UpdateLocal != null) UpdateLocal(this);
+			skeleton.UpdateWorldTransform();
+			if (UpdateWorld != null)
+			{
+				UpdateWorld(this);
+				skeleton.UpdateWorldTransform();
+			}
+			if (UpdateComplete != null) UpdateComplete(this);
+		}
+	}
+}

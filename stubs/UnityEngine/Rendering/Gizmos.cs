@@ -1,0 +1,52 @@
+// Stand-in for Unity's Gizmos, Graphics and GUIUtility: drawing calls that draw nothing, and the few values
+// they keep. Also gives the UnityEngine.Rendering and UnityEngine.Sprites namespaces their existence.
+using System;
+
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawRay(Ray r) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawIcon(Vector3 center, string name) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
+        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation) { }
+        public static void DrawMesh(Mesh mesh, Vector3 position) { }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
+        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
+    }
+
+    public sealed class ExitGUIException : Exception { }
+
+    public class GUIUtility
+    {
+        /// <summary>Ends the current GUI pass by throwing ExitGUIException, as Unity's does.</summary>
+        public static void ExitGUI() { throw new ExitGUIException(); }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+}
+
+namespace UnityEngine.Sprites
+{
+    // The game names this namespace in a using directive; nothing in it is called.
+    internal static class NamespaceAnchor { }
+}

@@ -1,0 +1,225 @@
+// Stand-in for Unity's uGUI input modules: BaseInput, BaseInputModule, PointerInputModule and the
+// StandaloneInputModule that moves the selection on the navigation axes and sends submit/cancel.
+// There is no pointer raycasting in the stand-in, so the pointer is never over a UI object.
+using System;
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>The input a module reads; forwards to UnityEngine.Input.</summary>
+    public class BaseInput : UIBehaviour
+    {
+        public virtual float GetAxisRaw(string axisName) { return Input.GetAxisRaw(axisName); }
+        public virtual bool GetButtonDown(string buttonName) { return Input.GetButtonDown(buttonName); }
+    }
+
+    [RequireComponent(typeof(EventSystem))]
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        [NonSerialized] private AxisEventData m_AxisEventData;
+        [NonSerialized] private BaseEventData m_BaseEventData;
+        [NonSerialized] private EventSystem m_EventSystem;
+        [NonSerialized] private BaseInput m_DefaultInput;
+        [NonSerialized] protected BaseInput m_InputOverride;
+
+        public BaseInput inputOverride { get { return m_InputOverride; } set { m_InputOverride = value; } }
+
+        public BaseInput input
+        {
+            get
+            {
+                if (m_InputOverride != null) return m_InputOverride;
+                if (m_DefaultInput == null)
+                {
+                    m_DefaultInput = GetComponent<BaseInput>();
+                    if (m_DefaultInput == null) m_DefaultInput = gameObject.AddComponent<BaseInput>();
+                }
+                return m_DefaultInput;
+            }
+        }
+
+        protected EventSystem eventSystem
+        {
+            get { if (m_EventSystem == null) m_EventSystem = GetComponent<EventSystem>(); return m_EventSystem; }
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            m_EventSystem = GetComponent<EventSystem>();
+            if (m_EventSystem != null) m_EventSystem.UpdateModules();
+        }
+
+        protected override void OnDisable()
+        {
+            if (m_EventSystem != null) m_EventSystem.UpdateModules();
+            base.OnDisable();
+        }
+
+        public abstract void Process();
+
+        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
+        public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
+        public virtual void DeactivateModule() { }
+        public virtual void ActivateModule() { }
+        public virtual void UpdateModule() { }
+        public virtual bool IsModuleSupported() { return true; }
+
+        protected static MoveDirection DetermineMoveDirection(float x, float y) { return DetermineMoveDirection(x, y, 0.6f); }
+        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
+        {
+            if (new Vector2(x, y).sqrMagnitude < deadZone * deadZone) return MoveDirection.None;
+            if (Mathf.Abs(x) > Mathf.Abs(y)) return x > 0f ? MoveDirection.Right : MoveDirection.Left;
+            return y > 0f ? MoveDirection.Up : MoveDirection.Down;
+        }
+
+        protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
+        {
+            if (m_AxisEventData == null) m_AxisEventData = new AxisEventData(eventSystem);
+            m_AxisEventData.Reset();
+            m_AxisEventData.moveVector = new Vector2(x, y);
+            m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
+            return m_AxisEventData;
+        }
+
+        protected virtual BaseEventData GetBaseEventData()
+        {
+            if (m_BaseEventData == null) m_BaseEventData = new BaseEventData(eventSystem);
+            m_BaseEventData.Reset();
+            return m_BaseEventData;
+        }
+    }
+
+    public abstract class PointerInputModule : BaseInputModule
+    {
+        public const int kMouseLeftId = -1;
+        public const int kMouseRightId = -2;
+        public const int kMouseMiddleId = -3;
+        public const int kFakeTouchesId = -4;
+
+        /// <summary>No pointer raycasting in the stand-in: the pointer is never over a UI object.</summary>
+        public override bool IsPointerOverGameObject(int pointerId) { return false; }
+
+        protected void ClearSelection()
+        {
+            if (eventSystem != null) eventSystem.SetSelectedGameObject(null, GetBaseEventData());
+        }
+    }
+
+    public class StandaloneInputModule : PointerInputModule
+    {
+        [SerializeField] private string m_HorizontalAxis = "Horizontal";
+        [SerializeField] private string m_VerticalAxis = "Vertical";
+        [SerializeField] private string m_SubmitButton = "Submit";
+        [SerializeField] private string m_CancelButton = "Cancel";
+        [SerializeField] private float m_InputActionsPerSecond = 10f;
+        [SerializeField] private float m_RepeatDelay = 0.5f;
+        [SerializeField] private bool m_ForceModuleActive;
+
+        [NonSerialized] private float m_PrevActionTime;
+        [NonSerialized] private Vector2 m_LastMoveVector;
+        [NonSerialized] private int m_ConsecutiveMoveCount;
+
+        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
+        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
+        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
+        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
+        public float inputActionsPerSecond { get { return m_InputActionsPerSecond; } set { m_InputActionsPerSecond = value; } }
+        public float repeatDelay { get { return m_RepeatDelay; } set { m_RepeatDelay = value; } }
+        public bool forceModuleActive { get { return m_ForceModuleActive; } set { m_ForceModuleActive = value; } }
+
+        public override bool ShouldActivateModule()
+        {
+            if (!base.ShouldActivateModule()) return false;
+            return m_ForceModuleActive
+                || input.GetButtonDown(m_SubmitButton) || input.GetButtonDown(m_CancelButton)
+                || !Mathf.Approximately(input.GetAxisRaw(m_HorizontalAxis), 0f)
+                || !Mathf.Approximately(input.GetAxisRaw(m_VerticalAxis), 0f);
+        }
+
+        /// <summary>Keeps the current selection, or selects the EventSystem's first selected object.</summary>
+        public override void ActivateModule()
+        {
+            base.ActivateModule();
+            GameObject toSelect = eventSystem.currentSelectedGameObject;
+            if (toSelect == null) toSelect = eventSystem.firstSelectedGameObject;
+            eventSystem.SetSelectedGameObject(toSelect, GetBaseEventData());
+        }
+
+        public override void DeactivateModule()
+        {
+            base.DeactivateModule();
+            ClearSelection();
+        }
+
+        /// <summary>Update-selected first; then, unless it was used, a move, and unless that was used, submit/cancel.</summary>
+        public override void Process()
+        {
+            bool used = SendUpdateEventToSelectedObject();
+            if (eventSystem.sendNavigationEvents)
+            {
+                if (!used) used |= SendMoveEventToSelectedObject();
+                if (!used) SendSubmitEventToSelectedObject();
+            }
+        }
+
+        protected virtual bool SendSubmitEventToSelectedObject()
+        {
+            if (eventSystem.currentSelectedGameObject == null) return false;
+            BaseEventData data = GetBaseEventData();
+            if (input.GetButtonDown(m_SubmitButton)) ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.submitHandler);
+            if (input.GetButtonDown(m_CancelButton)) ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.cancelHandler);
+            return data.used;
+        }
+
+        private Vector2 GetRawMoveVector()
+        {
+            Vector2 move = new Vector2(input.GetAxisRaw(m_HorizontalAxis), input.GetAxisRaw(m_VerticalAxis));
+            if (input.GetButtonDown(m_HorizontalAxis)) move.x = move.x < 0f ? -1f : move.x > 0f ? 1f : 0f;
+            if (input.GetButtonDown(m_VerticalAxis)) move.y = move.y < 0f ? -1f : move.y > 0f ? 1f : 0f;
+            return move;
+        }
+
+        /// <summary>
+        /// Sends a move on a fresh press at once; while held in the same direction, the second move
+        /// waits repeatDelay and later ones 1/inputActionsPerSecond (unscaled time).
+        /// </summary>
+        protected virtual bool SendMoveEventToSelectedObject()
+        {
+            float time = Time.unscaledTime;
+            Vector2 move = GetRawMoveVector();
+            if (Mathf.Approximately(move.x, 0f) && Mathf.Approximately(move.y, 0f))
+            {
+                m_ConsecutiveMoveCount = 0;
+                return false;
+            }
+            bool allow = input.GetButtonDown(m_HorizontalAxis) || input.GetButtonDown(m_VerticalAxis);
+            bool similarDir = Vector2.Dot(move, m_LastMoveVector) > 0f;
+            if (!allow)
+            {
+                if (similarDir && m_ConsecutiveMoveCount == 1) allow = time > m_PrevActionTime + m_RepeatDelay;
+                else allow = time > m_PrevActionTime + 1f / m_InputActionsPerSecond;
+            }
+            if (!allow) return false;
+
+            AxisEventData data = GetAxisEventData(move.x, move.y, 0.6f);
+            if (data.moveDir != MoveDirection.None)
+            {
+                ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.moveHandler);
+                if (!similarDir) m_ConsecutiveMoveCount = 0;
+                m_ConsecutiveMoveCount++;
+                m_PrevActionTime = time;
+                m_LastMoveVector = move;
+            }
+            else m_ConsecutiveMoveCount = 0;
+            return data.used;
+        }
+
+        protected virtual bool SendUpdateEventToSelectedObject()
+        {
+            if (eventSystem.currentSelectedGameObject == null) return false;
+            BaseEventData data = GetBaseEventData();
+            ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.updateSelectedHandler);
+            return data.used;
+        }
+    }
+}
