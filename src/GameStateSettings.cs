@@ -24,8 +24,10 @@ public class GameStateSettings : UIGameStateSubstates
 	{
 		base.OnStateStart(lastState);
 
-		// Remembered so Back returns to whichever state opened settings.
-		_lastGameState = lastState;
+		// Remembered so Back returns to whichever state opened settings; a dialog that settings
+		// opened itself is not that state.
+		if (!(lastState is GameStateDialog && ((GameStateDialog)lastState).LastState == this))
+			_lastGameState = lastState;
 
 		ActiveObject.SetActive(true);
 

@@ -9,5 +9,6 @@ public class GridManagerInvoker : AbstractCallbackInvoker
         {
             PathfindingGridManager.Setup();
         }
+        End();
     }
 }

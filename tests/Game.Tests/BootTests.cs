@@ -15,8 +15,25 @@ namespace Game.Tests
             Assert.NotNull(master);
             Assert.Same(master, MasterInvoker.Instance);
             Assert.Equal("SplashScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            SingletonInvoker singletons = master.GetComponentInChildren<SingletonInvoker>();
-            Assert.Equal(AbstractCallbackInvoker.ExecutionStateType.End, singletons.State);
+            foreach (AbstractCallbackInvoker invoker in master.GetComponentsInChildren<AbstractCallbackInvoker>())
+                Assert.Equal(AbstractCallbackInvoker.ExecutionStateType.End, invoker.State);
+            Assert.NotNull(AccountReferenceManager.Instance.GlobalProgressionManager.Data);
+            Assert.IsType<GameStateSplashScreen>(GameLogic.Instance.CurrentState);
+            Assert.NotNull(GameLogic.Instance.GetState<GameStateLoading>());
+        }
+
+        [Fact]
+        public void AnyKeyLeavesTheSplashForTheMenuWhichShowsTheVersion()
+        {
+            Start();
+            Run(20);
+            Assert.IsType<GameStateSplashScreen>(GameLogic.Instance.CurrentState);
+
+            Run(5, "Space@22");
+
+            GameStateMenu menu = Assert.IsType<GameStateMenu>(GameLogic.Instance.CurrentState);
+            Assert.Equal(StartingGlobalProgression.Instance.GameVersion, menu.VersionText.text);
+            Assert.True(menu.ActiveObject.activeInHierarchy);
         }
     }
 }

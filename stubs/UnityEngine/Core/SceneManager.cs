@@ -164,7 +164,7 @@ namespace UnityEngine.SceneManagement
                 LoadOp op = _pending[0];
                 if (op.Op != null)
                 {
-                    if (op.Frames > 0) { op.Frames--; op.Op._progress = 0.9f * (3 - op.Frames) / 3f; return; }
+                    if (op.Frames > 0) { op.Frames--; op.Op._progress = 0.3f * (3 - op.Frames); if (op.Frames == 0) op.Op._progress = 0.9f; return; }
                     if (!op.Op.allowSceneActivation) return;
                 }
                 _pending.RemoveAt(0);

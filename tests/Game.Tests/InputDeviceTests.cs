@@ -1,0 +1,43 @@
+using System.Linq;
+using XInputDotNetPure;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class InputDeviceTests : World
+    {
+        [Fact]
+        public void TheKeyboardIsDeviceZeroAndThePadsFollow()
+        {
+            Start(null, 2);
+            Run(35, "Return@30");
+
+            Assert.Equal(new[] { 0, 1, 2 }, InputManager.UnmappedDevices.OrderBy(d => d));
+            Assert.Equal(3, InputManager.GamepadCount);
+
+            Run(1, "Pad2.RightTrigger=1@36");
+            Assert.Equal(2, InputManager.GetDeviceButtonDown(ContextAction.Fire));
+            Run(1, "Mouse0@37");
+            Assert.Equal(0, InputManager.GetDeviceButtonDown(ContextAction.Fire));
+        }
+
+        [Fact]
+        public void ABoundPadDisconnectingOpensTheDisconnectedStateAndReconnectingReturns()
+        {
+            Start(null, 1);
+            Run(150, "Return@30,Return@40");
+            Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
+            // A pad joins, as the lobby station's registration does.
+            int player = PlayerReferenceManager.Instance.AddPlayer(1);
+
+            StandInPads.Disconnect(0);
+            Run(2);
+            GameStateControllerDisconnected disconnected = Assert.IsType<GameStateControllerDisconnected>(GameLogic.Instance.CurrentState);
+            Assert.Equal(PlayerRegisterUIGroup.State.Waiting, disconnected.PlayerRegisterUIGroups[player].CurrentState);
+
+            StandInPads.Connect(1);
+            Run(2);
+            Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
+        }
+    }
+}
