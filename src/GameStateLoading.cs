@@ -571,10 +571,10 @@ public class GameStateLoading : GameState
 
 			yield return null;
 
-			// A fresh start or a run after death resets progress to the starting biome. Any
-			// transition that is not from the lobby advances to the next galaxy. From the lobby,
-			// the prepared biome is kept.
-			if (_lastGameState == null || _lastGameState is GameStateAllPlayersDead) //starting game and died game
+			// A fresh start, a run after death or a restart from the pause menu resets progress to
+			// the starting biome. Any transition that is not from the lobby advances to the next
+			// galaxy. From the lobby, the prepared biome is kept.
+			if (_lastGameState == null || _lastGameState is GameStateAllPlayersDead || _lastGameState is GameStatePaused) //starting game, died game and restarted game
 			{
 				GalaxyProgressRuntimeManager.Instance.CustomReset();
 				GalaxyProgressRuntimeManager.Instance.PrepareStartingBiome();

@@ -241,6 +241,7 @@ public class GameStatePaused : BackableGameState
 	//quit and go to actual start!!
 	private void ReloadPlayScene()
 	{
+		RunManager.EndRun(RunManager.RunResult.Quit);
 		SceneDataManager.Instance.GoToGameplayScene();
 	}
 

@@ -25,7 +25,7 @@ namespace Game.Tests
         public void ABoundPadDisconnectingOpensTheDisconnectedStateAndReconnectingReturns()
         {
             Start(null, 1);
-            Run(150, "Return@30,Return@40");
+            Run(350, "Return@30,Return@40,Return@95-210,Escape@275"); // the first start's cinematic and dialog skipped
             Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
             // A pad joins, as the lobby station's registration does.
             int player = PlayerReferenceManager.Instance.AddPlayer(1);

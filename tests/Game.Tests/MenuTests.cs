@@ -19,7 +19,7 @@ namespace Game.Tests
             Run(42, ToMenu + "Return@40");
             Assert.IsType<GameStateLoading>(GameLogic.Instance.CurrentState);
 
-            Run(100);
+            Run(300, "Return@95-210,Escape@275"); // the first start's cinematic (held Accept) and lobby dialog (Cancel) skipped
 
             Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
             Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);

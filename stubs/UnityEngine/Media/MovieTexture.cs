@@ -49,7 +49,6 @@ namespace UnityEngine
         private readonly string _url;
         private readonly byte[] _bytes;
         private readonly string _error;
-        private MovieTexture _movie;
 
         public WWW(string url)
         {
@@ -78,22 +77,20 @@ namespace UnityEngine
         public string error { get { return _error; } }
 
         /// <summary>
-        /// The loaded movie. A movie file here is a placeholder whose text gives the duration in
-        /// seconds (a number, or { "duration": N }); any other content makes a movie of unknown duration.
-        /// A failed load gives a movie that is never ready to play.
+        /// A new MovieTexture of the loaded movie on each access, as Unity's WWW makes one per call.
+        /// A movie file here is a placeholder whose text gives the duration in seconds (a number, or
+        /// { "duration": N }); any other content makes a movie of unknown duration. A failed load
+        /// gives a movie that is never ready to play.
         /// </summary>
         public MovieTexture movie
         {
             get
             {
-                if (_movie == null)
-                {
-                    _movie = new MovieTexture();
-                    _movie.name = Path.GetFileNameWithoutExtension(_url);
-                    _movie._ready = _error == null;
-                    if (_bytes != null) _movie.duration = ReadDuration(_bytes);
-                }
-                return _movie;
+                MovieTexture m = new MovieTexture();
+                m.name = Path.GetFileNameWithoutExtension(_url);
+                m._ready = _error == null;
+                if (_bytes != null) m.duration = ReadDuration(_bytes);
+                return m;
             }
         }
 

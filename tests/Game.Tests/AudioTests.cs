@@ -1,0 +1,84 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>AudioRuntimeManager with the shipped play data: one-shots, shared loops, music, UI sounds, focus muting.</summary>
+    public class AudioTests : World
+    {
+        private static AudioClipPlayData Data(string name) { return Resources.Load<AudioClipPlayData>("Audio/PlayData/" + name); }
+
+        private static AudioSource Sfx { get { return AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource; } }
+
+        [Fact]
+        public void ARepeatedOneShotWithinTheLimitIsDroppedAndSharedLoopsStopWithTheirLastRequest()
+        {
+            Start();
+            Run(5);
+            AudioClipPlayData click = Data("ButtonClick");
+            Assert.Same(Sfx, click.PlayClip());
+            Assert.Null(click.PlayClip());
+            Run(10);
+            Assert.Null(click.PlayClip());
+            Run(6);
+            click.PlayClip();
+            Assert.Equal(new[] { "UIClick", "UIClick" }, Sfx.OneShotsPlayed.Select(c => c.name));
+
+            AudioClipPlayData engine = Data("EngineLoop");
+            AudioSource loop = engine.PlayClip();
+            Assert.Null(engine.PlayClip());
+            Assert.True(loop.isPlaying && loop.loop);
+            Assert.Equal(2, AudioRuntimeManager.Instance.GetSharedCount(engine));
+            engine.StopShared();
+            Run(1);
+            Assert.True(loop.isPlaying);
+            engine.StopShared();
+            Assert.False(loop.isPlaying);
+        }
+
+        [Fact]
+        public void MusicCrossfadesFromOneSourceToTheOther()
+        {
+            Start();
+            Run(5);
+            AudioMusicManager music = AudioRuntimeManager.Instance.MusicManager;
+            Data("MusicA").PlayMusic();
+            AudioSource a = music.AudioSources[0], b = music.AudioSources[1];
+            Assert.Equal("MusicA", a.clip.name);
+
+            Data("MusicB").CrossFadeMusic(1f);
+            Run(30);
+            Assert.True(music.IsCrossfading);
+            Assert.InRange(a.volume, 0.4f, 0.6f);
+            Assert.InRange(b.volume, 0.4f, 0.6f);
+            Run(32);
+            Assert.False(music.IsCrossfading);
+            Assert.Equal(0f, a.volume);
+            Assert.Equal(1f, b.volume);
+            Assert.Equal("MusicB", b.clip.name);
+            Assert.True(b.isPlaying && b.loop);
+            Assert.Equal(1, music.CurrentPlayingIndex);
+        }
+
+        [Fact]
+        public void TheMenuTakesItsSnapshotItsButtonsPlayTheUISoundsAndLosingFocusMutesTheMaster()
+        {
+            Start();
+            Run(45, "Return@30,DownArrow@40");
+            Assert.Contains("UISelect", Sfx.OneShotsPlayed.Select(c => c.name));
+            Assert.Same(AudioMixerDataManager.Instance.GetAudioMixerSnapshotByID("Menu"), AudioMixerDataManager.Instance.MasterAudioMixer.LastSnapshot);
+            Run(10, "Return@50");
+            Assert.Contains("UIClick", Sfx.OneShotsPlayed.Select(c => c.name));
+
+            float master;
+            UnityEngine.Audio.AudioMixer mixer = AudioMixerDataManager.Instance.MasterAudioMixer;
+            StandIn.SetFocus(false);
+            mixer.GetFloat("MasterVolume", out master);
+            Assert.Equal(-80f, master);
+            StandIn.SetFocus(true);
+            mixer.GetFloat("MasterVolume", out master);
+            Assert.Equal(AudioMixerDataManager.Instance.LinearToDecibel(0.75f), master, 3);
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A run started as a developer starts one: the gameplay scene first, the keyboard player added by its invoker.</summary>
+    public class RunTests : World
+    {
+        /// <summary>Starts in the gameplay scene, with the scene's PlayerPositionManager placed as the scene holds it, and plays until the run runs.</summary>
+        protected PlayerInterface StartRun(int pads = 0)
+        {
+            Start("GameplayScene", pads);
+            Run(1);
+            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
+            Run(119);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            return PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+        }
+
+        [Fact]
+        public void LoadingSpawnsTheKeyboardPlayerWithShipAndPilotAndStartsTheRun()
+        {
+            PlayerInterface player = StartRun();
+
+            Assert.True(RunManager.IsInRun);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal("Biome1", GalaxyProgressRuntimeManager.Instance.CurrentGalaxyData.BiomeID);
+            Assert.Equal(10, Utilities.Pool.Instance.transform.Cast<Transform>().Count(t => t.GetComponent<ProjectileBehaviour>() != null && !t.gameObject.activeSelf));
+            PlayerData data = PlayerReferenceManager.Instance.GetPlayer(0);
+            Assert.True(data.SessionData.IsKeyboardPlayer);
+            Assert.Equal(new Vector2(4, 2), (Vector2)player.Position);
+            Assert.Equal(120f, player.PlayerEntity.HealthMax);
+            Assert.Equal("WD_Blaster", (player.WeaponSystemManager.ActiveWeaponSystem as ComponentWeaponSystem).Definition.ID);
+            Assert.Equal(new Vector2(4, 2), (Vector2)CameraManager.Instance.MyCamera.transform.position);
+        }
+    
+        [Fact]
+        public void TheShipMovesAimsBoostsAndInteractsFromKeyboardAndMouseWithinTheCameraBounds()
+        {
+            PlayerInterface player = StartRun();
+            int boosts = 0;
+            player.EntityMovement.OnEntityBoost.AddListener(() => boosts++);
+
+            Run(30, "W@121-149");
+            Assert.True(player.Position.y > 3f && player.EntityMovement.Rigidbody.velocity.y > 0f);
+
+            StandIn.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
+            Run(2, "W@121-149,Space@151");
+            Assert.Equal(1, boosts);
+            Assert.True(PlayerReferenceManager.Instance.DidDashInCurrentGalaxy);
+            Assert.True(player.PlayerWeaponSystemManager.AimDirection.x > 0.9f * player.PlayerWeaponSystemManager.AimDirection.magnitude);
+
+            Run(45);
+            GameObject terminal = Object.Instantiate(Resources.Load<GameObject>("Props/Terminal"), player.Position + Vector3.up, Quaternion.identity);
+            Run(15, "E@205");
+            Assert.Equal(0, terminal.transform.childCount);
+
+            // The camera held still (as a scripted camera does), the ship stops at the view's edge.
+            CameraManager.Instance.HardPositionOverrideVector = CameraManager.Instance.TranslationTransform.position;
+            CameraManager.Instance.HardPositionOverride = true;
+            Run(240, "D@213-452");
+            Rect bounds = PlayerMovementRestrictionManager.Instance.RestrictionRect;
+            Assert.InRange(player.Position.x, bounds.xMax - 0.5f, bounds.xMax + 0.2f);
+        }
+    
+        [Fact]
+        public void FiringRunsTheWeaponStatesAndDespawnsItsPooledBullets()
+        {
+            PlayerInterface player = StartRun();
+            ComponentWeaponSystem weapon = (ComponentWeaponSystem)player.WeaponSystemManager.ActiveWeaponSystem;
+            var states = new System.Collections.Generic.List<ComponentWeaponSystem.WeaponSystemState>();
+            weapon.OnStateChanged.AddListener((from, to) => states.Add(to));
+            int shots = 0;
+            weapon.OnShotFiredEvent.AddListener(() => shots++);
+
+            Run(30, "Mouse0@121-150");
+            Assert.True(weapon.IsShooting);
+            Assert.InRange(shots, 2, 4);
+            AbstractBullet[] flying = BulletFactory.Instance.GetComponentsInChildren<AbstractBullet>();
+            Assert.NotEmpty(flying);
+            Assert.All(flying, b => Assert.Same(weapon.Pool, b.MyPool));
+            Assert.Contains(ComponentWeaponSystem.WeaponSystemState.Clipping, states);
+            Assert.Contains(ComponentWeaponSystem.WeaponSystemState.Reloading, states);
+            Assert.Contains(ComponentWeaponSystem.WeaponSystemState.Bursting, states);
+
+            Run(60, "Mouse0@121-150");
+            Assert.False(weapon.IsShooting);
+            Assert.Empty(BulletFactory.Instance.GetComponentsInChildren<AbstractBullet>());
+        }
+    
+        [Fact]
+        public void APadPlayerSwitchesWeaponAndPartsByInputChargesAndSpendsDurability()
+        {
+            // Pads come before the keyboard in the invoker's device order: the pad is player 0.
+            PlayerInterface pad = StartRun(1);
+            Assert.False(PlayerReferenceManager.Instance.GetPlayer(0).SessionData.IsKeyboardPlayer);
+            PlayerWeaponComponentManager parts = pad.PlayerWeaponComponentManager;
+            // Parts picked up during the run go to the shared pool.
+            SharedPlayerWeaponComponentManager shared = PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager;
+            shared.AddWeaponDefinition(WeaponComponentManager.Instance.GetDefinitionByID("WD_Charger"));
+            shared.AddWeaponComponent(WeaponComponentManager.Instance.GetComponentByID("WC_Rapid"));
+
+            Run(20, "Pad1.DPadUp@125,Pad1.DPadRight@130,Pad1.DPadUp@135");
+            ComponentWeaponSystem weapon = (ComponentWeaponSystem)pad.WeaponSystemManager.ActiveWeaponSystem;
+            Assert.Equal("WD_Charger", weapon.Definition.ID);
+            Assert.Equal(0, parts.SelectedSlotIndex);
+            Assert.Equal("WC_Rapid", parts.WeaponComponentSlots[0].WeaponComponentReference.ID);
+            Assert.Equal("WC_Rapid", weapon.Components.Single().ID);
+
+            float charged = -1f;
+            weapon.OnEndCharging.AddListener((w, factor) => charged = factor);
+            Run(80, "Pad1.RightTrigger=1@141-220");
+            Assert.True(weapon.IsShooting);
+            Assert.Equal(1f, weapon.ChargeFactor);
+            Assert.Equal(-1f, charged);
+            Run(30, "Pad1.RightTrigger=1@141-220");
+            Assert.Equal(1f, charged);
+            Assert.Equal(50 - 3, parts.WeaponDefinitionSlot.WeaponDefinitionInstance.DurabilityRemaining);
+            Assert.Equal(50 - 3, parts.WeaponComponentSlots[0].WeaponComponentInstance.DurabilityRemaining);
+        }
+    }
+}
