@@ -101,7 +101,7 @@ public class ControlsOnboardingManager : MonoBehaviour
             _currentControlIndex = value;
 
             //Subscribe to an event for the next step
-            if (_currentControlIndex >= 0 && _currentControlIndex < _controls.Count)
+            if (_currentControlIndex >= 0)
             {
                 bool hasKB = InputManager.HasKeyboardPlayer;
 

@@ -78,8 +78,8 @@ public class MinimapHubSubstate : BaseGameSubstate
 	/// </summary>
 	public void SetSpaceJumpStatus(string text, bool canJump)
 	{
-		// Reads GalaxySpaceJumpManager.Instance without a null check, unlike OnStateStart.
-		SpaceJumpStatusText.text = canJump ? GalaxySpaceJumpManager.Instance.CanJumpMessage : GalaxySpaceJumpManager.Instance.CannotJumpMessage;
+		// Without a jump manager, as in OnStateStart, the given status text is shown.
+		SpaceJumpStatusText.text = GalaxySpaceJumpManager.Instance == null ? text : canJump ? GalaxySpaceJumpManager.Instance.CanJumpMessage : GalaxySpaceJumpManager.Instance.CannotJumpMessage;
 		if (canJump)
 		{
 			// Panel visibility is toggled only when it differs, so repeated calls leave an

@@ -8,6 +8,15 @@ namespace Game.Tests
     /// <summary>A run started as a developer starts one: the gameplay scene first, the keyboard player added by its invoker.</summary>
     public class RunTests : World
     {
+        /// <summary>A damage source without an owner, as a hazard in the galaxy.</summary>
+        private class Hazard : IDamageCarrier
+        {
+            public TargetInterface Owner { get { return null; } }
+            public Vector2 Position { get { return Vector2.zero; } }
+            public void Setup(TargetInterface owner, IDamageCarrier parent) { }
+            public void SetDamageModifier(float damageModifier) { }
+        }
+
         /// <summary>Starts in the gameplay scene, with the scene's PlayerPositionManager placed as the scene holds it, and plays until the run runs.</summary>
         protected PlayerInterface StartRun(int pads = 0)
         {
@@ -35,7 +44,7 @@ namespace Game.Tests
             Assert.Equal("WD_Blaster", (player.WeaponSystemManager.ActiveWeaponSystem as ComponentWeaponSystem).Definition.ID);
             Assert.Equal(new Vector2(4, 2), (Vector2)CameraManager.Instance.MyCamera.transform.position);
         }
-    
+
         [Fact]
         public void TheShipMovesAimsBoostsAndInteractsFromKeyboardAndMouseWithinTheCameraBounds()
         {
@@ -64,7 +73,7 @@ namespace Game.Tests
             Rect bounds = PlayerMovementRestrictionManager.Instance.RestrictionRect;
             Assert.InRange(player.Position.x, bounds.xMax - 0.5f, bounds.xMax + 0.2f);
         }
-    
+
         [Fact]
         public void FiringRunsTheWeaponStatesAndDespawnsItsPooledBullets()
         {
@@ -89,7 +98,7 @@ namespace Game.Tests
             Assert.False(weapon.IsShooting);
             Assert.Empty(BulletFactory.Instance.GetComponentsInChildren<AbstractBullet>());
         }
-    
+
         [Fact]
         public void APadPlayerSwitchesWeaponAndPartsByInputChargesAndSpendsDurability()
         {
@@ -119,6 +128,128 @@ namespace Game.Tests
             Assert.Equal(1f, charged);
             Assert.Equal(50 - 3, parts.WeaponDefinitionSlot.WeaponDefinitionInstance.DurabilityRemaining);
             Assert.Equal(50 - 3, parts.WeaponComponentSlots[0].WeaponComponentInstance.DurabilityRemaining);
+        }
+
+        [Fact]
+        public void PauseResumesRestartsAndEndsTheRunToTheLobby()
+        {
+            StartRun();
+            Run(10, "Escape@121");
+            Assert.IsType<GameStatePaused>(GameLogic.Instance.CurrentState);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(RunManager.IsPaused);
+
+            Run(10, "Return@131");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(1f, Time.timeScale);
+
+            int runs = 0;
+            RunManager.OnRunStarted.AddListener(() => runs++);
+            Run(160, "Escape@141,DownArrow@145,Return@150");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(1, runs);
+
+            Run(40, "Escape@301,DownArrow@305,DownArrow@307,DownArrow@309,Return@315,LeftArrow@325,Return@330");
+            Assert.IsType<GameStateLoading>(GameLogic.Instance.CurrentState);
+            Assert.False(RunManager.IsInRun);
+            Run(100);
+            Assert.Equal("LobbyScene", SceneManager.GetActiveScene().name);
+            // A first lobby entry plays the starting cinematic, which then hands over to the lobby.
+            Assert.IsType<GameStateLobby>(GameLogic.Instance.GetState<GameStateCinematic>().OverrideNextGameState);
+        }
+
+        [Fact]
+        public void PauseMainMenuAsksThenEndsTheRunToTheMenu()
+        {
+            StartRun();
+            Run(160, "Escape@121,DownArrow@125,DownArrow@127,DownArrow@129,DownArrow@131,Return@135,LeftArrow@145,Return@150");
+            Assert.False(RunManager.IsInRun);
+            Assert.IsType<GameStateMenu>(GameLogic.Instance.CurrentState);
+            Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheMinimapInputOpensTheHubWithTimeFrozenAndBackReturns()
+        {
+            StartRun();
+            PlayerReferenceManager.Instance.SharedPlayerCreditsManager.CurrentCredits = 42;
+            PlayerReferenceManager.Instance.SharedPlayerKeyManager.CurrentGalaxyPortalKeyCount = 2;
+            Run(10, "Tab@121");
+            GameStateHub hub = Assert.IsType<GameStateHub>(GameLogic.Instance.CurrentState);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("2", hub.KeyCountUIText.text);
+            Assert.Equal("42", hub.MoneyUIText.text);
+
+            Run(10, "Escape@131");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void HealthRunningOutEndsTheRunAsALossAndTheDeathScreenRetriesOrGoesToTheMenu()
+        {
+            PlayerInterface player = StartRun();
+            RunManager.RunResult? result = null;
+            RunManager.OnRunEnded.AddListener(r => result = r);
+            player.DamageReciever.ChangeHealth(new Hazard(), -1000f);
+            Run(1);
+            Assert.True(player.PlayerEntity.Health <= 0f);
+            Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);
+            Assert.Equal(RunManager.RunResult.Lose, result);
+            Assert.Equal(PlayerData.PlayerState.Dead, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
+
+            Run(300, "Return@280");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.True(RunManager.IsInRun);
+            Assert.Equal(PlayerData.PlayerState.Alive, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
+
+            // The developer panel's kill.
+            PlayerReferenceManager.Instance.ForceKillPlayer(0);
+            Run(260, "DownArrow@570,DownArrow@572,Return@580");
+            Assert.IsType<GameStateMenu>(GameLogic.Instance.CurrentState);
+        }
+
+        [Fact]
+        public void TheDeveloperPanelsForcedWinEndsTheRunAsAWinAndContinuesToTheLobby()
+        {
+            StartRun();
+            RunManager.RunResult? result = null;
+            RunManager.OnRunEnded.AddListener(r => result = r);
+            // What the developer panel's win button does.
+            GameLogic.Instance.ChangeState<GameStateWin>();
+            Assert.Equal(RunManager.RunResult.Win, result);
+            GameStateWin win = Assert.IsType<GameStateWin>(GameLogic.Instance.CurrentState);
+            Assert.Equal(GalaxyProgressDataManager.Instance.WinGameTitleText, win.TitleText.text);
+
+            Run(300, "Return@280");
+            Assert.Equal("LobbyScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheCameraFollowsShakesAndDamageRumblesTheBoundPad()
+        {
+            PlayerInterface pad = StartRun(1);
+            Transform camera = CameraManager.Instance.TranslationTransform;
+            float padX = pad.Position.x, cameraX = camera.position.x;
+            Run(60, "Pad1.LeftStickX=1@121-170");
+            Assert.True(pad.Position.x > padX + 2f);
+            Assert.True(camera.position.x > cameraX + 1f);
+
+            // Fresh settings hold no derived shake scale until the settings set one.
+            RuntimeGameplaySettings.Instance.SetCameraShakeScaleNormalized(0.5f);
+            CameraShakeManager.Instance.StartShake("Explosion");
+            CameraShakeManager.Instance.StartShake("ExplosionBig");
+            Run(6);
+            Vector3 offset = CameraShakeManager.Instance.transform.localPosition;
+            Assert.InRange(offset.magnitude, 0.001f, CameraShakeManager.Instance.StrengthCeiling);
+            Run(60);
+            Assert.Equal(Vector3.zero, CameraShakeManager.Instance.transform.localPosition);
+
+            pad.DamageReciever.ChangeHealth(new Hazard(), -10f);
+            Run(2);
+            Assert.True(XInputDotNetPure.StandInPads.LastVibration(0).Left > 0f);
+            Run(60);
+            Assert.Equal(0f, XInputDotNetPure.StandInPads.LastVibration(0).Left);
         }
     }
 }
