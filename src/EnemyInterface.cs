@@ -30,7 +30,8 @@ public class EnemyInterface : EntityInterface
 
     public void SetFacing(Vector2 facing)
     {
-        _facing = facing;
+        // Facing is a direction (beams and lightning place and cast along it), so it is kept unit length.
+        _facing = facing.normalized;
     }
 
     #region IEntity Properties

@@ -135,9 +135,10 @@ public class EnemyMovement : EntityMovement
 
         // Repaths only when the target moved by more than RecalculateDistance, or the timeout has
         // passed.
-        if (((Vector2)destination - _destination).sqrMagnitude > RecalculateDistance * RecalculateDistance ||
+        if (((Vector2)destination - _pathDestination).sqrMagnitude > RecalculateDistance * RecalculateDistance ||
                 Time.time - _lastRecalculateTime > RecalculateTimeout)
         {
+            _pathDestination = destination;
             if (PathfindingGridManager.CalculateABPath(Rigidbody.position, destination, OnPathRecieved))
             {
                 if (_currentPath != null)
@@ -206,6 +207,8 @@ public class EnemyMovement : EntityMovement
 
 	private Pathfinding.ABPath _currentPath;
 	private bool _waitingForPath;
+	// The destination of the last path request; _destination holds the current waypoint.
+	private Vector2 _pathDestination;
 	private int _currentPathIndex = -1;
 
 	#endregion Pathfinding

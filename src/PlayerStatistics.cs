@@ -69,6 +69,7 @@ public class PlayerStatistics
         // each entry.
         foreach(var pair in EntityStatisticsMap)
         {
+            pair.Value.EntityID = pair.Key;
             tempsaveStruct.EntityStatsMap.Add(pair.Value.Serialize());
         }
 

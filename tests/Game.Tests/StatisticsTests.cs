@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -30,6 +31,87 @@ namespace Game.Tests
             Assert.Equal("Keys collected", sum.StatNameText.text);
             Assert.Equal("6 ", sum.StatValueText.text);
             Assert.Equal("3 ", average.StatValueText.text);
+        }
+        /// <summary>A damage source, as a bullet of its owner or (without one) a hazard in the galaxy.</summary>
+        private class Hazard : IDamageCarrier
+        {
+            public TargetInterface Owner { get; set; }
+            public Vector2 Position { get { return Vector2.zero; } }
+            public void Setup(TargetInterface owner, IDamageCarrier parent) { }
+            public void SetDamageModifier(float damageModifier) { }
+        }
+
+        [Fact]
+        public void ARunsCountersAreMergedIntoTheSavedProfileAtItsEndAndShownOnTheScreen()
+        {
+            Start("GameplayScene");
+            Run(1);
+            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
+            Run(119);
+            PlayerInterface player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+            StatisticsTrackingManager tracking = StatisticsTrackingManager.Instance;
+            Assert.True(tracking.CurrentRun.IsTracking);
+
+            Run(40, "W@121-150,Space@152,Q@153,Escape@155");
+            Assert.True(RunManager.IsPaused);
+            Assert.False(tracking.CurrentRun.IsTracking);
+            Run(10, "Return@165");
+            Assert.True(tracking.CurrentRun.IsTracking);
+            PlayerStatistics stats = tracking.CurrentRun.GetPlayerStatistics(0);
+            float distance = stats.ValueMap[(int)PlayerRunStatisticType.DistanceTravelled];
+            Assert.True(distance > 1f);
+            Assert.Equal(1f, stats.ValueMap[(int)PlayerRunStatisticType.BoostsUsageCount]);
+            Assert.Equal(1f, stats.ValueMap[(int)PlayerRunStatisticType.AbilityUsageCount]);
+            EnemyInterface drone = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(14, 2, 0), Quaternion.identity).GetComponent<EnemyInterface>();
+            Run(1);
+            drone.DamageReciever.ChangeHealth(new Hazard { Owner = player }, -1000f);
+            Assert.Equal(1f, stats.EntityStatisticsMap["Drone"].ValueMap[(int)PerEntityStatisticType.KilledCount]);
+            Assert.True(stats.ValueMap[(int)PlayerRunStatisticType.DamageDealt] > 0f);
+            // The fatal damage comes from a drone out of sight.
+            Hazard hunter = new Hazard { Owner = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(60, 60, 0), Quaternion.identity).GetComponent<EnemyInterface>() };
+            player.DamageReciever.ChangeHealth(hunter, -1000f);
+            Run(1);
+
+            Assert.Null(tracking.CurrentRun);
+            Assert.Equal(1, tracking.CurrentProfile.RunCount);
+            Assert.True(SaveLoadManager.Load("MAIN_STATISTICS_PROFILE_KEY", out StatisticsTrackingManager.ProfileStatistics.ProfileSave saved, false));
+            Assert.Contains("<ValueMap>", saved.CurrentRun);
+            Assert.Same(stats, tracking.CurrentProfile.LastRun.GetPlayerStatistics(0));
+            Assert.Equal(120f, stats.ValueMap[(int)PlayerRunStatisticType.DamageTaken]);
+            StandIn.Quit();
+
+            Start();
+            Run(60, "Return@30,DownArrow@40,DownArrow@42,DownArrow@44,Return@50");
+            PlayerStatistics saved0 = StatisticsTrackingManager.Instance.CurrentProfile.SumStatistics.GetPlayerStatistics(0);
+            Assert.Equal(1f, saved0.EntityStatisticsMap["Drone"].ValueMap[(int)PerEntityStatisticType.KilledCount]);
+            GameStateStatistics screen = Assert.IsType<GameStateStatistics>(GameLogic.Instance.CurrentState);
+            UIPlayerStatisticsTable table = screen.GetComponentInChildren<UIPlayerStatisticsTable>();
+            string[] titles = System.Array.ConvertAll(table.TitleColumn.GetComponentsInChildren<UIStatisticsItem>(), i => i.StatNameText.text);
+            string[] values = System.Array.ConvertAll(table.Columns[0].GetComponentsInChildren<UIStatisticsItem>(), i => i.StatValueText.text);
+            Assert.Equal("Player 1", table.ColumnTitles[1].text);
+            Assert.Equal(new[] { "Distance travelled", "Boosts used", "Abilities used", "Deaths", "Damage taken", "Damage dealt", "Killed" }, titles);
+            Assert.Equal("1 ", values[1]);
+            Assert.Equal("120.00", values[4]);
+            Assert.Equal(new[] { "1 ", "1 ", "1 ", "120.00" }, values[1..5]);
+            Assert.Equal("1 ", values[6]);
+        }
+            [Fact]
+        public void ACoopRevivalCountsForTheReviverAndTheRevived()
+        {
+            Start("GameplayScene", 1);
+            Run(1);
+            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
+            Run(119);
+            PlayerInterface pad = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+            pad.DamageReciever.ChangeHealth(new Hazard { Owner = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(60, 60, 0), Quaternion.identity).GetComponent<EnemyInterface>() }, -1000f);
+            Assert.Equal(PlayerData.PlayerState.Down, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
+            // The keyboard player flies over to the wreck and holds interact on it.
+            Run(110, "A@122-146,E@152-230");
+            Assert.Equal(PlayerData.PlayerState.Alive, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
+            RunStatistics run = StatisticsTrackingManager.Instance.CurrentRun;
+            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.WasRevivedCount]);
+            Assert.Equal(1f, run.GetPlayerStatistics(1).ValueMap[(int)PlayerRunStatisticType.DidReviveCount]);
+            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.DeathCount]);
         }
     }
 }

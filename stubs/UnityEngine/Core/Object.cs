@@ -24,7 +24,7 @@ namespace UnityEngine
         {
             if (other == null) return IsNull(this);
             Object o = other as Object;
-            return o != null && this == o;
+            return ReferenceEquals(this, o) || (o != null && this == o);
         }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>AchievementDataManager's achievements armed at boot through the Steam stand-in, unlocked by their events in a run.</summary>
+    public class AchievementTests : World
+    {
+        [Fact]
+        public void EachConditionKindUnlocksItsAchievementWhichSteamStoresAndARestartLeavesDisarmed()
+        {
+            SteamStandIn.Reset(); // the stand-in Steam client outlives a world; a fresh one has every achievement locked
+            List<string> stored = new List<string>();
+            Callback<UserAchievementStored_t>.Create(a => stored.Add(a.m_rgchAchievementName));
+            Start("GameplayScene");
+            Run(1);
+            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
+            Run(119);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            PlayerInterface player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+            SteamAchievementManager steam = Assert.IsType<SteamAchievementManager>(AchievementsRuntimeManager.Instance.AchievementProvider);
+
+            // Entering Biome1 from loading already unlocked its enter and all-sectors-cleared achievements.
+            PlayerReferenceManager prm = PlayerReferenceManager.Instance;
+            GlobalProgressionManager progression = AccountReferenceManager.Instance.GlobalProgressionManager;
+            GameLogic.Instance.InvokeBroadcastString("SECRET_FOUND");
+            prm.SharedPlayerWeaponComponentManager.AddWeaponComponent(WeaponComponentManager.Instance.GetComponentByID("WC_Rapid"));
+            player.PlayerWeaponComponentManager.Equip(false, "WC_Rapid", 0);
+            prm.SharedPlayerCreditsManager.CurrentCredits = 120;
+            prm.SharedPlayerKillManager.CurrentKillCount++;
+            prm.SharedPlayerProgressManager.CurrentSkipCount++;
+            progression.AcquirePassiveAbility("Regeneration");
+            progression.UnlockPilotID("Rookie");
+            progression.AddResearchPointsToWeaponPart("WC_Rapid", 10);
+            // What the pre-travel substate does when the portal takes the players on.
+            progression.FinishGalaxyBiome("Biome1");
+            prm.TriggerGameplayGalaxyFinished();
+            prm.ForceKillPlayer(0);
+            Run(5);
+
+            foreach (BaseAchievementData achievement in AchievementDataManager.Instance.AchievementData)
+            {
+                Assert.True(steam.IsAchievementUnlocked(achievement.ApiID), achievement.ApiID);
+                Assert.True(SteamUserStats.GetAchievement(achievement.ApiID, out bool achieved) && achieved, achievement.ApiID);
+                Assert.Contains(achievement.ApiID, stored);
+            }
+            Assert.Equal(AchievementDataManager.Instance.AchievementData.Count, stored.Count);
+            StandIn.Quit();
+
+            Start();
+            Run(35, "Return@30");
+            Assert.True(AchievementsRuntimeManager.Instance.AchievementProvider.IsAchievementUnlocked("ACH_SECRET"));
+            Assert.Equal(0, GameLogic.Instance.OnBroadcastEvent.GetListenerCount());
+        }
+    }
+}

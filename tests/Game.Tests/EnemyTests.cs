@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Enemies: spawners, perception and aggro, behaviour trees, pathfinding and steering.</summary>
+    public class EnemyTests : CombatWorld
+    {
+        [Fact]
+        public void ADronesTreeChasesAimsAndShootsThePlayerAlongAPathAroundAWall()
+        {
+            // A wall from y -2 to 6 stands between the player at (4, 2) and the drone at (13, 2).
+            PlayerInterface player = StartRun(0, ("Props/Obstacle", new Vector2(8.5f, 2)));
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
+            float shield = player.PlayerEntity.Shield, lowest = float.MaxValue;
+            for (int i = 0; i < 200 && drone.Position.x > 7.5f; i++)
+            {
+                Run(1);
+                if (drone.Position.x > 8f && drone.Position.x < 9f) lowest = Mathf.Min(lowest, drone.Position.y);
+                Assert.Null(Physics2D.OverlapPoint(drone.Position, 1 << 10));
+            }
+
+            Assert.Contains(player, drone.ScannerManager.Scan(0));
+            Assert.Same(player, drone.EntityAggroManager.LastTarget);
+            Assert.Same(player, drone.BehaviorTree.GetVariable("Target").GetValue());
+            Assert.Equal(drone.DefaultEntityData.ThreatLevel, AggroManager.EngagedThreatLevel);
+            Assert.True(drone.Position.x < 7.5f && lowest < -2f);
+            Run(60);
+            Assert.True(drone.WeaponSystemManager.IsShooting);
+            Assert.True(Vector2.Angle(drone.WeaponSystemManager.AimDirection, player.Position - drone.Position) < 30f);
+            Assert.True(player.PlayerEntity.Shield < shield);
+
+            drone.DestroyableStatEntity.Kill();
+            Run(1);
+            Assert.Equal(0f, AggroManager.EngagedThreatLevel);
+        }
+
+        [Fact]
+        public void TheGridGivesAPathAroundAnObstacleAndAStraightOneWhenTheWayIsClear()
+        {
+            StartRun(0, ("Props/Obstacle", new Vector2(8.5f, 2)));
+            var paths = new List<Pathfinding.Path>();
+            Assert.True(PathfindingGridManager.CalculateABPath(new Vector2(13, 2), new Vector2(4, 2), paths.Add));
+            Assert.False(PathfindingGridManager.CalculateABPath(new Vector2(13, 8), new Vector2(4, 8), paths.Add));
+            Run(1);
+
+            List<Vector3> around = paths.OfType<Pathfinding.ABPath>().First(p => p.vectorPath.Count > 2).vectorPath;
+            Assert.Equal(new Vector3(4, 2), around.Last());
+            Assert.Contains(around, p => p.x > 7.5f && p.x < 9.5f && (p.y < -2f || p.y > 6f));
+            Assert.DoesNotContain(around, p => Physics2D.OverlapCircle(p, 0.25f, 1 << 10) != null);
+            Assert.Equal(2, paths.Single(p => p.vectorPath.Count == 2).vectorPath.Count);
+        }
+
+        [Fact]
+        public void TheSpawnerPlacesUpToMaxSpawnedByItsPositionerAndReportsWhenAllHaveDied()
+        {
+            StartRun();
+            EntitySpawner spawner = Place("Enemies/Hive", new Vector2(14, 2)).GetComponentInChildren<EntitySpawner>();
+            GameObject reported = null;
+            spawner.OnTrigger.AddListener(go => reported = go);
+            Run(1);
+
+            List<EnemyInterface> drones = Object.FindObjectsOfType<EnemyInterface>().ToList();
+            Assert.Equal(2, drones.Count);
+            Assert.Equal(2, spawner.SpawnedCount);
+            Vector3[] points = spawner.GetComponentsInChildren<Transform>().Where(t => t.parent == spawner.transform).Select(t => t.position).ToArray();
+            Assert.All(drones, d => Assert.Contains(d.Position, points));
+
+            drones[0].DestroyableStatEntity.Kill();
+            Run(1);
+            Assert.Null(reported);
+            drones[1].DestroyableStatEntity.Kill();
+            Run(1);
+            Assert.NotNull(reported);
+            Assert.Equal(0, spawner.SpawnedCount);
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System.Linq;
+using StatSystem;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Loot drops through the loot tables, and the player's pickup controller taking each pickup kind.</summary>
+    public class LootTests : CombatWorld
+    {
+        [Fact]
+        public void ADronesDeathDropsItsCreditsAndTableLootWhichThePlayerPullsAndTakes()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface drone = Place("Enemies/Drone", player.Position + new Vector3(3, 0)).GetComponent<EnemyInterface>();
+            Run(1);
+            drone.DestroyableStatEntity.Kill();
+            Run(1);
+
+            PlayerPickupPuller[] drops = Object.FindObjectsOfType<PlayerPickupPuller>();
+            Assert.Equal(3, drops.Count(d => d.GetComponentInChildren<Belvaren.Systems.PickupCreditsEffect>() != null));
+            Assert.Equal("BP_Rapid", drops.Select(d => d.BuffSetup).Single(b => b != null).BuffToApply.ID);
+            Assert.Contains("BP_Rapid", RuntimeLootManager.Instance.RolledIDSInGalaxy);
+
+            Run(90);
+            Assert.Equal(3, PlayerReferenceManager.Instance.SharedPlayerCreditsManager.CurrentCredits);
+            Assert.Equal(1.5f, player.PlayerEntity.GetStatOfType(StatType.FireRateModifier).FinalValue);
+        }
+
+        [Fact]
+        public void EachPickupKindIsPulledInAndItsEffectLands()
+        {
+            PlayerInterface player = StartRun();
+            Vector3 near = player.Position + new Vector3(3, 0);
+            Place("Pickups/Key", near);
+            ItemDataManager.Instance.SpawnAnyItemTypePickup("IT_ReinforcedHull", near + Vector3.up);
+            WeaponComponentManager.Instance.SpawnPickup("WC_Rapid", near + Vector3.down);
+            PassiveAbilityDataManager.Instance.SpawnPickup("PA_Afterburner", near + Vector3.left);
+            float health = player.PlayerEntity.HealthMax;
+            Run(90);
+
+            Assert.Equal(1, PlayerReferenceManager.Instance.SharedPlayerKeyManager.CurrentGalaxyPortalKeyCount);
+            Assert.Equal("IT_ReinforcedHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
+            Assert.Equal(health + 30, player.PlayerEntity.HealthMax);
+            Assert.Equal("WC_Rapid", player.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
+            Assert.True(player.PassiveAbilityController.HasAbility("PA_Afterburner"));
+            Assert.Empty(Object.FindObjectsOfType<PlayerPickupPuller>());
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Co-op with two stand-in pads (and the keyboard player): down, revive by holding interact, death past the revival time, all dead.</summary>
+    public class ReviveTests : CombatWorld
+    {
+        [Fact]
+        public void ADownedPlayerIsRevivedByAnotherHoldingInteractDiesPastItsTimeAndAllDeadShowTheDeathScreen()
+        {
+            StartRun(2);
+            PlayerReferenceManager players = PlayerReferenceManager.Instance;
+            PlayerData a = players.GetPlayer(0), b = players.GetPlayer(1), keyboard = players.GetPlayer(2);
+            Assert.False(a.SessionData.IsKeyboardPlayer || b.SessionData.IsKeyboardPlayer);
+            PlayerInterface downed = a.SessionData.Interface, reviver = b.SessionData.Interface;
+            // The damage comes from a drone out of sight.
+            Source drone = new Source { Owner = Place("Enemies/Drone", new Vector2(60, 60)).GetComponent<EnemyInterface>() };
+
+            downed.DamageReciever.ChangeHealth(drone, -1000);
+            Run(1);
+            Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
+            Assert.True(downed.RevivalInteractable.gameObject.activeInHierarchy);
+
+            // The second pad flies over to the wreck, then holds A (interact) on it.
+            const string keys = "Pad2.LeftStickX=-1@122-146,Pad2.A@152-221";
+            Run(30, keys);
+            Assert.True(reviver.Position.x < 6.5f);
+            Run(30, keys);
+            Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
+            Assert.True(downed.RevivalInteractable.CurrentTimeToRevive > 0.3f);
+            Run(40, keys);
+            Assert.Equal(PlayerData.PlayerState.Alive, a.SessionData.State);
+            Assert.Equal(reviver.PlayerEntity.Health, downed.PlayerEntity.Health);
+            Assert.InRange(reviver.Position.x, 4f, 6.5f);
+
+            // Down again, its revival time is the next, shorter one, and nobody revives it.
+            downed.DamageReciever.ChangeHealth(drone, -1000);
+            Run(30, keys);
+            Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
+            Run(40, keys);
+            Assert.Equal(PlayerData.PlayerState.Dead, a.SessionData.State);
+
+            reviver.DamageReciever.ChangeHealth(drone, -1000);
+            Run(1);
+            Assert.Equal(PlayerData.PlayerState.Down, b.SessionData.State);
+            keyboard.SessionData.Interface.DamageReciever.ChangeHealth(drone, -1000);
+            Run(1);
+            Assert.All(new[] { a, b, keyboard }, p => Assert.Equal(PlayerData.PlayerState.Dead, p.SessionData.State));
+            Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);
+        }
+    }
+}
