@@ -166,6 +166,9 @@ public class GameCycleTester : MonoBehaviour {
             // Player i advances i times before confirming, so players 0, 1 and 2 take the first,
             // second and third choice.
             for (int i = 0; i < PlayerReferenceManager.Instance.ActivePlayerCount; i++) {
+                // Known players enter the lobby in their rooms, so the picking is opened as for a
+                // joining player.
+                LobbySpaceStationManager.Instance.PlayerInitializedInLobby(i);
                 UIPilotPickingPerPlayer perPlayerUI = (UIPilotPickingPerPlayer) UIPilotPickingRuntimeManager.Instance.PerPlayerUIs[i].UI;
                 for (int j = 0; j < i; j++) {
                     perPlayerUI.NextSelection();

@@ -196,9 +196,10 @@ public class GameStateCinematic : GameState
 
         if (!DidChangeStateComeFromInside)
         {
-            // Tears down whatever stage the sequence had reached, since its coroutines will not
-            // finish the cleanup.
+            // Stops the sequence's coroutines and tears down whatever stage it had reached, since
+            // they would otherwise end a cinematic that is no longer shown.
             Debug.LogError("External change state from game state cinematic!", gameObject);
+            StopAllCoroutines();
             ScreenFadeManager.Instance.StopFading(false);
             if (MoviePlayerManager != null)
             {

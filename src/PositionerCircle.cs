@@ -274,7 +274,7 @@ public class PositionerCircle : PositionerAbstract, IDrawGizmoControl
 		// Final result
 		List<Vector3> positionList = new List<Vector3>();
 
-		if (GenerationType == CircleSpaceGenerationType.AngleUniformSampling)
+		if (GenerationType == CircleSpaceGenerationType.AngleRandom)
 		{
 			for (int i = 0; i < itemCount; i++)
 			{
@@ -353,7 +353,7 @@ public class PositionerCircle : PositionerAbstract, IDrawGizmoControl
 		// Final result
 		List<Vector3> positionList = new List<Vector3>(itemCount);
 
-		if (GenerationType == CircleSpaceGenerationType.AngleUniformSampling)
+		if (GenerationType == CircleSpaceGenerationType.AngleRandom)
 		{
 			for (int i = 0; i < itemCount; i++)
 			{

@@ -1,11 +1,13 @@
+using System.Linq;
+using StatSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The developer panel: GameplaySettings' password (D, E, V) then F11 from the menu; its hotkeys and tabs.</summary>
-    public class DeveloperPanelTests : World
+    /// <summary>The developer panel: GameplaySettings' password (D, E, V) then F11, from the menu or in a run; its hotkeys and tabs.</summary>
+    public class DeveloperPanelTests : CombatWorld
     {
         private const string ToMenu = "Space@30,";
 
@@ -60,6 +62,61 @@ namespace Game.Tests
 
             options.GetComponentInChildren<DeveloperTimeScale>().ButtonToggleTimeScale.onClick.Invoke();
             Assert.Equal(0f, Time.timeScale);
+        }
+
+        private static void Click(DeveloperPanel panel, string label)
+        {
+            panel.ActivationButton.onClick.Invoke();
+            panel.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label).onClick.Invoke();
+        }
+
+        [Fact]
+        public void InARunTheHotkeysAndTheTabsSpawnTravelAndActOnThePlayers()
+        {
+            PlayerInterface pad = StartRun(1);
+            PlayerInterface keyboard = PlayerReferenceManager.Instance.GetPlayer(1).SessionData.Interface;
+            Run(10, "D@121,E@123,V@125,F11@127,I@129");
+            DeveloperOptions options = DeveloperOptions.Instance;
+            Assert.True(pad.PlayerEntity.IsInvulnerableOverride && keyboard.PlayerEntity.IsInvulnerableOverride);
+
+            // A part, an item and an ability spawned beside the first player, where the keyboard player's ship stands and takes them.
+            Click(options.PanelList[3], "WC_Rapid");
+            Click(options.PanelList[4], "Reinforced Hull");
+            Click(options.PanelList[5], "PA_Afterburner");
+            Assert.Equal(3, Object.FindObjectsOfType<PlayerPickupPuller>().Count(p => p.transform.position == pad.Position + new Vector3(5, 0)));
+            Run(60);
+            Assert.Equal("WC_Rapid", keyboard.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
+            Assert.Equal("IT_ReinforcedHull", keyboard.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
+            Assert.True(keyboard.PassiveAbilityController.HasAbility("PA_Afterburner"));
+
+            // The players tab acts on the selected first player: vulnerable again, fully damaged to down; Special revives it.
+            DeveloperPanelBasicStatEntityOptions players = (DeveloperPanelBasicStatEntityOptions)options.PanelList[2];
+            players.ActivationButton.onClick.Invoke();
+            players.ButtonInvulnerableFalse.onClick.Invoke();
+            Assert.False(pad.PlayerEntity.IsInvulnerableOverride);
+            Assert.True(keyboard.PlayerEntity.IsInvulnerableOverride);
+            players.ButtonFullyDamagePlayer.onClick.Invoke();
+            Run(1);
+            PlayerData first = PlayerReferenceManager.Instance.GetPlayer(0);
+            Assert.Equal(PlayerData.PlayerState.Down, first.SessionData.State);
+            Run(2, "Pad1.RightShoulder@" + (Time.frameCount + 1));
+            Assert.Equal(PlayerData.PlayerState.Alive, first.SessionData.State);
+
+            // The galaxies tab travels to the chosen biome's galaxy.
+            Click(options.PanelList[1], "Go To Tutorial");
+            Run(150);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(1, GalaxyProgressRuntimeManager.Instance.CurrentGalaxyIndex);
+            Assert.Equal("Tutorial", GalaxyProgressRuntimeManager.Instance.CurrentGalaxyData.BiomeID);
+
+            // Killed from the players tab, the other plays on; the shared tab's win ends the run.
+            players.ButtonKillPlayer.onClick.Invoke();
+            Run(1);
+            Assert.Equal(PlayerData.PlayerState.Dead, first.SessionData.State);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+
+            ((DeveloperPanelSharedPlayerGameplayProperties)options.PanelList[0]).WinButton.onClick.Invoke();
+            Assert.IsType<GameStateWin>(GameLogic.Instance.CurrentState);
         }
     }
 }

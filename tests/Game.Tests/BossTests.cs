@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Bosses: reached through a boss gate, fought through their states, leaving a portal to the next biome.</summary>
+    public class BossTests : GalaxyWorld
+    {
+        private static BaseGameSubstate Substate { get { return GameLogic.Instance.GetState<GameStatePlaying>().CurrentState; } }
+
+        [Fact]
+        public void ABossWakesWhenHitRunsItsPhasesWithItsBarAndLeavesThePortalToTheNextBiome()
+        {
+            ScenePrefabs = new[] { "Galaxy/GalaxyHexGridGeneration", "Galaxy/GalaxyHexCellDiscoveryTracker" };
+            StartGalaxy(150);
+            GalaxyBossAreaManager area = GalaxyBossAreaManager.Instance;
+            Assert.False(area.InactiveBossInstance.activeSelf);
+
+            // The boss waits in its situation in the boss sector; the boss gate records the biome after the boss and takes the players to the boss,
+            // which wakes up inactive: no boss fight yet.
+            Place("Portals/BossGate", Player.Position);
+            Run(320, "E@155,E@200");
+            Assert.Equal("Biome1", GalaxyProgressRuntimeManager.Instance.NextGalaxyData.BiomeID);
+            Assert.Equal(area.ArrivalPositionGroup.transform.position, Player.Position);
+            Assert.True(area.InactiveBossInstance.activeSelf);
+            Assert.IsType<NormalPlayingSubstate>(Substate);
+
+            // Hit: the first phase fires, the boss fight substate shows the bar bound to the boss.
+            EnemyEntity boss = (EnemyEntity)area.BossEnemyEntity;
+            EntityDamageReceiver receiver = boss.GetComponent<EntityDamageReceiver>();
+            receiver.ChangeHealth(new Source { Owner = Player }, -10);
+            Run(2);
+            Assert.IsType<BossFightPlayingSubstate>(Substate);
+            BossStatDisplayDataManager bar = CommonUIManager.Instance.Get<BossStatDisplayDataManager>();
+            Assert.Same(boss, bar.CurrentlyBound);
+            Assert.Equal(90f, bar.HealthSlider.Slider.value);
+            Assert.True(boss.GetComponent<EnemyWeaponSystemManager>().IsShooting);
+
+            // After its duration the next phase lays its mines.
+            Run(90);
+            Assert.False(boss.GetComponent<EnemyWeaponSystemManager>().IsShooting);
+            Assert.Equal(3, area.InactiveBossInstance.transform.Find("Mines").childCount);
+
+            // Dead: back to the normal substate, the bar unbound, the portal to the next biome at the boss.
+            receiver.ChangeHealth(new Source { Owner = Player }, -200);
+            Run(2);
+            Assert.IsType<NormalPlayingSubstate>(Substate);
+            Assert.Null(bar.CurrentlyBound);
+            PortalBehaviour portal = Object.FindObjectsOfType<PortalBehaviour>().Single(p => p.name.StartsWith("BossPortal"));
+            Assert.True(portal.IsEnteringNextGalaxy);
+            Assert.Equal(boss.transform.position + new Vector3(0, 5, 0), portal.transform.position);
+
+            // A boss whose phases follow its health: switched to the fight at once, the next phase
+            // at half health, and the portal once defeated.
+            GameObject phased = Place("Bosses/PhasedBoss", Player.Position + new Vector3(0, 10));
+            Run(2);
+            BossStateManager manager = phased.GetComponent<BossStateManager>();
+            Assert.IsType<BossFightPlayingSubstate>(Substate);
+            EntityDamageReceiver phasedReceiver = phased.GetComponentInChildren<EntityDamageReceiver>();
+            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -40);
+            Run(40);
+            Assert.Equal(0, manager.ActiveStateIndex);
+            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -20);
+            Run(40);
+            Assert.Equal(1, manager.ActiveStateIndex);
+            Assert.True(phased.transform.Find("Core").gameObject.activeSelf);
+            Assert.False(phased.transform.Find("Armor").gameObject.activeSelf);
+            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -50);
+            Run(40);
+            Assert.Equal(2, manager.ActiveStateIndex);
+            Assert.Equal(2, Object.FindObjectsOfType<PortalBehaviour>().Count(p => p.name.StartsWith("BossPortal")));
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The game's visual helpers on objects as a prefab holds them: tweens, phased tweens, line and trail renderers, particles, renderer helpers.</summary>
+    public class VisualTests : World
+    {
+        /// <summary>An object with the given engine components and a game component set up before it wakes.</summary>
+        private static T Place<T>(Action<T> setup, params Type[] engine) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            foreach (Type type in engine) go.AddComponent(type);
+            T component = go.AddComponent<T>();
+            setup(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        [Fact]
+        public void TweensLinesTrailsParticlesAndRendererHelpersRunAndLandWhereTheySay()
+        {
+            Start();
+            Run(5);
+            PhasedTweenScale grow = Place<PhasedTweenScale>(t => t.ScaleData = new List<PhasedTweenScale.ScalePhase> { new PhasedTweenScale.ScalePhase { TargetScale = Vector3.one, Duration = 1f } });
+            SimplePositionTween move = Place<SimplePositionTween>(t => t.EndPosition = new Vector3(0, 3, 0));
+            LineRendererCircleGenerator circle = Place<LineRendererCircleGenerator>(c => { c.Radius = 2f; c.Count = 41; }, typeof(LineRenderer));
+            FromToLineRenderer beam = Place<FromToLineRenderer>(b => b.GetComponent<LineRenderer>().numPositions = 2, typeof(LineRenderer));
+            RendererScalerTrail trail = Place<RendererScalerTrail>(s => { }, typeof(TrailRenderer));
+            ParticleSystemEmissionByDistance emitter = Place<ParticleSystemEmissionByDistance>(e => { e.EmitByDistance = 2f; e.GetComponent<ParticleSystem>().SetEmissionActive(false); }, typeof(ParticleSystem));
+            RendererBlink blink = Place<RendererBlink>(b => b.TargetRenderers.Add(b.GetComponent<SpriteRenderer>()), typeof(SpriteRenderer));
+            beam.Play(Vector2.zero, new Vector2(4, 0), 1f);
+
+            Run(30);
+            Assert.Equal(1.5f, grow.transform.localScale.x, 1);
+            Assert.Equal(1.5f, move.transform.position.y, 1);
+            Assert.Equal(90f, move.transform.eulerAngles.z, 1); // facing its movement
+            LineRenderer beamLine = beam.GetComponent<LineRenderer>();
+            Assert.Equal(2f, beamLine.GetPosition(1).x, 1);
+            bool blinked = false;
+            for (int i = 0; i < 6; i++) { Run(1); blinked |= !blink.TargetRenderers[0].enabled; }
+            Assert.True(blinked);
+
+            Run(40);
+            Assert.Equal(new Vector3(2, 2, 2), grow.transform.localScale);
+            Assert.Equal(new Vector3(4, 0, 0), beamLine.GetPosition(1));
+            LineRenderer ring = circle.GetComponent<LineRenderer>();
+            Assert.Equal(41, ring.positionCount);
+            Assert.Equal(new Vector3(2, 0, 0), ring.GetPosition(0));
+            Assert.Equal(new Vector3(0, -2, 0), ring.GetPosition(30), new Vector3Comparer());
+            Assert.Equal(ring.GetPosition(0), ring.GetPosition(40), new Vector3Comparer());
+
+            trail.SetScale(1.5f);
+            Assert.Equal(1.5f, trail.TrailRenderer.widthMultiplier);
+            emitter.transform.position = new Vector3(1.5f, 0, 0);
+            Run(1);
+            Assert.Equal(3, emitter.GetComponent<ParticleSystem>().particleCount); // two per unit moved, none of its own
+            blink.enabled = false;
+            Assert.True(blink.TargetRenderers[0].enabled);
+        }
+
+        private class Vector3Comparer : IEqualityComparer<Vector3>
+        {
+            public bool Equals(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-3f; }
+            public int GetHashCode(Vector3 v) { return 0; }
+        }
+    }
+}
