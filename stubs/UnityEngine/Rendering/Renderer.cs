@@ -248,9 +248,10 @@ namespace UnityEngine
         }
     }
 
-    public class LineRenderer : Renderer
+    /// <summary>The width and colour settings LineRenderer and TrailRenderer share (no such class in Unity: both carry these members).</summary>
+    public abstract class LineStyleRenderer : Renderer
     {
-        [SerializeField] private LineStyle m_Style = new LineStyle();
+        [SerializeField] internal LineStyle m_Style = new LineStyle();
         /// <summary>A copy of the width curve; assign it back to change the line.</summary>
         public AnimationCurve widthCurve { get { return m_Style.WidthCurve; } set { m_Style.WidthCurve = value; } }
         public float widthMultiplier { get { return m_Style.widthMultiplier; } set { m_Style.widthMultiplier = value; } }
@@ -264,6 +265,10 @@ namespace UnityEngine
         public int numCornerVertices { get { return m_Style.numCornerVertices; } set { m_Style.numCornerVertices = Math.Max(0, value); } }
         public LineAlignment alignment { get { return m_Style.alignment; } set { m_Style.alignment = value; } }
         public LineTextureMode textureMode { get { return m_Style.textureMode; } set { m_Style.textureMode = value; } }
+    }
+
+    public class LineRenderer : LineStyleRenderer
+    {
         [SerializeField] private Vector3[] m_Positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         [SerializeField] private bool m_UseWorldSpace = true;
         [SerializeField] private bool m_Loop;
@@ -312,22 +317,8 @@ namespace UnityEngine
     }
 
     /// <summary>A trail behind a moving object; no trail points are recorded, so its bounds sit at the object.</summary>
-    public class TrailRenderer : Renderer
+    public class TrailRenderer : LineStyleRenderer
     {
-        [SerializeField] private LineStyle m_Style = new LineStyle();
-        /// <summary>A copy of the width curve; assign it back to change the line.</summary>
-        public AnimationCurve widthCurve { get { return m_Style.WidthCurve; } set { m_Style.WidthCurve = value; } }
-        public float widthMultiplier { get { return m_Style.widthMultiplier; } set { m_Style.widthMultiplier = value; } }
-        public float startWidth { get { return m_Style.StartWidth; } set { m_Style.StartWidth = value; } }
-        public float endWidth { get { return m_Style.EndWidth; } set { m_Style.EndWidth = value; } }
-        /// <summary>A copy of the colour gradient; assign it back to change the line.</summary>
-        public Gradient colorGradient { get { return m_Style.ColorGradient; } set { m_Style.ColorGradient = value; } }
-        public Color startColor { get { return m_Style.StartColor; } set { m_Style.StartColor = value; } }
-        public Color endColor { get { return m_Style.EndColor; } set { m_Style.EndColor = value; } }
-        public int numCapVertices { get { return m_Style.numCapVertices; } set { m_Style.numCapVertices = Math.Max(0, value); } }
-        public int numCornerVertices { get { return m_Style.numCornerVertices; } set { m_Style.numCornerVertices = Math.Max(0, value); } }
-        public LineAlignment alignment { get { return m_Style.alignment; } set { m_Style.alignment = value; } }
-        public LineTextureMode textureMode { get { return m_Style.textureMode; } set { m_Style.textureMode = value; } }
         [SerializeField] private float m_Time = 5f;
         [SerializeField] private float m_MinVertexDistance = 0.1f;
         [SerializeField] private bool m_Autodestruct;
