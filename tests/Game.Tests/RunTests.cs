@@ -43,6 +43,8 @@ namespace Game.Tests
             Assert.Equal(120f, player.PlayerEntity.HealthMax);
             Assert.Equal("WD_Blaster", (player.WeaponSystemManager.ActiveWeaponSystem as ComponentWeaponSystem).Definition.ID);
             Assert.Equal(new Vector2(4, 2), (Vector2)CameraManager.Instance.MyCamera.transform.position);
+            SpriteRenderer engine = player.GetComponentInChildren<PlayerEngineController>().GetComponentInChildren<SpriteRenderer>();
+            Assert.Equal(ShipDataManager.Instance.ShipTrailColors[0].r, engine.color.r);
         }
 
         [Fact]
