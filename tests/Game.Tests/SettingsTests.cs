@@ -48,6 +48,8 @@ namespace Game.Tests
             Run(70, ToSettings + "E@50,DownArrow@55,LeftArrow@60,LeftArrow@62");
             float master = Page<AudioSettingsSubstate>().AudioSliders[0].Slider.value;
             Assert.NotEqual(0.75f, master);
+            // Two steps down from 75 %, the slider's state display shows its step, 50 %.
+            Assert.Equal("50 %", Page<AudioSettingsSubstate>().AudioSliders[0].Slider.GetComponent<UISliderStateDisplay>().StatusText.text);
             AudioMixerDataManager mixers = AudioMixerDataManager.Instance;
             mixers.MasterAudioMixer.GetFloat("MasterVolume", out float db);
             Assert.Equal(Mathf.Lerp(mixers.DecibelRange.x, mixers.DecibelRange.y, master), db, 3);
