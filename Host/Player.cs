@@ -102,32 +102,44 @@ namespace Host
                 KeyEntry on = active[id];
                 if (e.Pad < 0) StandIn.SetKey(e.Key, on != null);
                 else if (!StandInPads.IsConnected(e.Pad)) continue;
-                else if (e.PadInput.EndsWith("X") || e.PadInput.EndsWith("Y") && e.PadInput.Contains("Stick") || e.PadInput.EndsWith("Trigger"))
+                else if ((e.PadInput.EndsWith("X") || e.PadInput.EndsWith("Y")) && e.PadInput.Contains("Stick") || e.PadInput.EndsWith("Trigger"))
                     StandInPads.SetAxis(e.Pad, e.PadInput, on == null ? 0f : on.Value);
                 else StandInPads.SetButton(e.Pad, e.PadInput, on != null);
             }
         }
 
+        private const string Usage = "usage: Host [--scene NAME] [--frames N] [--keys SCRIPT] [--pads N] [--data DIR]";
+
         public static int Main(string[] args)
         {
             string scene = null, keys = null, data = Path.Combine(AppContext.BaseDirectory, "data");
             int frames = int.MaxValue, pads = 0;
-            for (int i = 0; i < args.Length; i++)
+            List<KeyEntry> script;
+            try
             {
-                string value = i + 1 < args.Length ? args[i + 1] : null;
-                switch (args[i])
+                for (int i = 0; i < args.Length; i++)
                 {
-                    case "--scene": scene = value; i++; break;
-                    case "--frames": frames = int.Parse(value); i++; break;
-                    case "--keys": keys = value; i++; break;
-                    case "--pads": pads = int.Parse(value); i++; break;
-                    case "--data": data = Path.GetFullPath(value); i++; break;
-                    default:
-                        Console.Error.WriteLine("usage: Host [--scene NAME] [--frames N] [--keys SCRIPT] [--pads N] [--data DIR]");
-                        return 2;
+                    string value = i + 1 < args.Length ? args[i + 1] : null;
+                    switch (args[i])
+                    {
+                        case "--scene": scene = value; i++; break;
+                        case "--frames": frames = int.Parse(value); i++; break;
+                        case "--keys": keys = value; i++; break;
+                        case "--pads": pads = int.Parse(value); i++; break;
+                        case "--data": data = Path.GetFullPath(value); i++; break;
+                        default:
+                            Console.Error.WriteLine(Usage);
+                            return 2;
+                    }
                 }
+                script = ParseKeys(keys);
             }
-            List<KeyEntry> script = ParseKeys(keys);
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+            {
+                Console.Error.WriteLine(e.Message);
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
             Setup(data, scene, pads);
             Run(script, frames);
             // The window closing: OnApplicationQuit, then everything destroyed and PlayerPrefs written.

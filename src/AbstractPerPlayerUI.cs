@@ -73,7 +73,7 @@ public abstract class AbstractPerPlayerUI : MonoBehaviour {
             {
                 ConfirmSelection();
             }
-            else if (InputManager.GetPlayerButtonDown(ContextAction.Cancel, -1))
+            else if (InputManager.GetPlayerButtonDown(ContextAction.Cancel, Data.PlayerID))
             {
                 CancelSelection();
             }

@@ -87,12 +87,18 @@ public class TemporarySessionTimer : MonoBehaviour
     }
 
     /// <summary>
+    /// While the screen shows, state changes leave it alone: only the key combination ends it.
     /// The first check lets a lobby reached from the initial state or from loading start a stopped
     /// timer without touching a running one; any other arrival in the lobby falls through and
     /// resumes a paused timer.
     /// </summary>
     void OnGameLogicStateChangedListener(AbstractMachineState oldState, AbstractMachineState newState)
     {
+        if (State == TimerStateType.Screen)
+        {
+            return;
+        }
+
         if (oldState == null || GameStateLoading.CameFromOrIsLoading(oldState))
         {
             if (newState is GameStateLobby)

@@ -71,14 +71,15 @@ namespace Game.Tests
             Run(10, "Return@50");
             Assert.Contains("UIClick", Sfx.OneShotsPlayed.Select(c => c.name));
 
-            float master;
+            float before, master;
             UnityEngine.Audio.AudioMixer mixer = AudioMixerDataManager.Instance.MasterAudioMixer;
+            mixer.GetFloat("MasterVolume", out before);
             StandIn.SetFocus(false);
             mixer.GetFloat("MasterVolume", out master);
             Assert.Equal(-80f, master);
             StandIn.SetFocus(true);
             mixer.GetFloat("MasterVolume", out master);
-            Assert.Equal(AudioMixerDataManager.Instance.LinearToDecibel(0.75f), master, 3);
+            Assert.Equal(before, master, 3);
         }
     }
 }

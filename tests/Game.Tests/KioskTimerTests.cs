@@ -24,20 +24,22 @@ namespace Game.Tests
             Assert.Equal(TemporarySessionTimer.TimerStateType.Running, timer.State);
             Assert.False(timer.ActiveObject.activeSelf); // a running round is never interrupted
 
-            // What the developer panel's win button does.
-            GameLogic.Instance.ChangeState<GameStateWin>();
+            // The developer panel's kill; then the death screen's Restart loads a new run behind the lock.
+            PlayerReferenceManager.Instance.ForceKillPlayer(0);
+            Run(1);
             Assert.Equal(TemporarySessionTimer.TimerStateType.WaitingForScreen, timer.State);
             int now = Time.frameCount;
-            Run(300, "Return@" + (now + 280));
+            Run(400, "Return@" + (now + 280));
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
             Assert.Equal(TemporarySessionTimer.TimerStateType.Screen, timer.State);
             Assert.True(timer.ActiveObject.activeSelf);
             Assert.False(InputManager.IsEnabled);
 
             // It stays: no player input reaches the game, and only Ctrl+F3 ends it, to the menu.
-            Run(200, "Return@" + (now + 320) + ",Escape@" + (now + 340) + ",F3@" + (now + 360));
+            Run(200, "Return@" + (now + 420) + ",Escape@" + (now + 440) + ",F3@" + (now + 460));
             Assert.True(timer.ActiveObject.activeSelf);
             Assert.False(InputManager.IsEnabled);
-            Run(100, "LeftControl@" + (now + 500) + "-" + (now + 520) + ",F3@" + (now + 510));
+            Run(100, "LeftControl@" + (now + 600) + "-" + (now + 620) + ",F3@" + (now + 610));
             Assert.False(timer.ActiveObject.activeSelf);
             Assert.True(InputManager.IsEnabled);
             Assert.Equal(TemporarySessionTimer.TimerStateType.Stopped, timer.State);

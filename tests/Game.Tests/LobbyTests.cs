@@ -41,6 +41,7 @@ namespace Game.Tests
             LobbySpaceStationManager station = StartLobby();
             Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.Unregistered, station.PlayerFlags[0]);
             Assert.True(station.RegisterCanvases[0].gameObject.activeSelf);
+            Assert.NotEmpty(station.RegisterCanvases[0].GetComponent<ControlInfoTextFill>().TextToFill.text);
 
             Run(10, "E@350");
             Assert.Equal(1, PlayerReferenceManager.Instance.ActivePlayerCount);
@@ -104,7 +105,7 @@ namespace Game.Tests
             Assert.True(Ship(1).TakenGameObject.activeSelf);
             Assert.True(Ship(1).IsOpen);
 
-            Run(20, "Pad1.DPadRight@442,Pad1.A@448");
+            Run(20, "Backspace@436,Pad1.DPadRight@442,Pad1.A@448"); // the keyboard's Cancel is player 0's only
             Assert.Equal("Striker", Player(1).SessionData.PlayerShipDataID);
             Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.InRoom, station.PlayerFlags[1]);
             Assert.Equal(LobbySpaceStationManager.LobbyState.AllPlayersInRooms, station.State);
@@ -118,6 +119,35 @@ namespace Game.Tests
             Run(60, "Pad1.LeftStickY=1@531-590");
             Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.Out, station.PlayerFlags[1]);
             Assert.Equal(LobbySpaceStationManager.LobbyState.AllPlayersOut, station.State);
+        }
+        [Fact]
+        public void ThePortalWithItsKeyTakesThePlayersFromTheLobbyIntoARun()
+        {
+            StartLobby();
+            Run(30, "E@350,Return@360,Return@370");
+            Vector3 ship = Player(0).SessionData.Interface.EntityMovement.transform.position;
+            foreach (string prefab in new[] { "Pickups/Key", "Portals/Portal" })
+                Object.Instantiate(Resources.Load<GameObject>(prefab), ship, Quaternion.identity);
+            Run(70, "E@380,E@440");
+            Assert.IsType<PreTravelLobbySubstate>(GameLogic.Instance.GetState<GameStateLobby>().CurrentState);
+            Run(400);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(SceneDataManager.Instance.GameplaySceneName, SceneManager.GetActiveScene().name);
+        }
+        [Fact]
+        public void RegisteredPlayersComeThroughTheLobbyDialogIntoTheirRoomsAndPickAShipAtTheTerminal()
+        {
+            Start(null, 2);
+            PlaceLobbyStation();
+            Run(400, "Return@30,DownArrow@40,Return@50,Pad1.RightTrigger=1@70,Pad2.RightTrigger=1@80,Pad1.A@110,Pad1.A@180-290,Pad2.B@360");
+            Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
+            LobbySpaceStationManager station = LobbySpaceStationManager.Instance;
+            Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.InRoom, station.PlayerFlags[0]);
+            Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.InRoom, station.PlayerFlags[1]);
+
+            Run(40, "Pad1.A@410,Pad1.DPadRight@420,Pad1.A@430");
+            Assert.Equal("Striker", Player(0).SessionData.PlayerShipDataID);
+            Assert.False(Ship(0).IsOpen);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Equal("50 %", Page<AudioSettingsSubstate>().AudioSliders[0].Slider.GetComponent<UISliderStateDisplay>().StatusText.text);
             AudioMixerDataManager mixers = AudioMixerDataManager.Instance;
             mixers.MasterAudioMixer.GetFloat("MasterVolume", out float db);
-            Assert.Equal(Mathf.Lerp(mixers.DecibelRange.x, mixers.DecibelRange.y, master), db, 3);
+            Assert.Equal(mixers.LinearToDecibel(master), db, 3);
             Assert.False(SaveLoadManager.Load(SaveLoadDataManager.AUDIO_KEY, out DictionaryExtension.SerializableKeyValuePair<string, float>[] saved, false));
 
             Run(10, "E@75");
@@ -62,6 +62,24 @@ namespace Game.Tests
             Start();
             Run(5);
             Assert.Equal(master, AudioRuntimeManager.Instance.GetAudioMixerGroupVolumeByID("Master", true), 3);
+        }
+
+        [Fact]
+        public void MuteInBackgroundOffIsShownAfterARestartAndKeepsTheSoundWhenFocusIsLost()
+        {
+            Start();
+            Run(60, ToSettings + "E@50,RightArrow@55");
+            Assert.Equal(1, Page<AudioSettingsSubstate>().MuteInBackgroundSelector.CurrentState);
+            Run(10, "E@65");
+            StandIn.Quit();
+
+            Start();
+            Run(60, ToSettings + "E@50");
+            Assert.Equal(1, Page<AudioSettingsSubstate>().MuteInBackgroundSelector.CurrentState);
+            AudioMixerDataManager.Instance.MasterAudioMixer.GetFloat("MasterVolume", out float before);
+            StandIn.SetFocus(false);
+            AudioMixerDataManager.Instance.MasterAudioMixer.GetFloat("MasterVolume", out float master);
+            Assert.Equal(before, master);
         }
 
         [Fact]
@@ -85,6 +103,10 @@ namespace Game.Tests
             Run(10, "E@260");
             Assert.True(SaveLoadManager.Load(SaveLoadDataManager.PLAYER_GAMEPLAY_SETTINGS_KEY, out DictionaryExtension.SerializableKeyValuePair<int, PlayerData.PlayerGameplaySettings>[] players, false));
             Assert.False(players.Single(p => p.Key == 0).Value.ControllerVibration);
+
+            // Player 2 picked, the tab left and entered again: it edits and shows Player 1.
+            Run(30, "Q@270,RightArrow@275,E@280,Q@285");
+            Assert.Equal(0, Page<GameplaySettingsSubstate>().PlayerSelection.CurrentState);
         }
 
         [Fact]
