@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -11,19 +10,6 @@ namespace Game.Tests
         private const string ToMenu = "Return@30,";
 
         private static GameObject Selected { get { return EventSystem.current.currentSelectedGameObject; } }
-
-        [Fact]
-        public void SinglePlayerGoesThroughLoadingIntoTheLobbyScene()
-        {
-            Start();
-            Run(42, ToMenu + "Return@40");
-            Assert.IsType<GameStateLoading>(GameLogic.Instance.CurrentState);
-
-            Run(300, "Return@95-210,Escape@275"); // the first start's cinematic (held Accept) and lobby dialog (Cancel) skipped
-
-            Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
-            Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);
-        }
 
         [Fact]
         public void ExitAsksFirstThenQuitsAndFlushesTheSaves()

@@ -33,6 +33,10 @@ namespace Game.Tests
             Assert.Equal(PlayerData.PlayerState.Alive, a.SessionData.State);
             Assert.Equal(reviver.PlayerEntity.Health, downed.PlayerEntity.Health);
             Assert.InRange(reviver.Position.x, 4f, 6.5f);
+            RunStatistics run = StatisticsTrackingManager.Instance.CurrentRun;
+            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.WasRevivedCount]);
+            Assert.Equal(1f, run.GetPlayerStatistics(1).ValueMap[(int)PlayerRunStatisticType.DidReviveCount]);
+            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.DeathCount]);
 
             // Down again, its revival time is the next, shorter one, and nobody revives it.
             downed.DamageReciever.ChangeHealth(drone, -1000);

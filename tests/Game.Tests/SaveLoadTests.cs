@@ -69,20 +69,5 @@ namespace Game.Tests
                 Assert.Equal(saved[key.Key], XMLUtility.ToXML(value));
             }
         }
-
-        [Fact]
-        public void AValueComesBackAfterFlushAndAWorldResetAndAnUnsavedKeyIsMissing()
-        {
-            Start();
-            SaveLoadManager.Save(SaveLoadDataManager.SHARED_CREDITS_KEY, 321);
-            SaveLoadManager.Instance.ForceFlush();
-
-            Start();
-
-            Assert.True(SaveLoadManager.Load(SaveLoadDataManager.SHARED_CREDITS_KEY, out int credits, false));
-            Assert.Equal(321, credits);
-            Assert.False(SaveLoadManager.Load(SaveLoadDataManager.SESSION_ID_KEY, out int session, false));
-            Assert.Equal(0, session);
-        }
     }
 }

@@ -95,23 +95,5 @@ namespace Game.Tests
             Assert.Equal(new[] { "1 ", "1 ", "1 ", "120.00" }, values[1..5]);
             Assert.Equal("1 ", values[6]);
         }
-            [Fact]
-        public void ACoopRevivalCountsForTheReviverAndTheRevived()
-        {
-            Start("GameplayScene", 1);
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            Run(119);
-            PlayerInterface pad = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
-            pad.DamageReciever.ChangeHealth(new Hazard { Owner = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(60, 60, 0), Quaternion.identity).GetComponent<EnemyInterface>() }, -1000f);
-            Assert.Equal(PlayerData.PlayerState.Down, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
-            // The keyboard player flies over to the wreck and holds interact on it.
-            Run(110, "A@122-146,E@152-230");
-            Assert.Equal(PlayerData.PlayerState.Alive, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.State);
-            RunStatistics run = StatisticsTrackingManager.Instance.CurrentRun;
-            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.WasRevivedCount]);
-            Assert.Equal(1f, run.GetPlayerStatistics(1).ValueMap[(int)PlayerRunStatisticType.DidReviveCount]);
-            Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.DeathCount]);
-        }
     }
 }

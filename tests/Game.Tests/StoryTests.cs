@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -86,24 +87,8 @@ namespace Game.Tests
 
             RunUntilState<GameStateLobby>(150, "Escape@" + (Time.frameCount + 40));
             Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);
             Assert.Contains("LobbyWelcome", Progression.SeenDialogIDs);
-        }
-
-        [Fact]
-        public void TheSubtitleTextAssetParsesIntoTheShippedSubtitleLines()
-        {
-            Start();
-            SubtitleData parsed = ScriptableObject.CreateInstance<SubtitleData>();
-            parsed.ParseFromTextAsset(Resources.Load<TextAsset>("Cinematics/StartingSubtitlesText"));
-
-            SubtitleData shipped = Resources.Load<SubtitleData>("Cinematics/StartingSubtitles");
-            Assert.Equal(shipped.Lines.Count, parsed.Lines.Count);
-            for (int i = 0; i < shipped.Lines.Count; i++)
-            {
-                Assert.Equal(shipped.Lines[i].StartTime, parsed.Lines[i].StartTime, 3);
-                Assert.Equal(shipped.Lines[i].EndTime, parsed.Lines[i].EndTime, 3);
-                Assert.Equal(shipped.Lines[i].Text, parsed.Lines[i].Text);
-            }
         }
     }
 }

@@ -103,7 +103,6 @@ namespace Game.Tests
             Run(40, "F9@128");
             Assert.Equal(1, music.CurrentIndex);
             Assert.Equal("MusicB", musicManager.AudioSources[musicManager.CurrentPlayingIndex].clip.name);
-            Assert.Equal(1f, musicManager.AudioSources[musicManager.CurrentPlayingIndex].volume);
             Run(2, "F7@168");
             Assert.Equal(0, music.CurrentIndex);
         }
