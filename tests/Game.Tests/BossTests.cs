@@ -28,8 +28,7 @@ namespace Game.Tests
 
             // Hit: the first phase fires, the boss fight substate shows the bar bound to the boss.
             EnemyEntity boss = (EnemyEntity)area.BossEnemyEntity;
-            EntityDamageReceiver receiver = boss.GetComponent<EntityDamageReceiver>();
-            receiver.ChangeHealth(new Source { Owner = Player }, -10);
+            boss.ChangeHealth(-10);
             Run(2);
             Assert.IsType<BossFightPlayingSubstate>(Substate);
             BossStatDisplayDataManager bar = CommonUIManager.Instance.Get<BossStatDisplayDataManager>();
@@ -43,7 +42,7 @@ namespace Game.Tests
             Assert.Equal(3, area.InactiveBossInstance.transform.Find("Mines").childCount);
 
             // Dead: back to the normal substate, the bar unbound, the portal to the next biome at the boss.
-            receiver.ChangeHealth(new Source { Owner = Player }, -200);
+            boss.ChangeHealth(-200);
             Run(2);
             Assert.IsType<NormalPlayingSubstate>(Substate);
             Assert.Null(bar.CurrentlyBound);
@@ -57,16 +56,16 @@ namespace Game.Tests
             Run(2);
             BossStateManager manager = phased.GetComponent<BossStateManager>();
             Assert.IsType<BossFightPlayingSubstate>(Substate);
-            EntityDamageReceiver phasedReceiver = phased.GetComponentInChildren<EntityDamageReceiver>();
-            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -40);
+            EnemyEntity phasedEntity = phased.GetComponentInChildren<EnemyEntity>();
+            phasedEntity.ChangeHealth(-40);
             Run(40);
             Assert.Equal(0, manager.ActiveStateIndex);
-            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -20);
+            phasedEntity.ChangeHealth(-20);
             Run(40);
             Assert.Equal(1, manager.ActiveStateIndex);
             Assert.True(phased.transform.Find("Core").gameObject.activeSelf);
             Assert.False(phased.transform.Find("Armor").gameObject.activeSelf);
-            phasedReceiver.ChangeHealth(new Source { Owner = Player }, -50);
+            phasedEntity.ChangeHealth(-50);
             Run(40);
             Assert.Equal(2, manager.ActiveStateIndex);
             Assert.Equal(2, Object.FindObjectsOfType<PortalBehaviour>().Count(p => p.name.StartsWith("BossPortal")));

@@ -44,32 +44,31 @@ namespace Game.Tests
             DestroyableStatEntity entity = drone.DestroyableStatEntity;
             var attempts = new List<float>();
             entity.OnChangeHealthAttempt.AddListener((e, change, overShield) => attempts.Add(change));
-            Source source = new Source { Owner = player };
             Run(1);
 
             // A certain negation ends the hit before anything else sees it.
             entity.AddBuff(BuffDataManager.Instance.GetByID("B_Evasion").Data);
             entity.AddBuff(BuffDataManager.Instance.GetByID("B_Exposed").Data);
-            Assert.Equal(0f, drone.DamageReciever.ChangeHealth(source, -5));
+            Assert.Equal(0f, entity.ChangeHealth(-5));
             Assert.Empty(attempts);
 
             // Without it, the multiplier doubles the hit; the shield takes it first.
             entity.RemoveBuff(BuffDataManager.Instance.GetByID("B_Evasion").Data);
-            Assert.Equal(-16f, drone.DamageReciever.ChangeHealth(source, -8));
+            Assert.Equal(-16f, entity.ChangeHealth(-8));
             Assert.Equal(new[] { -16f }, attempts);
             Assert.Equal((0f, 24f), (entity.Shield, entity.Health));
 
             // Invulnerable, the doubled attempt is still announced but nothing is taken.
             entity.AddBuff(BuffDataManager.Instance.GetByID("B_Invulnerability").Data);
             Assert.True(entity.IsInvulnerable);
-            Assert.Equal(0f, drone.DamageReciever.ChangeHealth(source, -8));
+            Assert.Equal(0f, entity.ChangeHealth(-8));
             Assert.Equal(new[] { -16f, -16f }, attempts);
             Assert.Equal(24f, entity.Health);
 
             // Both buffs come off with time: the cooldown ticks down and the multiplier expires.
             Run(65);
             Assert.False(entity.IsInvulnerable);
-            Assert.Equal(-8f, drone.DamageReciever.ChangeHealth(source, -8));
+            Assert.Equal(-8f, entity.ChangeHealth(-8));
         }
 
         [Fact]

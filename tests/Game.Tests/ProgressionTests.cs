@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The account progression: loaded at boot, changed through its own methods, saved on quit and loaded again.</summary>
-    public class ProgressionTests : World
+    public class ProgressionTests : CombatWorld
     {
         private GlobalProgressionManager StartAtTheMenu()
         {
@@ -14,21 +14,11 @@ namespace Game.Tests
             return AccountReferenceManager.Instance.GlobalProgressionManager;
         }
 
-        /// <summary>A run as a developer starts one, with the scene's PlayerPositionManager placed.</summary>
-        private GlobalProgressionManager StartRun()
-        {
-            Start("GameplayScene");
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            Run(119);
-            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
-            return AccountReferenceManager.Instance.GlobalProgressionManager;
-        }
-
         [Fact]
         public void UnlocksResearchDialogsBiomesAbilitiesAndFlagsRaiseTheirEventsAndSurviveARestart()
         {
-            GlobalProgressionManager progression = StartRun();
+            StartRun();
+            GlobalProgressionManager progression = AccountReferenceManager.Instance.GlobalProgressionManager;
             Assert.Equal(1, progression.Data.GetBiomeEnterCount("Biome1"));
             Assert.Equal(new[] { "Renegade", "Striker" }, progression.Data.UnlockedShipIDs);
             Assert.True(progression.IsResearched("WD_Blaster"));

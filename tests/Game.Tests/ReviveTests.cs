@@ -14,10 +14,7 @@ namespace Game.Tests
             PlayerData a = players.GetPlayer(0), b = players.GetPlayer(1), keyboard = players.GetPlayer(2);
             Assert.False(a.SessionData.IsKeyboardPlayer || b.SessionData.IsKeyboardPlayer);
             PlayerInterface downed = a.SessionData.Interface, reviver = b.SessionData.Interface;
-            // The damage comes from a drone out of sight.
-            Source drone = new Source { Owner = Place("Enemies/Drone", new Vector2(60, 60)).GetComponent<EnemyInterface>() };
-
-            downed.DamageReciever.ChangeHealth(drone, -1000);
+            downed.PlayerEntity.ChangeHealth(-1000);
             Run(1);
             Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
             Assert.True(downed.RevivalInteractable.gameObject.activeInHierarchy);
@@ -39,16 +36,16 @@ namespace Game.Tests
             Assert.Equal(1f, run.GetPlayerStatistics(0).ValueMap[(int)PlayerRunStatisticType.DeathCount]);
 
             // Down again, its revival time is the next, shorter one, and nobody revives it.
-            downed.DamageReciever.ChangeHealth(drone, -1000);
+            downed.PlayerEntity.ChangeHealth(-1000);
             Run(30, keys);
             Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
             Run(40, keys);
             Assert.Equal(PlayerData.PlayerState.Dead, a.SessionData.State);
 
-            reviver.DamageReciever.ChangeHealth(drone, -1000);
+            reviver.PlayerEntity.ChangeHealth(-1000);
             Run(1);
             Assert.Equal(PlayerData.PlayerState.Down, b.SessionData.State);
-            keyboard.SessionData.Interface.DamageReciever.ChangeHealth(drone, -1000);
+            keyboard.SessionData.Interface.PlayerEntity.ChangeHealth(-1000);
             Run(1);
             Assert.All(new[] { a, b, keyboard }, p => Assert.Equal(PlayerData.PlayerState.Dead, p.SessionData.State));
             Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);

@@ -6,28 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>A run started as a developer starts one: the gameplay scene first, the keyboard player added by its invoker.</summary>
-    public class RunTests : World
+    public class RunTests : CombatWorld
     {
-        /// <summary>A damage source without an owner, as a hazard in the galaxy.</summary>
-        private class Hazard : IDamageCarrier
-        {
-            public TargetInterface Owner { get { return null; } }
-            public Vector2 Position { get { return Vector2.zero; } }
-            public void Setup(TargetInterface owner, IDamageCarrier parent) { }
-            public void SetDamageModifier(float damageModifier) { }
-        }
-
-        /// <summary>Starts in the gameplay scene, with the scene's PlayerPositionManager placed as the scene holds it, and plays until the run runs.</summary>
-        protected PlayerInterface StartRun(int pads = 0)
-        {
-            Start("GameplayScene", pads);
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            Run(119);
-            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
-            return PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
-        }
-
         [Fact]
         public void LoadingSpawnsTheKeyboardPlayerWithShipAndPilotAndStartsTheRun()
         {
@@ -193,7 +173,7 @@ namespace Game.Tests
             PlayerInterface player = StartRun();
             RunManager.RunResult? result = null;
             RunManager.OnRunEnded.AddListener(r => result = r);
-            player.DamageReciever.ChangeHealth(new Hazard(), -1000f);
+            player.PlayerEntity.ChangeHealth(-1000f);
             Run(1);
             Assert.True(player.PlayerEntity.Health <= 0f);
             Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);
@@ -247,7 +227,7 @@ namespace Game.Tests
             Run(60);
             Assert.Equal(Vector3.zero, CameraShakeManager.Instance.transform.localPosition);
 
-            pad.DamageReciever.ChangeHealth(new Hazard(), -10f);
+            Hit("EnemyBullet", null, pad, 2f);
             Run(2);
             Assert.True(XInputDotNetPure.StandInPads.LastVibration(0).Left > 0f);
             Run(60);

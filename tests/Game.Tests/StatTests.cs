@@ -13,7 +13,7 @@ namespace Game.Tests
             PlayerInterface player = StartRun();
             PlayerEntity entity = player.PlayerEntity;
             NonConsumableStat damage = entity.GetStatOfType(StatType.WeaponDamageModifier);
-            player.DamageReciever.ChangeHealth(new Source(), -110);
+            entity.ChangeHealth(-110);
             Assert.Equal((0f, 60f), (entity.Shield, entity.Health));
 
             entity.AddBuff(BuffDataManager.Instance.GetByID("B_Repair").Data);
@@ -35,21 +35,21 @@ namespace Game.Tests
         {
             PlayerInterface player = StartRun();
             PlayerEntity entity = player.PlayerEntity;
-            player.DamageReciever.ChangeHealth(new Source(), -90);
+            entity.ChangeHealth(-90);
             Assert.Equal(80f, entity.Health);
             EquippableItem hull = ItemDataManager.Instance.GetEquippableItemFromItemData(ItemDataManager.Instance.GetItemDataByID("IT_ReinforcedHull"));
             // The added maximum raises the current health too, and the first equip adds its single bonus.
             player.ItemManager.EquipItem(hull);
             Assert.Equal((150f, 140f), (entity.HealthMax, entity.Health));
-            Assert.Equal(-8f, player.DamageReciever.ChangeHealth(new Source(), -10));
+            Assert.Equal(-8f, entity.ChangeHealth(-10));
 
             // Another hull takes the slot: the first one's bonuses come off and it is dropped as a pickup.
             player.ItemManager.EquipItem(ItemDataManager.Instance.GetEquippableItemFromItemData(ItemDataManager.Instance.GetItemDataByID("IT_LightHull")));
             Assert.Equal(130f, entity.HealthMax);
-            Assert.Equal(-10f, player.DamageReciever.ChangeHealth(new Source(), -10));
+            Assert.Equal(-10f, entity.ChangeHealth(-10));
             Assert.Same(hull, Object.FindObjectOfType<Belvaren.Systems.TriggerEffect.EquipItemEffect>().ItemToEquip);
 
-            player.DamageReciever.ChangeHealth(new Source(), -40);
+            entity.ChangeHealth(-40);
             player.ItemManager.EquipItem(hull);
             Assert.Equal((150f, 110f), (entity.HealthMax, entity.Health));
         }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class StatisticsTests : World
+    public class StatisticsTests : CombatWorld
     {
         [Fact]
         public void TheStatisticsScreenShowsTheSavedProfile()
@@ -32,23 +32,11 @@ namespace Game.Tests
             Assert.Equal("6 ", sum.StatValueText.text);
             Assert.Equal("3 ", average.StatValueText.text);
         }
-        /// <summary>A damage source, as a bullet of its owner or (without one) a hazard in the galaxy.</summary>
-        private class Hazard : IDamageCarrier
-        {
-            public TargetInterface Owner { get; set; }
-            public Vector2 Position { get { return Vector2.zero; } }
-            public void Setup(TargetInterface owner, IDamageCarrier parent) { }
-            public void SetDamageModifier(float damageModifier) { }
-        }
 
         [Fact]
         public void ARunsCountersAreMergedIntoTheSavedProfileAtItsEndAndShownOnTheScreen()
         {
-            Start("GameplayScene");
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            Run(119);
-            PlayerInterface player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+            PlayerInterface player = StartRun();
             StatisticsTrackingManager tracking = StatisticsTrackingManager.Instance;
             Assert.True(tracking.CurrentRun.IsTracking);
 
@@ -62,14 +50,14 @@ namespace Game.Tests
             Assert.True(distance > 1f);
             Assert.Equal(1f, stats.ValueMap[(int)PlayerRunStatisticType.BoostsUsageCount]);
             Assert.Equal(1f, stats.ValueMap[(int)PlayerRunStatisticType.AbilityUsageCount]);
-            EnemyInterface drone = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(14, 2, 0), Quaternion.identity).GetComponent<EnemyInterface>();
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(14, 2)).GetComponent<EnemyInterface>();
             Run(1);
-            drone.DamageReciever.ChangeHealth(new Hazard { Owner = player }, -1000f);
+            Hit("BlasterBullet", player, drone, 100f);
             Assert.Equal(1f, stats.EntityStatisticsMap["Drone"].ValueMap[(int)PerEntityStatisticType.KilledCount]);
             Assert.True(stats.ValueMap[(int)PlayerRunStatisticType.DamageDealt] > 0f);
+            Run(30); // the boost's intangible dash is over
             // The fatal damage comes from a drone out of sight.
-            Hazard hunter = new Hazard { Owner = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(60, 60, 0), Quaternion.identity).GetComponent<EnemyInterface>() };
-            player.DamageReciever.ChangeHealth(hunter, -1000f);
+            Hit("EnemyBullet", Place("Enemies/Drone", new Vector2(60, 60)).GetComponent<EnemyInterface>(), player, 200f);
             Run(1);
 
             Assert.Null(tracking.CurrentRun);
