@@ -54,6 +54,11 @@ namespace Game.Tests
             Assert.Equal(3, passives.CurrentPassiveAbilityCount);
             Assert.Equal(CanAddPassiveAbilityResultType.No_Maximum, passives.CanAddAbility(PassiveAbilityDataManager.Instance.GetPrefabByID("PA_Regeneration")));
             Assert.Equal(CanAddPassiveAbilityResultType.No_AlreadyEquipped, passives.CanAddAbility(PassiveAbilityDataManager.Instance.GetPrefabByID("PA_Overdrive")));
+            // A pickup refused at the maximum stays where it is.
+            GameObject pickup = PassiveAbilityDataManager.Instance.SpawnPickup("PA_Regeneration", player.Position + new Vector3(3, 0));
+            Run(60);
+            Assert.True(pickup.activeInHierarchy);
+            Assert.False(passives.HasAbility("PA_Regeneration"));
             passives.RemoveAbility("PA_Plating");
             Assert.Equal(CanAddPassiveAbilityResultType.Yes, passives.CanAddAbility(PassiveAbilityDataManager.Instance.GetPrefabByID("PA_Regeneration")));
         }

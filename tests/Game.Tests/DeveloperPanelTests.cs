@@ -79,13 +79,16 @@ namespace Game.Tests
             DeveloperOptions options = DeveloperOptions.Instance;
             Assert.True(pad.PlayerEntity.IsInvulnerableOverride && keyboard.PlayerEntity.IsInvulnerableOverride);
 
-            // A part, an item and an ability spawned beside the first player, where the keyboard player's ship stands and takes them.
+            // A part, a weapon, an item and an ability spawned beside the first player, where the keyboard player's ship stands and takes them,
+            // the item by interacting.
             Click(options.PanelList[3], "WC_Rapid");
+            Click(options.PanelList[3], "WD_Charger");
             Click(options.PanelList[4], "Reinforced Hull");
             Click(options.PanelList[5], "PA_Afterburner");
             Assert.Equal(3, Object.FindObjectsOfType<PlayerPickupPuller>().Count(p => p.transform.position == pad.Position + new Vector3(5, 0)));
-            Run(60);
+            Run(60, "E@" + (Time.frameCount + 30));
             Assert.Equal("WC_Rapid", keyboard.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
+            Assert.Equal("WD_Charger", keyboard.PlayerWeaponComponentManager.WeaponDefinitionSlot.WeaponDefinitionReference.ID);
             Assert.Equal("IT_ReinforcedHull", keyboard.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
             Assert.True(keyboard.PassiveAbilityController.HasAbility("PA_Afterburner"));
 

@@ -54,6 +54,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGroupOfDronesSeesAndTargetsOnlyThePlayer()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface[] drones = new[] { 0, 2, 4 }.Select(y => Place("Enemies/Drone", new Vector2(12, y)).GetComponent<EnemyInterface>()).ToArray();
+            Run(30);
+
+            Assert.All(drones, d => Assert.Equal(new TargetInterface[] { player }, d.ScannerManager.Scan(0)));
+            Assert.All(drones, d => Assert.Same(player, d.EntityAggroManager.LastTarget));
+        }
+
+        [Fact]
         public void TheSpawnerPlacesUpToMaxSpawnedByItsPositionerAndReportsWhenAllHaveDied()
         {
             StartRun();

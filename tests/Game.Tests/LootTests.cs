@@ -28,23 +28,45 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachPickupKindIsPulledInAndItsEffectLands()
+        public void CoinsDroppedOutOfThePlayersReachSettleNearTheDrop()
+        {
+            PlayerInterface player = StartRun();
+            Vector3 drop = player.Position + new Vector3(20, 0);
+            PlayerReferenceManager.Instance.SharedPlayerCreditsManager.SpawnCoinDrops(drop, 5, false);
+            Run(300);
+
+            PlayerPickupPuller[] coins = Object.FindObjectsOfType<PlayerPickupPuller>();
+            Assert.Equal(5, coins.Length);
+            Assert.All(coins, c => Assert.True(Vector2.Distance(c.transform.position, drop) < 4));
+        }
+
+        [Fact]
+        public void EachPickupKindIsPulledInAndItsEffectLandsAndAnItemIsTakenByInteracting()
         {
             PlayerInterface player = StartRun();
             Vector3 near = player.Position + new Vector3(3, 0);
             Place("Pickups/Key", near);
-            ItemDataManager.Instance.SpawnAnyItemTypePickup("IT_ReinforcedHull", near + Vector3.up);
+            GameObject item = ItemDataManager.Instance.SpawnAnyItemTypePickup("IT_ReinforcedHull", player.Position + Vector3.up);
             WeaponComponentManager.Instance.SpawnPickup("WC_Rapid", near + Vector3.down);
             PassiveAbilityDataManager.Instance.SpawnPickup("PA_Afterburner", near + Vector3.left);
             float health = player.PlayerEntity.HealthMax;
             Run(90);
 
             Assert.Equal(1, PlayerReferenceManager.Instance.SharedPlayerKeyManager.CurrentGalaxyPortalKeyCount);
-            Assert.Equal("IT_ReinforcedHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
-            Assert.Equal(health + 30, player.PlayerEntity.HealthMax);
             Assert.Equal("WC_Rapid", player.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
             Assert.True(player.PassiveAbilityController.HasAbility("PA_Afterburner"));
             Assert.Empty(Object.FindObjectsOfType<PlayerPickupPuller>());
+            Assert.True(item.activeInHierarchy);
+            Assert.Equal(health, player.PlayerEntity.HealthMax);
+
+            // Interact takes the item; a second hull taken drops the first at the ship, where it stays.
+            Run(10, "E@" + (Time.frameCount + 1));
+            Assert.Equal("IT_ReinforcedHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
+            Assert.Equal(health + 30, player.PlayerEntity.HealthMax);
+            ItemDataManager.Instance.SpawnAnyItemTypePickup("IT_LightHull", player.Position + Vector3.up);
+            Run(30, "E@" + (Time.frameCount + 1));
+            Assert.Equal("IT_LightHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
+            Assert.Equal("IT_ReinforcedHull", Object.FindObjectOfType<Belvaren.Systems.TriggerEffect.EquipItemEffect>().ItemToEquip.ID);
         }
     }
 }
