@@ -65,6 +65,13 @@ namespace Game.Tests
             Assert.Equal(2, galaxy.GridEdges.Cells.Count(e => e.IsPassable));
             Assert.All(galaxy.GridVertices.Cells.Where(v => v.AllowSituation), v => Assert.Equal(v.HasThreeEdges ? "SitVertex3" : "SitVertex2", v.VertexSituation.SituationDataAsset.SceneName));
             Assert.All(galaxy.GridEdges.Cells, e => Assert.Equal(e.CorridorSituation ? 2 : 0, e.FillerSituations.Count));
+            // Each filler joins a vertex's marker and the corridor's marker facing it along the border: both on the line from the
+            // vertex to the edge, the filler running from the edge's first vertex towards its second.
+            Assert.All(galaxy.GridEdges.Cells.SelectMany(e => e.FillerSituationData.Select(f => (e, f))), x =>
+            {
+                Assert.True((x.f.Marker1Pos - x.f.Line1Pos).magnitude < 0.01f && (x.f.Marker2Pos - x.f.Line2Pos).magnitude < 0.01f);
+                Assert.True(Vector2.Angle(x.f.Line2Pos - x.f.Line1Pos, x.e.Vertex2.WorldPosition - x.e.Vertex1.WorldPosition) < 1f);
+            });
             Assert.Equal(1, SceneManager.sceneCount);
 
             // The player arrives in the starting sector's arrival cell.
