@@ -22,7 +22,9 @@ namespace Game.Tests
             PlayerInterface player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
             SteamAchievementManager steam = Assert.IsType<SteamAchievementManager>(AchievementsRuntimeManager.Instance.AchievementProvider);
 
-            // Entering Biome1 from loading already unlocked its enter and all-sectors-cleared achievements.
+            // Entering Purple from loading already unlocked its enter achievement, not yet the last biome's all-cleared one.
+            Assert.True(steam.IsAchievementUnlocked("ACH_ENTER_PURPLE"));
+            Assert.False(steam.IsAchievementUnlocked("ACH_CLEAR_GREEN"));
             PlayerReferenceManager prm = PlayerReferenceManager.Instance;
             GlobalProgressionManager progression = AccountReferenceManager.Instance.GlobalProgressionManager;
             GameLogic.Instance.InvokeBroadcastString("SECRET_FOUND");
@@ -34,9 +36,18 @@ namespace Game.Tests
             progression.AcquirePassiveAbility("Regeneration");
             progression.UnlockPilotID("Rookie");
             progression.AddResearchPointsToWeaponPart("WC_Rapid", 10);
-            // What the pre-travel substate does when the portal takes the players on.
-            progression.FinishGalaxyBiome("Biome1");
+            // A drone registered in its sector and killed: no enemy left. What the pre-travel substate does when the portal
+            // takes the players on, then the travel to the last biome, Green, with every earlier galaxy cleared.
+            GameObject drone = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(30, 0), Quaternion.identity);
+            Run(1);
+            drone.GetComponent<EnemyInterface>().DestroyableStatEntity.Kill();
+            Run(1);
+            progression.FinishGalaxyBiome("Purple");
             prm.TriggerGameplayGalaxyFinished();
+            GalaxyProgressRuntimeManager.Instance.AddGalaxyProgressData("Green", 1);
+            PortalTransitionManager.Instance.TravelToNextGalaxy();
+            Run(150);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
             prm.ForceKillPlayer(0);
             Run(5);
 

@@ -21,7 +21,7 @@ namespace Game.Tests
             // which wakes up inactive: no boss fight yet.
             Place("Portals/BossGate", Player.Position);
             Run(320, "E@155,E@200");
-            Assert.Equal("Biome1", GalaxyProgressRuntimeManager.Instance.NextGalaxyData.BiomeID);
+            Assert.Equal("Purple", GalaxyProgressRuntimeManager.Instance.NextGalaxyData.BiomeID);
             Assert.Equal(area.ArrivalPositionGroup.transform.position, Player.Position);
             Assert.True(area.InactiveBossInstance.activeSelf);
             Assert.IsType<NormalPlayingSubstate>(Substate);

@@ -55,7 +55,7 @@ namespace Game.Tests
             SituationRuntimeData key = galaxy.GridCells.Cells.Single(c => c.ContentType == SituationGameplayContentType.Key).CentralSituation;
             Assert.True(key.KeyContent.Single().activeInHierarchy);
             PortalBehaviour portal = galaxy.GridCells.Cells.Single(c => c.ContentType == SituationGameplayContentType.Portal).CentralSituation.GetComponentInChildren<PortalBehaviour>();
-            Assert.Equal("Purple", portal.NextBiomeID);
+            Assert.Equal("Green", portal.NextBiomeID);
             Assert.NotEqual(-1, portal.NextBiomeSeed);
 
             // Corridors between the cells of a sector, edges on the border, vertex situations with

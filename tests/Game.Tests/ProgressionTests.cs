@@ -29,7 +29,7 @@ namespace Game.Tests
         public void UnlocksResearchDialogsBiomesAbilitiesAndFlagsRaiseTheirEventsAndSurviveARestart()
         {
             GlobalProgressionManager progression = StartRun();
-            Assert.Equal(1, progression.Data.GetBiomeEnterCount("Biome1"));
+            Assert.Equal(1, progression.Data.GetBiomeEnterCount("Purple"));
             Assert.Equal(new[] { "Renegade", "Striker" }, progression.Data.UnlockedShipIDs);
             Assert.True(progression.IsResearched("WD_Blaster"));
             Assert.False(progression.IsResearched("WD_Charger"));
@@ -51,14 +51,14 @@ namespace Game.Tests
             progression.AddResearchPointsToWeaponPart("WC_Rapid");
             progression.UpdateSeenDialogID("LobbyWelcome");
             progression.UpdateSeenDialogID("LobbyWelcome");
-            progression.FinishGalaxyBiome("Biome1");
-            progression.FinishGalaxyBiome("Biome1");
+            progression.FinishGalaxyBiome("Purple");
+            progression.FinishGalaxyBiome("Purple");
             progression.AcquirePassiveAbility("Regeneration");
             Assert.True(progression.Data.AddProgressionFlag("MET_THE_CREW"));
             Assert.False(progression.Data.AddProgressionFlag("MET_THE_CREW"));
 
             Assert.Equal(new[] { "ship Bulwark 3", "pilot Rookie 3", "research WC_Rapid", "research WC_Rapid", "researched WC_Rapid",
-                "seen LobbyWelcome", "finish Biome1 1", "finish Biome1 2", "ability Regeneration 1" }, events);
+                "seen LobbyWelcome", "finish Purple 1", "finish Purple 2", "ability Regeneration 1" }, events);
             // The starting asset is copied, never changed.
             Assert.Equal(2, StartingGlobalProgression.Instance.Data.UnlockedShipIDs.Count);
             StandIn.Quit();
@@ -71,8 +71,8 @@ namespace Game.Tests
             Assert.True(loaded.IsResearched("WD_Charger")); // the unlocked ship's own weapon
             Assert.Equal(3, loaded.Data.WeaponProgressionData["WC_Rapid"].ResearchPoints);
             Assert.Contains("LobbyWelcome", loaded.Data.SeenDialogIDsHashset);
-            Assert.Equal(1, loaded.Data.GetBiomeEnterCount("Biome1"));
-            Assert.Equal(2, loaded.Data.GetBiomeEnterCount("Biome1_Finish"));
+            Assert.Equal(1, loaded.Data.GetBiomeEnterCount("Purple"));
+            Assert.Equal(2, loaded.Data.GetBiomeEnterCount("Purple_Finish"));
             Assert.Contains("Regeneration", loaded.Data.PassiveAbilitiesFoundHashset);
             Assert.True(loaded.Data.HasProgressionFlag("MET_THE_CREW"));
         }

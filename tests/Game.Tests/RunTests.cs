@@ -35,7 +35,7 @@ namespace Game.Tests
 
             Assert.True(RunManager.IsInRun);
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal("Biome1", GalaxyProgressRuntimeManager.Instance.CurrentGalaxyData.BiomeID);
+            Assert.Equal("Purple", GalaxyProgressRuntimeManager.Instance.CurrentGalaxyData.BiomeID);
             Assert.Equal(10, Utilities.Pool.Instance.transform.Cast<Transform>().Count(t => t.GetComponent<ProjectileBehaviour>() != null && !t.gameObject.activeSelf));
             PlayerData data = PlayerReferenceManager.Instance.GetPlayer(0);
             Assert.True(data.SessionData.IsKeyboardPlayer);
