@@ -113,7 +113,7 @@ public class ParticlePlexus3 : MonoBehaviour
 			{
 				_oldColorMode = ColorMode;
 
-				if (ColorMode == ParticlePlexusColorMode.ParticleCurrent)
+				if (ColorMode == ParticlePlexusColorMode.LineRenderer)
 				{
 					Color startColor = LineRendererPrefab.startColor;
 					Color endColor = LineRendererPrefab.endColor;

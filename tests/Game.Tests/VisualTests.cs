@@ -21,6 +21,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePlexusLinksNearParticlesInTheirColoursAndSwitchedToItsLineRendererModeTakesThePrefabsColours()
+        {
+            Start();
+            Run(5);
+            LineRenderer prefab = new GameObject("Line").AddComponent<LineRenderer>();
+            prefab.startColor = Color.red;
+            prefab.endColor = Color.blue;
+            ParticlePlexus3 plexus = Place<ParticlePlexus3>(p => { p.LineRendererPrefab = prefab; p.MaxDistance = 2f; p.GetComponent<ParticleSystem>().SetEmissionActive(false); }, typeof(ParticleSystem));
+            foreach (Vector3 position in new[] { Vector3.zero, Vector3.right })
+                plexus.GetComponent<ParticleSystem>().Emit(new ParticleSystem.EmitParams { position = position, velocity = Vector3.zero, startColor = Color.green }, 1);
+            Run(1);
+            LineRenderer line = plexus.GetComponentInChildren<LineRenderer>();
+            Assert.Equal(Color.green, line.startColor);
+
+            plexus.ColorMode = ParticlePlexusColorMode.LineRenderer;
+            Run(1);
+            Assert.Equal(Color.red, line.startColor);
+            Assert.Equal(Color.blue, line.endColor);
+        }
+
+        [Fact]
         public void TweensLinesTrailsParticlesAndRendererHelpersRunAndLandWhereTheySay()
         {
             Start();
