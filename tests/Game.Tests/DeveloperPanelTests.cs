@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The developer panel: GameplaySettings' password (D, E, V) then F11, from the menu or in a run; its hotkeys and tabs.</summary>
+    /// <summary>The developer panel: GameplaySettings' password (P, A, S, S, W, O, R, D) then F11, from the menu or in a run; its hotkeys and tabs.</summary>
     public class DeveloperPanelTests : CombatWorld
     {
         private const string ToMenu = "Space@30,";
@@ -15,10 +15,10 @@ namespace Game.Tests
         public void F11OpensThePanelOnlyAfterThePasswordAndAWrongKeyStartsItOver()
         {
             Start();
-            Run(60, ToMenu + "F11@40,D@45,E@47,X@49,V@51,F11@55");
+            Run(70, ToMenu + "F11@40,P@42,A@44,X@46,S@48,S@50,W@52,O@54,R@56,D@58,F11@62");
             Assert.Null(DeveloperOptions.RawInstance);
 
-            Run(20, "D@62,E@64,V@66,F11@70");
+            Run(30, "P@72,A@74,S@76,S@78,W@80,O@82,R@84,D@86,F11@90");
             DeveloperOptions options = Object.FindObjectOfType<DeveloperOptions>();
             Assert.NotNull(options);
             Assert.True(options.CanvasGameObject.activeSelf);
@@ -28,7 +28,7 @@ namespace Game.Tests
             FPSDisplay fps = options.GetComponentInChildren<FPSDisplay>();
             Assert.Equal("60.00", fps.Text.text);
 
-            Run(10, "F11@115,F12@117");
+            Run(10, "F11@135,F12@137");
             Assert.False(options.CanvasGameObject.activeSelf);
             Assert.False(fps.Counter.enabled);
             Assert.False(fps.Canvas.enabled);
@@ -38,10 +38,10 @@ namespace Game.Tests
         public void TheHotkeysAndTheTabsActionsWorkFromTheMenu()
         {
             Start();
-            Run(50, ToMenu + "D@40,E@42,V@44,F11@46");
+            Run(60, ToMenu + "P@40,A@42,S@44,S@46,W@48,O@50,R@52,D@54,F11@56");
             DeveloperOptions options = DeveloperOptions.Instance;
 
-            Run(10, "K@52,F9@54");
+            Run(10, "K@62,F9@64");
             Assert.False(RuntimeGameplaySettings.Instance.ShowGameplayUI);
             Assert.False(InfoDisplayManager.Instance.MainCanvas.enabled);
             Assert.Equal(32665, options.Canvas.sortingOrder);
@@ -75,7 +75,7 @@ namespace Game.Tests
         {
             PlayerInterface pad = StartRun(1);
             PlayerInterface keyboard = PlayerReferenceManager.Instance.GetPlayer(1).SessionData.Interface;
-            Run(10, "D@121,E@123,V@125,F11@127,I@129");
+            Run(20, "P@121,A@123,S@125,S@127,W@129,O@131,R@133,D@135,F11@137,I@139");
             DeveloperOptions options = DeveloperOptions.Instance;
             Assert.True(pad.PlayerEntity.IsInvulnerableOverride && keyboard.PlayerEntity.IsInvulnerableOverride);
 
