@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>AchievementDataManager's achievements armed at boot through the Steam stand-in, unlocked by their events in a run.</summary>
-    public class AchievementTests : World
+    public class AchievementTests : CombatWorld
     {
         [Fact]
         public void EachConditionKindUnlocksItsAchievementWhichSteamStoresAndARestartLeavesDisarmed()
@@ -14,12 +14,7 @@ namespace Game.Tests
             SteamStandIn.Reset(); // the stand-in Steam client outlives a world; a fresh one has every achievement locked
             List<string> stored = new List<string>();
             Callback<UserAchievementStored_t>.Create(a => stored.Add(a.m_rgchAchievementName));
-            Start("GameplayScene");
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            Run(119);
-            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
-            PlayerInterface player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface;
+            PlayerInterface player = StartRun();
             SteamAchievementManager steam = Assert.IsType<SteamAchievementManager>(AchievementsRuntimeManager.Instance.AchievementProvider);
 
             // Entering Purple from loading already unlocked its enter achievement, not yet the last biome's all-cleared one.
@@ -38,7 +33,7 @@ namespace Game.Tests
             progression.AddResearchPointsToWeaponPart("WC_Rapid", 10);
             // A drone registered in its sector and killed: no enemy left. What the pre-travel substate does when the portal
             // takes the players on, then the travel to the last biome, Green, with every earlier galaxy cleared.
-            GameObject drone = Object.Instantiate(Resources.Load<GameObject>("Enemies/Drone"), new Vector3(30, 0), Quaternion.identity);
+            GameObject drone = Place("Enemies/Drone", new Vector2(30, 0));
             Run(1);
             drone.GetComponent<EnemyInterface>().DestroyableStatEntity.Kill();
             Run(1);

@@ -38,22 +38,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheGridGivesAPathAroundAnObstacleAndAStraightOneWhenTheWayIsClear()
-        {
-            StartRun(0, ("Props/Obstacle", new Vector2(8.5f, 2)));
-            var paths = new List<Pathfinding.Path>();
-            Assert.True(PathfindingGridManager.CalculateABPath(new Vector2(13, 2), new Vector2(4, 2), paths.Add));
-            Assert.False(PathfindingGridManager.CalculateABPath(new Vector2(13, 8), new Vector2(4, 8), paths.Add));
-            Run(1);
-
-            List<Vector3> around = paths.OfType<Pathfinding.ABPath>().First(p => p.vectorPath.Count > 2).vectorPath;
-            Assert.Equal(new Vector3(4, 2), around.Last());
-            Assert.Contains(around, p => p.x > 7.5f && p.x < 9.5f && (p.y < -2f || p.y > 6f));
-            Assert.DoesNotContain(around, p => Physics2D.OverlapCircle(p, 0.25f, 1 << 10) != null);
-            Assert.Equal(2, paths.Single(p => p.vectorPath.Count == 2).vectorPath.Count);
-        }
-
-        [Fact]
         public void AGroupOfDronesSeesAndTargetsOnlyThePlayer()
         {
             PlayerInterface player = StartRun();

@@ -15,6 +15,7 @@ namespace UnityEngine
             PlayerLoop.Reset();
             AssetReader.Reset();
             Time.Reset();
+            Random.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
             Application.ResetEvents();

@@ -34,6 +34,9 @@ namespace UnityEngine
 
         public static void InitState(int seed) { s_State = MakeState(seed); }
 
+        /// <summary>Back to the fixed seed of a fresh start.</summary>
+        internal static void Reset() { s_State = MakeState(DefaultSeed); }
+
         public static State state { get { return s_State; } set { s_State = value; } }
 
         static uint NextUInt()
