@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// Event system input read from the game's actions instead of Unity's axes: UIMovement moves the
 /// selection, Accept submits and Cancel cancels, from the keyboard and every pad. While
-/// AcceptAnyInput is off only devices bound to players drive the menus. Moves repeat like the
-/// standalone module's: at once on a press, after repeatDelay, then inputActionsPerSecond.
+/// AcceptAnyInput is off only devices bound to players drive the menus. Moves repeat through the
+/// standalone module's SendMoveWhenDue.
 /// </summary>
 public class CustomInputModule : StandaloneInputModule
 {
@@ -29,10 +29,6 @@ public class CustomInputModule : StandaloneInputModule
     {
         get { return _lastGamepadSubmitPressed; }
     }
-
-    private float _prevActionTime;
-    private Vector2 _lastMoveVector;
-    private int _consecutiveMoveCount;
 
     public override void Process()
     {
@@ -64,41 +60,11 @@ public class CustomInputModule : StandaloneInputModule
 
     private bool SendActionMoveEvent()
     {
-        float time = Time.unscaledTime;
-        Vector2 move = ActionMoveVector();
-        if (move == Vector2.zero)
+        AxisEventData data = SendMoveWhenDue(ActionMoveVector(), ActionDown(ContextAction.UIMovement));
+        if (data == null) return false;
+        if (eventSystem.currentSelectedGameObject != null)
         {
-            _consecutiveMoveCount = 0;
-            return false;
-        }
-
-        bool similarDir = Vector2.Dot(move, _lastMoveVector) > 0f;
-        bool allow = ActionDown(ContextAction.UIMovement);
-        if (!allow)
-        {
-            if (similarDir && _consecutiveMoveCount == 1)
-                allow = time > _prevActionTime + repeatDelay;
-            else
-                allow = time > _prevActionTime + 1f / inputActionsPerSecond;
-        }
-        if (!allow) return false;
-
-        AxisEventData data = GetAxisEventData(move.x, move.y, 0.6f);
-        if (data.moveDir != MoveDirection.None)
-        {
-            ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.moveHandler);
-            if (!similarDir) _consecutiveMoveCount = 0;
-            _consecutiveMoveCount++;
-            _prevActionTime = time;
-            _lastMoveVector = move;
-            if (eventSystem.currentSelectedGameObject != null)
-            {
-                OnMoveEventUsed.Invoke();
-            }
-        }
-        else
-        {
-            _consecutiveMoveCount = 0;
+            OnMoveEventUsed.Invoke();
         }
         return data.used;
     }

@@ -64,20 +64,19 @@ namespace UnityEngine.EventSystems
         public virtual void UpdateModule() { }
         public virtual bool IsModuleSupported() { return true; }
 
-        protected static MoveDirection DetermineMoveDirection(float x, float y) { return DetermineMoveDirection(x, y, 0.6f); }
-        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
+        /// <summary>The larger axis of a move that is not zero.</summary>
+        protected static MoveDirection DetermineMoveDirection(float x, float y)
         {
-            if (new Vector2(x, y).sqrMagnitude < deadZone * deadZone) return MoveDirection.None;
             if (Mathf.Abs(x) > Mathf.Abs(y)) return x > 0f ? MoveDirection.Right : MoveDirection.Left;
             return y > 0f ? MoveDirection.Up : MoveDirection.Down;
         }
 
-        protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
+        protected virtual AxisEventData GetAxisEventData(float x, float y)
         {
             if (m_AxisEventData == null) m_AxisEventData = new AxisEventData(eventSystem);
             m_AxisEventData.Reset();
             m_AxisEventData.moveVector = new Vector2(x, y);
-            m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
+            m_AxisEventData.moveDir = DetermineMoveDirection(x, y);
             return m_AxisEventData;
         }
 
@@ -115,9 +114,8 @@ namespace UnityEngine.EventSystems
         [SerializeField] private float m_RepeatDelay = 0.5f;
         [SerializeField] private bool m_ForceModuleActive;
 
-        [NonSerialized] private float m_PrevActionTime;
-        [NonSerialized] private Vector2 m_LastMoveVector;
-        [NonSerialized] private int m_ConsecutiveMoveCount;
+        [NonSerialized] private bool m_MoveHeld;
+        [NonSerialized] private float m_NextMoveTime;
 
         public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
         public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
@@ -171,47 +169,33 @@ namespace UnityEngine.EventSystems
             return data.used;
         }
 
-        private Vector2 GetRawMoveVector()
+        protected virtual bool SendMoveEventToSelectedObject()
         {
             Vector2 move = new Vector2(input.GetAxisRaw(m_HorizontalAxis), input.GetAxisRaw(m_VerticalAxis));
-            if (input.GetButtonDown(m_HorizontalAxis)) move.x = move.x < 0f ? -1f : move.x > 0f ? 1f : 0f;
-            if (input.GetButtonDown(m_VerticalAxis)) move.y = move.y < 0f ? -1f : move.y > 0f ? 1f : 0f;
-            return move;
+            AxisEventData data = SendMoveWhenDue(move, input.GetButtonDown(m_HorizontalAxis) || input.GetButtonDown(m_VerticalAxis));
+            return data != null && data.used;
         }
 
         /// <summary>
-        /// Sends a move on a fresh press at once; while held in the same direction, the second move
-        /// waits repeatDelay and later ones 1/inputActionsPerSecond (unscaled time).
+        /// Sends the held move to the selected object when it is due: at once when pressed or newly
+        /// held, again after repeatDelay, then every 1/inputActionsPerSecond (unscaled time). A zero
+        /// move lets go. Returns the event sent, or null.
         /// </summary>
-        protected virtual bool SendMoveEventToSelectedObject()
+        protected AxisEventData SendMoveWhenDue(Vector2 move, bool pressed)
         {
-            float time = Time.unscaledTime;
-            Vector2 move = GetRawMoveVector();
-            if (Mathf.Approximately(move.x, 0f) && Mathf.Approximately(move.y, 0f))
+            if (move == Vector2.zero)
             {
-                m_ConsecutiveMoveCount = 0;
-                return false;
+                m_MoveHeld = false;
+                return null;
             }
-            bool allow = input.GetButtonDown(m_HorizontalAxis) || input.GetButtonDown(m_VerticalAxis);
-            bool similarDir = Vector2.Dot(move, m_LastMoveVector) > 0f;
-            if (!allow)
-            {
-                if (similarDir && m_ConsecutiveMoveCount == 1) allow = time > m_PrevActionTime + m_RepeatDelay;
-                else allow = time > m_PrevActionTime + 1f / m_InputActionsPerSecond;
-            }
-            if (!allow) return false;
-
-            AxisEventData data = GetAxisEventData(move.x, move.y, 0.6f);
-            if (data.moveDir != MoveDirection.None)
-            {
-                ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.moveHandler);
-                if (!similarDir) m_ConsecutiveMoveCount = 0;
-                m_ConsecutiveMoveCount++;
-                m_PrevActionTime = time;
-                m_LastMoveVector = move;
-            }
-            else m_ConsecutiveMoveCount = 0;
-            return data.used;
+            float now = Time.unscaledTime;
+            bool repeat = m_MoveHeld && !pressed;
+            if (repeat && now < m_NextMoveTime) return null;
+            AxisEventData data = GetAxisEventData(move.x, move.y);
+            ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.moveHandler);
+            m_NextMoveTime = now + (repeat ? 1f / m_InputActionsPerSecond : m_RepeatDelay);
+            m_MoveHeld = true;
+            return data;
         }
 
         protected virtual bool SendUpdateEventToSelectedObject()
