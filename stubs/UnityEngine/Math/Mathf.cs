@@ -107,42 +107,6 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-        // Critically damped spring (the Game Programming Gems 4 approximation), as Unity documents.
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-        { return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime); }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        { return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime); }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float goal = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float output = target + (change + temp) * decay;
-            if ((goal - current > 0f) == (output > goal))
-            {
-                output = goal;
-                currentVelocity = deltaTime > 0f ? (output - goal) / deltaTime : 0f;
-            }
-            return output;
-        }
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-        { return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime); }
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        { return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime); }
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
-
         public static bool Approximately(float a, float b)
         {
             return Math.Abs(b - a) < Max(1e-6f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -191,59 +155,6 @@ namespace UnityEngine
             if (value <= 0f) return 0f;
             if (value <= 0.0031308f) return value * 12.92f;
             return (float)(1.055 * Math.Pow(value, 1.0 / 2.4) - 0.055);
-        }
-
-        // Smooth deterministic 2D gradient noise, in 0..1.
-        static int[] s_Perm;
-        static int[] Perm
-        {
-            get
-            {
-                if (s_Perm != null) return s_Perm;
-                int[] p = new int[256];
-                for (int i = 0; i < 256; i++) p[i] = i;
-                uint state = 2463534242u;
-                for (int i = 255; i > 0; i--)
-                {
-                    state ^= state << 13; state ^= state >> 17; state ^= state << 5;
-                    int j = (int)(state % (uint)(i + 1));
-                    int tmp = p[i]; p[i] = p[j]; p[j] = tmp;
-                }
-                int[] perm = new int[512];
-                for (int i = 0; i < 512; i++) perm[i] = p[i & 255];
-                s_Perm = perm;
-                return perm;
-            }
-        }
-        static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-        static float Grad(int hash, float x, float y)
-        {
-            const float d = 0.70710678f;
-            switch (hash & 7)
-            {
-                case 0: return x;
-                case 1: return -x;
-                case 2: return y;
-                case 3: return -y;
-                case 4: return (x + y) * d;
-                case 5: return (-x + y) * d;
-                case 6: return (x - y) * d;
-                default: return (-x - y) * d;
-            }
-        }
-        public static float PerlinNoise(float x, float y)
-        {
-            int[] perm = Perm;
-            double fx = Math.Floor(x), fy = Math.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            float xf = (float)(x - fx), yf = (float)(y - fy);
-            float u = Fade(xf), v = Fade(yf);
-            int aa = perm[perm[xi] + yi], ab = perm[perm[xi] + yi + 1];
-            int ba = perm[perm[xi + 1] + yi], bb = perm[perm[xi + 1] + yi + 1];
-            float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
-            float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
-            float n = LerpUnclamped(x1, x2, v);
-            return Clamp01(0.5f + n * 0.70710678f);
         }
     }
 }
