@@ -1,4 +1,4 @@
-// Stand-in for Behavior Designer's standard tasks that trees are built from: Sequence, Selector, Parallel, Repeater, Inverter, ReturnFailure, Wait, Idle, HasReceivedEvent.
+// Stand-in for Behavior Designer's standard tasks that trees are built from: Sequence, Parallel, Repeater, Wait, Idle.
 using System;
 using UnityEngine;
 
@@ -12,19 +12,6 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override int CurrentChildIndex() { return currentChildIndex; }
         public override bool CanExecute() { return currentChildIndex < Children.Count && executionStatus != TaskStatus.Failure; }
-        public override void OnChildExecuted(TaskStatus childStatus) { currentChildIndex++; executionStatus = childStatus; }
-        public override void OnConditionalAbort(int childIndex) { currentChildIndex = childIndex; executionStatus = TaskStatus.Inactive; }
-        public override void OnEnd() { currentChildIndex = 0; executionStatus = TaskStatus.Inactive; }
-    }
-
-    [TaskDescription("Runs its children in order until one succeeds: succeeds then, fails when all fail.")]
-    public class Selector : Composite
-    {
-        private int currentChildIndex;
-        private TaskStatus executionStatus = TaskStatus.Inactive;
-
-        public override int CurrentChildIndex() { return currentChildIndex; }
-        public override bool CanExecute() { return currentChildIndex < Children.Count && executionStatus != TaskStatus.Success; }
         public override void OnChildExecuted(TaskStatus childStatus) { currentChildIndex++; executionStatus = childStatus; }
         public override void OnConditionalAbort(int childIndex) { currentChildIndex = childIndex; executionStatus = TaskStatus.Inactive; }
         public override void OnEnd() { currentChildIndex = 0; executionStatus = TaskStatus.Inactive; }
@@ -85,35 +72,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         public override void OnEnd() { executionCount = 0; executionStatus = TaskStatus.Inactive; }
     }
 
-    [TaskDescription("Runs its child once and turns success into failure and failure into success.")]
-    public class Inverter : Decorator
-    {
-        private TaskStatus executionStatus = TaskStatus.Inactive;
-
-        public override bool CanExecute() { return executionStatus == TaskStatus.Inactive || executionStatus == TaskStatus.Running; }
-        public override void OnChildExecuted(TaskStatus childStatus) { executionStatus = childStatus; }
-
-        public override TaskStatus Decorate(TaskStatus status)
-        {
-            if (status == TaskStatus.Success) return TaskStatus.Failure;
-            if (status == TaskStatus.Failure) return TaskStatus.Success;
-            return status;
-        }
-
-        public override void OnEnd() { executionStatus = TaskStatus.Inactive; }
-    }
-
-    [TaskDescription("Runs its child once and returns failure whatever the child returned.")]
-    public class ReturnFailure : Decorator
-    {
-        private TaskStatus executionStatus = TaskStatus.Inactive;
-
-        public override bool CanExecute() { return executionStatus == TaskStatus.Inactive || executionStatus == TaskStatus.Running; }
-        public override void OnChildExecuted(TaskStatus childStatus) { executionStatus = childStatus; }
-        public override TaskStatus Decorate(TaskStatus status) { return status == TaskStatus.Success ? TaskStatus.Failure : status; }
-        public override void OnEnd() { executionStatus = TaskStatus.Inactive; }
-    }
-
     [TaskDescription("Runs for waitTime seconds (game time), then succeeds. Paused time does not count.")]
     public class Wait : Action
     {
@@ -135,39 +93,5 @@ namespace BehaviorDesigner.Runtime.Tasks
     public class Idle : Action
     {
         public override TaskStatus OnUpdate() { return TaskStatus.Running; }
-    }
-
-    [TaskDescription("Succeeds once the event eventName has been sent to the tree (Behavior.SendEvent) since the task started listening.")]
-    public class HasReceivedEvent : Conditional
-    {
-        public SharedString eventName = "";
-        private bool eventReceived;
-        private bool registered;
-
-        public override void OnStart()
-        {
-            if (registered) return;
-            Owner.RegisterEvent(eventName.Value, ReceivedEvent);
-            registered = true;
-        }
-
-        public override TaskStatus OnUpdate() { return eventReceived ? TaskStatus.Success : TaskStatus.Failure; }
-
-        public override void OnEnd()
-        {
-            if (eventReceived) Unregister();
-            eventReceived = false;
-        }
-
-        public override void OnBehaviorComplete() { Unregister(); }
-
-        private void ReceivedEvent() { eventReceived = true; }
-
-        private void Unregister()
-        {
-            if (!registered) return;
-            Owner.UnregisterEvent(eventName.Value, ReceivedEvent);
-            registered = false;
-        }
     }
 }

@@ -1,12 +1,9 @@
 // Stand-in for the Steam client via Steamworks.NET (SteamAPI, SteamUserStats, SteamUtils, SteamUser, SteamFriends): in-memory stats, callbacks on RunCallbacks.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Steamworks
 {
-	public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
-
 	/// <summary>
 	/// Stand-in only: the in-memory Steam client. Reset() (for tests and the Host) clears every stat,
 	/// achievement, queued callback and registration and shuts the API down.
@@ -93,21 +90,7 @@ namespace Steamworks
 		{
 			if (SteamStandIn.Initialized) SteamStandIn.Deliver();
 		}
-
-		/// <summary>The stand-in is always started "through Steam", so no restart is needed.</summary>
-		public static bool RestartAppIfNecessary(AppId_t unOwnAppID) { return false; }
-
-		public static bool IsSteamRunning() { return true; }
 	}
-
-	public static class SteamClient
-	{
-		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { }
-	}
-
-	/// <summary>The struct-packing and DLL checks of a Steam bootstrap; the stand-in has no native library, so both pass.</summary>
-	public static class Packsize { public static bool Test() { return true; } }
-	public static class DllCheck { public static bool Test() { return true; } }
 
 	public static class SteamUtils
 	{
@@ -117,7 +100,6 @@ namespace Steamworks
 	public static class SteamUser
 	{
 		public static CSteamID GetSteamID() { return new CSteamID(SteamStandIn.UserSteamId); }
-		public static bool BLoggedOn() { return SteamStandIn.Initialized; }
 	}
 
 	public static class SteamFriends
@@ -206,14 +188,6 @@ namespace Steamworks
 				SteamStandIn.Achievements[pchName] = true;
 				if (!SteamStandIn.NewlyAchieved.Contains(pchName)) SteamStandIn.NewlyAchieved.Add(pchName);
 			}
-			return true;
-		}
-
-		public static bool ClearAchievement(string pchName)
-		{
-			if (!Ready || pchName == null) return false;
-			SteamStandIn.Achievements[pchName] = false;
-			SteamStandIn.NewlyAchieved.Remove(pchName);
 			return true;
 		}
 
