@@ -49,22 +49,14 @@ namespace BehaviorDesigner.Runtime
         private enum State { Inactive, Running, Paused }
 
         [SerializeField] private bool startWhenEnabled = true;
-        [SerializeField] private bool pauseWhenDisabled;
-        [SerializeField] private bool restartWhenComplete;
-        [SerializeField] private bool resetValuesOnRestart;
         [SerializeField] private ExternalBehavior externalBehavior;
 
         private ExternalBehavior _tree;
         private TreeRunner _runner;
         private State _state;
         private bool _startCalled;
-        private Dictionary<string, object> _resetValues;
-        private Dictionary<string, List<System.Action>> _events;
 
         public bool StartWhenEnabled { get { return startWhenEnabled; } set { startWhenEnabled = value; } }
-        public bool PauseWhenDisabled { get { return pauseWhenDisabled; } set { pauseWhenDisabled = value; } }
-        public bool RestartWhenComplete { get { return restartWhenComplete; } set { restartWhenComplete = value; } }
-        public bool ResetValuesOnRestart { get { return resetValuesOnRestart; } set { resetValuesOnRestart = value; } }
 
         /// <summary>This agent's own copy of the external tree (its variables are the ones the tasks use).</summary>
         public ExternalBehavior ExternalBehavior { get { return Load() ? _tree : externalBehavior; } }
@@ -76,7 +68,6 @@ namespace BehaviorDesigner.Runtime
             if (externalBehavior == null) return false;
             _tree = TreeRunner.Instantiate(externalBehavior);
             _runner = new TreeRunner(this, _tree);
-            SaveResetValues();
             return true;
         }
 
@@ -93,14 +84,8 @@ namespace BehaviorDesigner.Runtime
             if (!existed) _runner.Bind();
         }
 
-        /// <summary>Remembers the current variable values; a restart with ResetValuesOnRestart puts them back.</summary>
-        public void SaveResetValues()
-        {
-            if (!Load()) return;
-            _resetValues = new Dictionary<string, object>();
-            foreach (SharedVariable v in _tree.Variables)
-                if (v != null && !string.IsNullOrEmpty(v.Name)) _resetValues[v.Name] = v.GetValue();
-        }
+        /// <summary>Loads the tree; no tree restarts when complete, so no values are kept to put back.</summary>
+        public void SaveResetValues() { Load(); }
 
         public void EnableBehavior()
         {
@@ -133,26 +118,8 @@ namespace BehaviorDesigner.Runtime
             _runner.Stop();
         }
 
-        public void SendEvent(string name)
-        {
-            List<System.Action> handlers;
-            if (_events == null || !_events.TryGetValue(name, out handlers)) return;
-            foreach (System.Action h in handlers.ToArray()) h();
-        }
-
-        public void RegisterEvent(string name, System.Action handler)
-        {
-            if (_events == null) _events = new Dictionary<string, List<System.Action>>();
-            List<System.Action> handlers;
-            if (!_events.TryGetValue(name, out handlers)) _events[name] = handlers = new List<System.Action>();
-            handlers.Add(handler);
-        }
-
-        public void UnregisterEvent(string name, System.Action handler)
-        {
-            List<System.Action> handlers;
-            if (_events != null && _events.TryGetValue(name, out handlers)) handlers.Remove(handler);
-        }
+        /// <summary>No task of the trees listens for events, so an event reaches nothing.</summary>
+        public void SendEvent(string name) { }
 
         public void Start()
         {
@@ -168,7 +135,7 @@ namespace BehaviorDesigner.Runtime
 
         public void OnDisable()
         {
-            DisableBehavior(pauseWhenDisabled);
+            DisableBehavior();
         }
 
         public void OnDestroy()
@@ -177,27 +144,14 @@ namespace BehaviorDesigner.Runtime
             if (_tree != null) Destroy(_tree);
         }
 
-        /// <summary>One step of the tree per frame; a finished tree restarts or completes.</summary>
+        /// <summary>One step of the tree per frame; a finished tree completes.</summary>
         private void Update()
         {
             if (_state != State.Running) return;
             TaskStatus status = _runner.Tick();
             if (status == TaskStatus.Running || _state != State.Running) return;
-            if (restartWhenComplete)
-            {
-                if (resetValuesOnRestart && _resetValues != null)
-                    foreach (KeyValuePair<string, object> kv in _resetValues)
-                    {
-                        SharedVariable v = _tree.GetVariable(kv.Key);
-                        if (v != null) v.SetValue(kv.Value);
-                    }
-                _runner.Restart();
-            }
-            else
-            {
-                _state = State.Inactive;
-                _runner.Complete();
-            }
+            _state = State.Inactive;
+            _runner.Complete();
         }
     }
 

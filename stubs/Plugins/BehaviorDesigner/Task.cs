@@ -38,7 +38,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         public virtual TaskStatus OnUpdate() { return TaskStatus.Success; }
         public virtual void OnEnd() { }
         public virtual void OnPause(bool paused) { }
-        public virtual void OnBehaviorRestart() { }
         public virtual void OnBehaviorComplete() { }
         public virtual void OnReset() { }
         public virtual void OnDrawGizmos() { }

@@ -153,7 +153,6 @@ namespace BehaviorDesigner.Runtime
 
         internal void Awake() { foreach (Task t in _all) t.OnAwake(); }
         internal void Pause(bool paused) { foreach (Task t in _all) t.OnPause(paused); }
-        internal void Restart() { foreach (Task t in _all) t.OnBehaviorRestart(); }
         internal void Complete() { foreach (Task t in _all) t.OnBehaviorComplete(); }
 
         internal void Stop()

@@ -16,7 +16,6 @@ namespace Pathfinding
     public class GridNode : GraphNode
     {
         internal GridGraph graph;
-        public int NodeInGridIndex { get { return NodeIndex; } }
         public int XCoordinateInGrid { get; internal set; }
         public int ZCoordinateInGrid { get; internal set; }
     }

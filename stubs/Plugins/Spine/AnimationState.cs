@@ -221,20 +221,6 @@ namespace Spine
 		/// <summary>The entry this one replaced, while that one's Interrupt and End run.</summary>
 		public TrackEntry Previous { get; internal set; }
 
-		/// <summary>The animation time for the track time: wrapped when looping, held at the end otherwise.</summary>
-		public float AnimationTime
-		{
-			get
-			{
-				float duration = AnimationEnd - AnimationStart;
-				if (Loop) return duration <= 0f ? AnimationStart : AnimationStart + TrackTime % duration;
-				return Math.Min(TrackTime + AnimationStart, AnimationEnd);
-			}
-		}
-
-		/// <summary>True once at least one loop of the animation has been completed.</summary>
-		public bool IsComplete { get { return TrackTime >= AnimationEnd - AnimationStart; } }
-
 		internal void RaiseStart() { if (Start != null) Start(this); }
 		internal void RaiseInterrupt() { if (Interrupt != null) Interrupt(this); }
 		internal void RaiseEnd() { if (End != null) End(this); }

@@ -6,9 +6,6 @@ namespace Spine
 	public class AtlasPage
 	{
 		public string name;
-		public TextureWrap uWrap;
-		public TextureWrap vWrap;
-		public object rendererObject;
 		public int width, height;
 	}
 }

@@ -60,12 +60,6 @@ namespace Spine
 			return null;
 		}
 
-		public int FindBoneIndex(string boneName)
-		{
-			BoneData b = FindBone(boneName);
-			return b == null ? -1 : b.Index;
-		}
-
 		public Animation FindAnimation(string animationName)
 		{
 			if (animationName == null) throw new ArgumentNullException("animationName");
@@ -146,7 +140,6 @@ namespace Spine
 	{
 		public SkeletonData Data { get; private set; }
 		public ExposedList<Bone> Bones { get; private set; }
-		public Bone RootBone { get { return Bones.Count == 0 ? null : Bones.Items[0]; } }
 		public float X { get; set; }
 		public float Y { get; set; }
 		public float ScaleX { get; set; } = 1f;
@@ -175,12 +168,6 @@ namespace Spine
 			for (int i = 0; i < Bones.Count; i++)
 				if (Bones.Items[i].Data.Name == boneName) return Bones.Items[i];
 			return null;
-		}
-
-		public int FindBoneIndex(string boneName)
-		{
-			Bone b = FindBone(boneName);
-			return b == null ? -1 : b.Data.Index;
 		}
 
 		public void SetToSetupPose() { SetBonesToSetupPose(); }

@@ -18,8 +18,6 @@ namespace Steamworks
 			Register(func);
 		}
 
-		public bool IsRegistered { get { return m_bRegistered; } }
-
 		/// <summary>Replaces the handler and (re)registers this callback.</summary>
 		public void Register(DispatchDelegate func)
 		{

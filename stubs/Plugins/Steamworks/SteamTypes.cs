@@ -22,7 +22,6 @@ namespace Steamworks
 
 	public struct CSteamID : IEquatable<CSteamID>
 	{
-		public static readonly CSteamID Nil = new CSteamID(0ul);
 		public ulong m_SteamID;
 
 		public CSteamID(ulong ulSteamID) { m_SteamID = ulSteamID; }
@@ -46,7 +45,6 @@ namespace Steamworks
 		public CGameID(ulong GameID) { m_GameID = GameID; }
 		public CGameID(AppId_t nAppID) { m_GameID = nAppID.m_AppId & 0xFFFFFFul; }
 
-		public AppId_t AppID() { return new AppId_t((uint)(m_GameID & 0xFFFFFFul)); }
 		public bool IsValid() { return m_GameID != 0ul; }
 		public static explicit operator CGameID(ulong value) { return new CGameID(value); }
 		public static explicit operator ulong(CGameID that) { return that.m_GameID; }
@@ -89,7 +87,6 @@ namespace Steamworks
 	public struct UserAchievementStored_t
 	{
 		public ulong m_nGameID;
-		public bool m_bGroupAchievement;
 		public string m_rgchAchievementName;
 		public uint m_nCurProgress;
 		public uint m_nMaxProgress;

@@ -18,25 +18,6 @@ namespace Spine.Unity
 
 		public AnimationState AnimationState { get { return state; } }
 
-		/// <summary>The animation on track 0; setting it starts that animation (looping as loop says), an empty name clears the track.</summary>
-		public string AnimationName
-		{
-			get
-			{
-				if (!valid) return _animationName;
-				TrackEntry entry = state.GetCurrent(0);
-				return entry == null ? null : entry.Animation.Name;
-			}
-			set
-			{
-				if (_animationName == value && valid && state.GetCurrent(0) != null) return;
-				_animationName = value;
-				if (!valid) return;
-				if (string.IsNullOrEmpty(value)) state.ClearTrack(0);
-				else state.SetAnimation(0, value, loop);
-			}
-		}
-
 		public override void ClearState()
 		{
 			base.ClearState();
