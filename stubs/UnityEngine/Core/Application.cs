@@ -6,9 +6,6 @@ using System.IO;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32 }
-    public enum SystemLanguage { English = 10, Unknown = 43 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public static class Application
     {
@@ -19,18 +16,9 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static bool isFocused { get; internal set; } = true;
-        public static bool isMobilePlatform { get { return false; } }
         public static bool isConsolePlatform { get { return false; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static string version { get; internal set; } = "1.0";
-        public static string productName { get { return "Game"; } }
-        public static string companyName { get { return "DefaultCompany"; } }
-        public static string unityVersion { get { return "2018.4.0f1"; } }
         public static string identifier { get { return "com.DefaultCompany.Game"; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
         public static RuntimePlatform platform
         {
             get
@@ -41,7 +29,6 @@ namespace UnityEngine
             }
         }
         public static string persistentDataPath { get { Directory.CreateDirectory(DataFolder); return DataFolder; } }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Game_Data"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
@@ -60,8 +47,6 @@ namespace UnityEngine
             PlayerLoop.QuitRequested = true;
             quitting?.Invoke();
         }
-
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
         internal static void ResetEvents() { logMessageReceived = null; quitting = null; isFocused = true; }
     }

@@ -8,9 +8,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
-        public static bool developerConsoleVisible { get; set; }
-
         internal static int ErrorCount, ExceptionCount, WarningCount;
 
         internal static void Write(LogType type, string message, string stackTrace = "")
@@ -52,7 +49,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
 
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }

@@ -58,12 +58,6 @@ namespace UnityEngine.Events
         protected void AddDelegate(Delegate d) { _listeners.Add(d); }
         protected void RemoveDelegate(Delegate d) { int i = _listeners.LastIndexOf(d); if (i >= 0) _listeners.RemoveAt(i); }
         public void RemoveAllListeners() { _listeners.Clear(); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        protected void InvokeAll(params object[] args)
-        {
-            InvokePersistent(args);
-            foreach (Delegate d in _listeners.ToArray()) d.DynamicInvoke(args);
-        }
     }
 
     [Serializable]

@@ -109,7 +109,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return ComponentList.FirstOrDefault(c => Matches(c, type)); }
         public T GetComponent<T>() { object c = GetComponent(typeof(T)); return c == null ? default(T) : (T)c; }
         public Component GetComponent(string type) { return ComponentList.FirstOrDefault(c => !IsNull(c) && c.GetType().Name == type); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public Component[] GetComponents(Type type) { return ComponentList.Where(c => Matches(c, type)).ToArray(); }
         public T[] GetComponents<T>() { return ComponentList.Where(c => Matches(c, typeof(T))).Cast<T>().ToArray(); }
@@ -176,14 +175,9 @@ namespace UnityEngine
             }
             return PlayerLoop.GameObjects.FirstOrDefault(g => g.InScene && g.activeInHierarchy && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return PlayerLoop.GameObjects.FirstOrDefault(g => g.InScene && g.activeInHierarchy && g._tag == tag);
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return PlayerLoop.GameObjects.Where(g => g.InScene && g.activeInHierarchy && g._tag == tag).ToArray();
         }
 
         // ---- Messages -------------------------------------------------------------------------
@@ -195,12 +189,6 @@ namespace UnityEngine
         {
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (GameObject g in SelfAndAncestors(false).ToList()) any |= Messages.Send(g, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }

@@ -37,13 +37,9 @@ namespace UnityEngine
         internal static Vector2 Scroll;
 
         public static Vector3 mousePosition { get { return MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return Scroll; } }
         public static bool mousePresent { get { return true; } }
         public static string inputString { get; private set; } = "";
-        public static bool anyKey { get { return !_suppressed && _now.Count > 0; } }
         public static bool anyKeyDown { get { return !_suppressed && _now.Any(k => !_before.Contains(k)); } }
-        public static bool simulateMouseWithTouches { get; set; }
-        public static int touchCount { get { return 0; } }
 
         internal static void Reset()
         {

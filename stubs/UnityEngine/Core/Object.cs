@@ -6,15 +6,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         private static int _nextId;
         [NonSerialized] internal int _instanceId = ++_nextId;
         [NonSerialized] internal bool _destroyed;
         [NonSerialized] private string _name;
-        [NonSerialized] public HideFlags hideFlags;
 
         public virtual string name { get { return _name ?? ""; } set { _name = value; } }
 
@@ -72,7 +69,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             PlayerLoop.DestroyNow(obj);
         }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -88,22 +84,21 @@ namespace UnityEngine
 
         // ---- Find -----------------------------------------------------------------------------
 
-        internal static IEnumerable<Object> AllLiveObjects(Type type, bool includeInactive)
+        internal static IEnumerable<Object> AllLiveObjects(Type type)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return PlayerLoop.ScriptableObjects.Where(o => !IsNull(o) && type.IsInstanceOfType(o)).Cast<Object>();
             if (type == typeof(GameObject))
-                return PlayerLoop.GameObjects.Where(g => !IsNull(g) && (includeInactive || g.activeInHierarchy)).Cast<Object>();
-            return PlayerLoop.GameObjects.Where(g => !IsNull(g) && (includeInactive || g.activeInHierarchy))
+                return PlayerLoop.GameObjects.Where(g => !IsNull(g) && g.activeInHierarchy).Cast<Object>();
+            return PlayerLoop.GameObjects.Where(g => !IsNull(g) && g.activeInHierarchy)
                 .SelectMany(g => g.ComponentList)
                 .Where(c => !IsNull(c) && type.IsInstanceOfType(c))
                 .Cast<Object>();
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type) { return AllLiveObjects(type, false).FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return AllLiveObjects(typeof(T), false).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return AllLiveObjects(type, false).ToArray(); }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return AllLiveObjects(typeof(T), true).Cast<T>().ToArray(); }
+        public static Object FindObjectOfType(Type type) { return AllLiveObjects(type).FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return AllLiveObjects(typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] FindObjectsOfType(Type type) { return AllLiveObjects(type).ToArray(); }
     }
 }

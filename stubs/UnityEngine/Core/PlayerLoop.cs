@@ -32,7 +32,7 @@ namespace UnityEngine
         /// <summary>Engine modules' static state to clear when the world is reset; registered once per process.</summary>
         internal static readonly List<Action> OnReset = new List<Action>();
 
-        private class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; public float Rate; }
+        private class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; }
 
         internal static void Reset()
         {
@@ -164,8 +164,6 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<MonoBehaviour> LiveBehaviours { get { return _live.OfType<MonoBehaviour>().Where(m => m._live && !m._destroyed); } }
-
         // ---- The frame ------------------------------------------------------------------------
 
         internal static void Step()
@@ -201,17 +199,13 @@ namespace UnityEngine
 
         // ---- Invoke ---------------------------------------------------------------------------
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time)
         {
-            _invokes.Add(new InvokeEntry { Target = mb, Method = method, Time = Time.time + time, Rate = rate });
+            _invokes.Add(new InvokeEntry { Target = mb, Method = method, Time = Time.time + time });
         }
         internal static void CancelInvoke(MonoBehaviour mb, string method)
         {
             _invokes.RemoveAll(e => e.Target == mb && (method == null || e.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return _invokes.Any(e => ReferenceEquals(e.Target, mb) && (method == null || e.Method == method));
         }
         private static void RunInvokes()
         {
@@ -219,7 +213,7 @@ namespace UnityEngine
             {
                 if (Object.IsNull(e.Target)) { _invokes.Remove(e); continue; }
                 if (Time.time + 1e-5f < e.Time) continue;
-                if (e.Rate > 0f) e.Time += e.Rate; else _invokes.Remove(e);
+                _invokes.Remove(e);
                 MethodInfo m = Messages.Find(e.Target.GetType(), e.Method);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + e.Target.GetType().Name + "." + e.Method + " couldn't be called.");
                 else Messages.Call(e.Target, m, null);

@@ -7,11 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : System.Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         private static Dictionary<string, object> _values;
@@ -31,7 +26,7 @@ namespace UnityEngine
                             {
                                 string type = p.Value.GetProperty("type").GetString();
                                 JsonElement v = p.Value.GetProperty("value");
-                                _values[p.Name] = type == "int" ? (object)v.GetInt32() : type == "float" ? (object)v.GetSingle() : v.GetString();
+                                _values[p.Name] = type == "float" ? (object)v.GetSingle() : v.GetString();
                             }
                     }
                 }
@@ -41,11 +36,8 @@ namespace UnityEngine
 
         internal static void Reset() { _values = null; }
 
-        public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
@@ -64,8 +56,7 @@ namespace UnityEngine
                 foreach (KeyValuePair<string, object> kv in _values)
                 {
                     w.WriteStartObject(kv.Key);
-                    if (kv.Value is int i) { w.WriteString("type", "int"); w.WriteNumber("value", i); }
-                    else if (kv.Value is float f) { w.WriteString("type", "float"); w.WriteNumber("value", f); }
+                    if (kv.Value is float f) { w.WriteString("type", "float"); w.WriteNumber("value", f); }
                     else { w.WriteString("type", "string"); w.WriteString("value", (string)kv.Value); }
                     w.WriteEndObject();
                 }

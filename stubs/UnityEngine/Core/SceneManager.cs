@@ -76,16 +76,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount { get { return _loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return _buildScenes.Count; } }
         public static Scene GetActiveScene() { return new Scene(_active); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = GetActiveScene();
-            _active = scene.handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) { return new Scene(_loaded[index].Handle); }
         public static Scene GetSceneByName(string name)
         {
@@ -97,7 +88,6 @@ namespace UnityEngine.SceneManagement
             SceneData d = _loaded.FirstOrDefault(s => s.BuildIndex == buildIndex);
             return new Scene(d == null ? 0 : d.Handle);
         }
-        public static Scene CreateScene(string sceneName) { return new Scene(Create(sceneName).Handle); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
@@ -146,7 +136,6 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static void RootsChanged(GameObject go) { }
-        internal static int RootIndex(GameObject go) { return Array.IndexOf(go.scene.GetRootGameObjects(), go); }
 
         private static void Unload(SceneData d)
         {
@@ -179,11 +168,7 @@ namespace UnityEngine.SceneManagement
                 foreach (SceneData d in _loaded.ToList()) Unload(d);
             SceneData data = Create(op.Name);
             Scene scene = new Scene(data.Handle);
-            if (op.Mode == LoadSceneMode.Single)
-            {
-                _active = data.Handle;
-                Time.LevelLoadTime = Time.time;
-            }
+            if (op.Mode == LoadSceneMode.Single) _active = data.Handle;
             Populate?.Invoke(scene, op.Mode);
             sceneLoaded?.Invoke(scene, op.Mode);
             if (op.Mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);

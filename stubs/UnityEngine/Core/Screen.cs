@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         public static int width { get { return 1920; } }
         public static int height { get { return 1080; } }
-        public static float dpi { get { return 96f; } }
-        public static bool fullScreen { get; set; } = true;
     }
 
     public static class SystemInfo
@@ -28,9 +26,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int _level;
         public static string[] names { get { return new[] { "Default" }; } }
-        public static int GetQualityLevel() { return _level; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { _level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static int GetQualityLevel() { return 0; }
     }
 }

@@ -25,7 +25,5 @@ namespace UnityEngine
             PlayerLoop.Call(this, "Awake");
             PlayerLoop.Call(this, "OnEnable");
         }
-
-        public void SetDirty() { }
     }
 }

@@ -11,22 +11,16 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedTime { get; internal set; }
-        public static float fixedUnscaledTime { get { return fixedTime; } }
-        public static float timeSinceLevelLoad { get { return time - LevelLoadTime; } }
-        internal static float LevelLoadTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float deltaTime { get { return PlayerLoop.InFixedStep ? _fixedDeltaTime : _deltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float unscaledDeltaTime { get { return PlayerLoop.FrameTime; } }
         public static float fixedDeltaTime { get { return _fixedDeltaTime; } set { _fixedDeltaTime = value; } }
-        public static float fixedUnscaledDeltaTime { get { return _fixedDeltaTime; } }
-        public static bool inFixedTimeStep { get { return PlayerLoop.InFixedStep; } }
 
         internal static void Reset()
         {
-            time = unscaledTime = realtimeSinceStartup = fixedTime = LevelLoadTime = 0f;
+            time = unscaledTime = realtimeSinceStartup = fixedTime = 0f;
             _deltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;

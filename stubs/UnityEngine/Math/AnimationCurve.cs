@@ -57,8 +57,6 @@ namespace UnityEngine
         }
         public int length { get { return m_Keys.Length; } }
         public Keyframe this[int index] { get { return m_Keys[index]; } }
-        public WrapMode preWrapMode { get { return m_PreWrapMode; } set { m_PreWrapMode = value; } }
-        public WrapMode postWrapMode { get { return m_PostWrapMode; } set { m_PostWrapMode = value; } }
 
         static void SortByTime(Keyframe[] k)
         {
@@ -140,15 +138,6 @@ namespace UnityEngine
             m_Keys[index] = k;
         }
         // Replaces the key at index and returns its new index; a time already taken keeps the old key's time.
-        public int MoveKey(int index, Keyframe key)
-        {
-            if (index < 0 || index >= m_Keys.Length) throw new ArgumentException("Index out of bounds.");
-            Keyframe old = m_Keys[index];
-            RemoveKey(index);
-            int at = AddKey(key);
-            if (at < 0) { key.time = old.time; at = AddKey(key); }
-            return at;
-        }
         public void RemoveKey(int index)
         {
             if (index < 0 || index >= m_Keys.Length) throw new ArgumentException("Index out of bounds.");
@@ -156,7 +145,6 @@ namespace UnityEngine
             list.RemoveAt(index);
             m_Keys = list.ToArray();
         }
-        public void ClearKeys() { m_Keys = new Keyframe[0]; }
         public void CopyFrom(AnimationCurve other)
         {
             m_Keys = (Keyframe[])other.m_Keys.Clone();
