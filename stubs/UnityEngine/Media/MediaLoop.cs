@@ -1,5 +1,5 @@
-// Stand-in for the engine's audio, animation and movie update: advances playing AudioSources,
-// Animators and MovieTextures once a frame after LateUpdate; nothing is heard or shown.
+// Stand-in for the engine's audio and movie update: advances playing AudioSources and MovieTextures
+// once a frame after LateUpdate; nothing is heard or shown.
 using System;
 using System.Collections.Generic;
 
@@ -8,13 +8,12 @@ namespace UnityEngine
     internal static class MediaLoop
     {
         internal static readonly List<AudioSource> Sources = new List<AudioSource>();
-        internal static readonly List<Animator> Animators = new List<Animator>();
         internal static readonly List<MovieTexture> Movies = new List<MovieTexture>();
 
         static MediaLoop()
         {
             PlayerLoop.AfterLateUpdate.Add(Advance);
-            PlayerLoop.OnReset.Add(() => { Sources.Clear(); Animators.Clear(); Movies.Clear(); });
+            PlayerLoop.OnReset.Add(() => { Sources.Clear(); Movies.Clear(); });
         }
 
         /// <summary>Touching this runs the static constructor, which registers the hooks once per process.</summary>
@@ -23,7 +22,6 @@ namespace UnityEngine
         private static void Advance()
         {
             foreach (AudioSource s in Sources.ToArray()) s.Advance(Time.unscaledDeltaTime);
-            foreach (Animator a in Animators.ToArray()) a.Advance();
             foreach (MovieTexture m in Movies.ToArray()) m.Advance(Time.unscaledDeltaTime);
         }
     }

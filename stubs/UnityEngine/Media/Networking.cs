@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Networking namespace: one game file imports it but uses none of its types.
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest { }
+    internal static class NamespaceAnchor { }
 }

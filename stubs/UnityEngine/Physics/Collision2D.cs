@@ -18,14 +18,13 @@ namespace UnityEngine
     public class Collision2D
     {
         internal Collider2D m_Collider, m_OtherCollider;
-        internal Rigidbody2D m_Rigidbody, m_OtherRigidbody;
+        internal Rigidbody2D m_Rigidbody;
         internal ContactPoint2D[] m_Contacts;
         internal Vector2 m_RelativeVelocity;
 
         public Collider2D collider { get { return m_Collider; } }
         public Collider2D otherCollider { get { return m_OtherCollider; } }
         public Rigidbody2D rigidbody { get { return m_Rigidbody; } }
-        public Rigidbody2D otherRigidbody { get { return m_OtherRigidbody; } }
         /// <summary>The incoming object: its rigidbody's object when it has one, else its collider's.</summary>
         public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider != null ? m_Collider.gameObject : null; } }
         public Transform transform { get { GameObject g = gameObject; return g != null ? g.transform : null; } }

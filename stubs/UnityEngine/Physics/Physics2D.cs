@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics2D queries (raycasts, circle casts, overlaps), its settings and the layer collision matrix, and RaycastHit2D.
+// Stand-in for Unity's Physics2D queries (raycasts, circle casts, overlaps) and its settings (every layer collides with every other), and RaycastHit2D.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,34 +47,13 @@ namespace UnityEngine
 
         // ---- Layer collision matrix -----------------------------------------------------------
 
-        private static readonly int[] _layerMasks = NewMatrix();
-        private static int[] NewMatrix() { int[] m = new int[32]; for (int i = 0; i < 32; i++) m[i] = AllLayers; return m; }
-
         private static void CheckLayer(int layer)
         {
             if (layer < 0 || layer > 31) throw new ArgumentOutOfRangeException("layer", "Layer numbers must be between 0 and 31.");
         }
 
-        /// <summary>The layers that the given layer collides with.</summary>
-        public static int GetLayerCollisionMask(int layer) { CheckLayer(layer); return _layerMasks[layer]; }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-        {
-            CheckLayer(layer1); CheckLayer(layer2);
-            if (ignore) { _layerMasks[layer1] &= ~(1 << layer2); _layerMasks[layer2] &= ~(1 << layer1); }
-            else { _layerMasks[layer1] |= 1 << layer2; _layerMasks[layer2] |= 1 << layer1; }
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            CheckLayer(layer1); CheckLayer(layer2);
-            return (_layerMasks[layer1] & (1 << layer2)) == 0;
-        }
-
-        internal static bool LayersCollide(int layer1, int layer2)
-        {
-            return layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31 || (_layerMasks[layer1] & (1 << layer2)) != 0;
-        }
+        /// <summary>The layers that the given layer collides with: all of them, as no layer pair is ignored.</summary>
+        public static int GetLayerCollisionMask(int layer) { CheckLayer(layer); return AllLayers; }
 
         // ---- Casts ----------------------------------------------------------------------------
 

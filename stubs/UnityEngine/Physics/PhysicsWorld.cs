@@ -153,7 +153,6 @@ namespace UnityEngine
                     if (sb.Min.x > sa.Max.x) break;
                     if (!Moving(ba) && !Moving(bb)) continue;
                     if (ba != null && ReferenceEquals(ba, bb)) continue;
-                    if (!Physics2D.LayersCollide(a.gameObject.layer, b.gameObject.layer)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && !(ba != null && ba.bodyType == RigidbodyType2D.Dynamic) && !(bb != null && bb.bodyType == RigidbodyType2D.Dynamic)) continue;
                     if (!Shape2D.Overlaps(sa, sb)) continue;
@@ -208,7 +207,6 @@ namespace UnityEngine
                 m_Collider = other,
                 m_OtherCollider = self,
                 m_Rigidbody = otherBody,
-                m_OtherRigidbody = selfBody,
                 m_RelativeVelocity = VelocityOf(selfBody) - VelocityOf(otherBody),
                 m_Contacts = new ContactPoint2D[0]
             };

@@ -36,12 +36,6 @@ namespace UnityEngine
         [NonSerialized] private float? _moveRotation;
         [NonSerialized] internal int _worldIndex = -1;
 
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
         /// <summary>The set mass, or with useAutoMass the attached colliders' density times area.</summary>
         public float mass
         {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's CullingGroup, BoundingSphere and CullingGroupEvent: each frame after LateUpdate the
-// spheres are tested against the target camera's view and distance bands, and onStateChanged is raised
-// for every sphere whose visibility or band changed.
+// spheres are tested against the target camera's view, and onStateChanged is raised for every sphere
+// whose visibility changed.
 using System;
 
 namespace UnityEngine
@@ -16,22 +16,11 @@ namespace UnityEngine
 
     public struct CullingGroupEvent
     {
-        private int m_Index;
-        private bool m_IsVisible, m_WasVisible;
-        private int m_CurrentDistance, m_PreviousDistance;
+        private bool m_IsVisible;
 
-        internal CullingGroupEvent(int index, bool isVisible, bool wasVisible, int currentDistance, int previousDistance)
-        {
-            m_Index = index; m_IsVisible = isVisible; m_WasVisible = wasVisible; m_CurrentDistance = currentDistance; m_PreviousDistance = previousDistance;
-        }
+        internal CullingGroupEvent(bool isVisible) { m_IsVisible = isVisible; }
 
-        public int index { get { return m_Index; } }
         public bool isVisible { get { return m_IsVisible; } }
-        public bool wasVisible { get { return m_WasVisible; } }
-        public bool hasBecomeVisible { get { return m_IsVisible && !m_WasVisible; } }
-        public bool hasBecomeInvisible { get { return !m_IsVisible && m_WasVisible; } }
-        public int currentDistance { get { return m_CurrentDistance; } }
-        public int previousDistance { get { return m_PreviousDistance; } }
     }
 
     public class CullingGroup : IDisposable
@@ -41,15 +30,10 @@ namespace UnityEngine
         private BoundingSphere[] _spheres = new BoundingSphere[0];
         private int _count;
         private bool[] _visible = new bool[0];
-        private int[] _band = new int[0];
-        private float[] _distances = new float[0];
-        private Vector3 _referencePoint;
-        private Transform _referenceTransform;
         private bool _disposed;
 
         public StateChanged onStateChanged { get; set; }
         public Camera targetCamera { get; set; }
-        public bool enabled { get; set; } = true;
 
         public CullingGroup()
         {
@@ -74,52 +58,21 @@ namespace UnityEngine
         public void SetBoundingSphereCount(int count)
         {
             _count = Math.Max(0, Math.Min(count, _spheres.Length));
-            if (_visible.Length < _spheres.Length) { Array.Resize(ref _visible, _spheres.Length); Array.Resize(ref _band, _spheres.Length); }
-        }
-        public void EraseSwapBack(int index)
-        {
-            if (index < 0 || index >= _count) return;
-            _count--;
-            _spheres[index] = _spheres[_count];
-            _visible[index] = _visible[_count];
-            _band[index] = _band[_count];
-        }
-
-        public bool IsVisible(int index) { return index >= 0 && index < _count && _visible[index]; }
-        public int GetDistance(int index) { return index >= 0 && index < _count ? _band[index] : 0; }
-        public void SetBoundingDistances(float[] distances) { _distances = distances == null ? new float[0] : (float[])distances.Clone(); }
-        public void SetDistanceReferencePoint(Vector3 point) { _referencePoint = point; _referenceTransform = null; }
-        public void SetDistanceReferencePoint(Transform transform) { _referenceTransform = transform; }
-
-        public int QueryIndices(bool visible, int[] result, int firstIndex) { return Query(visible, -1, result, firstIndex); }
-        public int QueryIndices(int distanceIndex, int[] result, int firstIndex) { return Query(null, distanceIndex, result, firstIndex); }
-        public int QueryIndices(bool visible, int distanceIndex, int[] result, int firstIndex) { return Query(visible, distanceIndex, result, firstIndex); }
-        private int Query(bool? visible, int band, int[] result, int firstIndex)
-        {
-            int n = 0;
-            for (int i = Math.Max(0, firstIndex); i < _count && n < result.Length; i++)
-                if ((visible == null || _visible[i] == visible.Value) && (band < 0 || _band[i] == band)) result[n++] = i;
-            return n;
+            if (_visible.Length < _spheres.Length) Array.Resize(ref _visible, _spheres.Length);
         }
 
         internal void Update()
         {
-            if (_disposed || !enabled) return;
+            if (_disposed) return;
             Camera cam = targetCamera;
             bool camLive = cam != null && cam._live;
-            Vector3 reference = _referenceTransform != null ? _referenceTransform.position : _referencePoint;
             for (int i = 0; i < _count; i++)
             {
                 BoundingSphere s = _spheres[i];
                 bool vis = camLive && cam.Sees(s.position, s.radius);
-                int band = _distances.Length;
-                float d = Vector3.Distance(reference, s.position) - s.radius;
-                for (int b = 0; b < _distances.Length; b++) if (d <= _distances[b]) { band = b; break; }
-                if (_distances.Length == 0) band = 0;
-                if (vis == _visible[i] && band == _band[i]) continue;
-                CullingGroupEvent e = new CullingGroupEvent(i, vis, _visible[i], band, _band[i]);
+                if (vis == _visible[i]) continue;
+                CullingGroupEvent e = new CullingGroupEvent(vis);
                 _visible[i] = vis;
-                _band[i] = band;
                 StateChanged handler = onStateChanged;
                 if (handler != null)
                 {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Material, MaterialPropertyBlock and Shader: named properties (floats, colours,
-// vectors, textures with offset and scale) and keywords that are kept and reported back; nothing is drawn.
+// vectors, textures with offset and scale) that are kept and reported back; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -42,7 +42,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
         private static readonly List<string> _names = new List<string>();
         private static readonly Dictionary<string, Shader> _found = new Dictionary<string, Shader>();
-        private static readonly List<MaterialProperty> _globals = new List<MaterialProperty>();
 
         public Shader() { }
 
@@ -67,40 +66,20 @@ namespace UnityEngine
             _found[name] = s;
             return s;
         }
-
-        public static void SetGlobalFloat(string name, float value) { Global(name).number = value; Global(name).hasNumber = true; }
-        public static void SetGlobalFloat(int nameID, float value) { SetGlobalFloat(IDToName(nameID), value); }
-        public static float GetGlobalFloat(string name) { MaterialProperty p = MaterialProperty.Find(_globals, name, false); return p == null ? 0f : p.number; }
-        public static float GetGlobalFloat(int nameID) { return GetGlobalFloat(IDToName(nameID)); }
-        public static void SetGlobalVector(string name, Vector4 value) { Global(name).vector = value; Global(name).hasVector = true; }
-        public static void SetGlobalVector(int nameID, Vector4 value) { SetGlobalVector(IDToName(nameID), value); }
-        public static Vector4 GetGlobalVector(string name) { MaterialProperty p = MaterialProperty.Find(_globals, name, false); return p == null ? Vector4.zero : p.vector; }
-        public static Vector4 GetGlobalVector(int nameID) { return GetGlobalVector(IDToName(nameID)); }
-        public static void SetGlobalColor(string name, Color value) { SetGlobalVector(name, value); }
-        public static void SetGlobalColor(int nameID, Color value) { SetGlobalVector(nameID, value); }
-        public static Color GetGlobalColor(string name) { return GetGlobalVector(name); }
-        public static Color GetGlobalColor(int nameID) { return GetGlobalVector(nameID); }
-        public static void SetGlobalTexture(string name, Texture value) { Global(name).texture = value; Global(name).hasTexture = true; }
-        public static void SetGlobalTexture(int nameID, Texture value) { SetGlobalTexture(IDToName(nameID), value); }
-        public static Texture GetGlobalTexture(string name) { MaterialProperty p = MaterialProperty.Find(_globals, name, false); return p == null ? null : p.texture; }
-        public static Texture GetGlobalTexture(int nameID) { return GetGlobalTexture(IDToName(nameID)); }
-        private static MaterialProperty Global(string name) { return MaterialProperty.Find(_globals, name, true); }
     }
 
     /// <summary>
-    /// A material: its shader, named properties and keywords. A colour never set reads white, a float 0,
+    /// A material: its shader and named properties. A colour never set reads white, a float 0,
     /// a texture null with offset 0 and scale 1 (the blank placeholder of missing art).
     /// </summary>
     public class Material : Object
     {
         [SerializeField] private Shader m_Shader;
         [SerializeField] private List<MaterialProperty> m_Properties = new List<MaterialProperty>();
-        [SerializeField] private List<string> m_Keywords = new List<string>();
-        [SerializeField] private int m_RenderQueue = -1;
 
         internal Material() { }
         public Material(Shader shader) { m_Shader = shader; }
-        /// <summary>A copy of the source's shader, properties and keywords (a blank material when the source is missing).</summary>
+        /// <summary>A copy of the source's shader and properties (a blank material when the source is missing).</summary>
         public Material(Material source)
         {
             if (source == null) return;
@@ -109,7 +88,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-        public int renderQueue { get { return m_RenderQueue < 0 ? 2000 : m_RenderQueue; } set { m_RenderQueue = value; } }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -119,17 +97,10 @@ namespace UnityEngine
         private MaterialProperty Get(string name) { return MaterialProperty.Find(m_Properties, name, false); }
         private MaterialProperty Set(string name) { return MaterialProperty.Find(m_Properties, name, true); }
 
-        public bool HasProperty(string name) { return Get(name) != null; }
-        public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
-
         public void SetFloat(string name, float value) { MaterialProperty p = Set(name); p.number = value; p.hasNumber = true; }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
         public float GetFloat(string name) { MaterialProperty p = Get(name); return p == null ? 0f : p.number; }
         public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetColor(string name, Color value) { SetVector(name, value); }
         public void SetColor(int nameID, Color value) { SetVector(nameID, value); }
@@ -153,17 +124,10 @@ namespace UnityEngine
         public Vector2 GetTextureScale(string name) { MaterialProperty p = Get(name); return p == null ? Vector2.one : p.scale; }
         public Vector2 GetTextureScale(int nameID) { return GetTextureScale(Shader.IDToName(nameID)); }
 
-        public string[] shaderKeywords { get { return m_Keywords.ToArray(); } set { m_Keywords = new List<string>(value ?? new string[0]); } }
-        public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             m_Shader = mat.m_Shader;
             m_Properties = MaterialProperty.CopyList(mat.m_Properties);
-            m_Keywords = new List<string>(mat.m_Keywords);
-            m_RenderQueue = mat.m_RenderQueue;
         }
     }
 
@@ -171,7 +135,6 @@ namespace UnityEngine
     {
         internal readonly List<MaterialProperty> Properties = new List<MaterialProperty>();
 
-        public bool isEmpty { get { return Properties.Count == 0; } }
         public void Clear() { Properties.Clear(); }
 
         private MaterialProperty Get(int id) { return MaterialProperty.Find(Properties, Shader.IDToName(id), false); }

@@ -33,26 +33,14 @@ namespace UnityEngine
         public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
         public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); } }
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
-        public Color32[] colors32
-        {
-            get { Color32[] c = new Color32[m_Colors.Length]; for (int i = 0; i < c.Length; i++) c[i] = m_Colors[i]; return c; }
-            set { Color[] c = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < c.Length; i++) c[i] = value[i]; m_Colors = c; }
-        }
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
         public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
         public int vertexCount { get { return m_Vertices.Length; } }
-        public int subMeshCount { get { return 1; } set { } }
 
-        public void SetVertices(List<Vector3> inVertices) { m_Vertices = inVertices.ToArray(); }
-        public void SetTriangles(int[] triangles, int submesh) { m_Triangles = Copy(triangles); }
-        public void SetTriangles(List<int> triangles, int submesh) { m_Triangles = triangles.ToArray(); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { m_Triangles = Copy(indices); }
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_UV = uvs.ToArray(); else if (channel == 1) m_UV2 = uvs.ToArray(); }
-        public void MarkDynamic() { }
 
         public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout)
@@ -84,6 +72,4 @@ namespace UnityEngine
             m_Normals = n;
         }
     }
-
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 }

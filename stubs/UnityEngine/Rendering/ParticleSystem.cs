@@ -13,7 +13,6 @@ namespace UnityEngine
     public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, ConeVolume = 8, Circle = 10, SingleSidedEdge = 12, Rectangle = 18 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
     public enum ParticleSystemRenderMode { Billboard = 0, Stretch = 1, HorizontalBillboard = 2, VerticalBillboard = 3, Mesh = 4, None = 5 }
 
     [RequireComponent(typeof(ParticleSystemRenderer))]
@@ -36,7 +35,6 @@ namespace UnityEngine
             public ParticleSystemSimulationSpace simulationSpace = ParticleSystemSimulationSpace.Local;
             public Transform customSimulationSpace;
             public float simulationSpeed = 1f;
-            public ParticleSystemScalingMode scalingMode = ParticleSystemScalingMode.Local;
             public bool playOnAwake = true;
             public int maxParticles = 1000;
         }
@@ -93,14 +91,11 @@ namespace UnityEngine
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
 
         public bool isPlaying { get { return _state == RunState.Playing; } }
-        public bool isPaused { get { return _state == RunState.Paused; } }
-        public bool isStopped { get { return _state == RunState.Stopped; } }
         public bool isEmitting { get { return _state == RunState.Playing && _emitting; } }
         public int particleCount { get { return _particles.Count; } }
         /// <summary>Playback position in seconds within the duration.</summary>
         public float time { get { return _time; } set { _time = Mathf.Clamp(value, 0f, Duration); } }
         public uint randomSeed { get { return m_RandomSeed; } set { m_RandomSeed = value; _random = new System.Random((int)value); } }
-        public bool useAutoRandomSeed { get { return m_UseAutoRandomSeed; } set { m_UseAutoRandomSeed = value; } }
 
         private float Duration { get { return Math.Max(0.05f, m_Main.duration); } }
         private System.Random Rand
@@ -436,19 +431,15 @@ namespace UnityEngine
             public MinMaxCurve startLifetime { get { return S.startLifetime.Copy(); } set { S.startLifetime = value.Copy(); } }
             public float startLifetimeMultiplier { get { return S.startLifetime.Multiplier; } set { S.startLifetime.Multiplier = value; } }
             public MinMaxCurve startSpeed { get { return S.startSpeed.Copy(); } set { S.startSpeed = value.Copy(); } }
-            public float startSpeedMultiplier { get { return S.startSpeed.Multiplier; } set { S.startSpeed.Multiplier = value; } }
             public MinMaxCurve startSize { get { return S.startSize.Copy(); } set { S.startSize = value.Copy(); } }
             public float startSizeMultiplier { get { return S.startSize.Multiplier; } set { S.startSize.Multiplier = value; } }
             /// <summary>In radians.</summary>
             public MinMaxCurve startRotation { get { return S.startRotation.Copy(); } set { S.startRotation = value.Copy(); } }
-            public float startRotationMultiplier { get { return S.startRotation.Multiplier; } set { S.startRotation.Multiplier = value; } }
             public MinMaxGradient startColor { get { return S.startColor.Copy(); } set { S.startColor = value.Copy(); } }
             public MinMaxCurve gravityModifier { get { return S.gravityModifier.Copy(); } set { S.gravityModifier = value.Copy(); } }
-            public float gravityModifierMultiplier { get { return S.gravityModifier.Multiplier; } set { S.gravityModifier.Multiplier = value; } }
             public ParticleSystemSimulationSpace simulationSpace { get { return S.simulationSpace; } set { S.simulationSpace = value; } }
             public Transform customSimulationSpace { get { return S.customSimulationSpace; } set { S.customSimulationSpace = value; } }
             public float simulationSpeed { get { return S.simulationSpeed; } set { S.simulationSpeed = value; } }
-            public ParticleSystemScalingMode scalingMode { get { return S.scalingMode; } set { S.scalingMode = value; } }
             public bool playOnAwake { get { return S.playOnAwake; } set { S.playOnAwake = value; } }
             public int maxParticles { get { return S.maxParticles; } set { S.maxParticles = Math.Max(0, value); } }
         }
@@ -475,15 +466,6 @@ namespace UnityEngine
                 Array.Copy(S.bursts, bursts, n);
                 return n;
             }
-            public void SetBursts(Burst[] bursts) { SetBursts(bursts, bursts.Length); }
-            public void SetBursts(Burst[] bursts, int size)
-            {
-                Burst[] b = new Burst[Math.Min(size, bursts.Length)];
-                Array.Copy(bursts, b, b.Length);
-                S.bursts = b;
-            }
-            public Burst GetBurst(int index) { return S.bursts[index]; }
-            public void SetBurst(int index, Burst burst) { S.bursts[index] = burst; }
         }
 
         public struct ShapeModule
@@ -537,8 +519,6 @@ namespace UnityEngine
 
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-            public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
@@ -608,10 +588,6 @@ namespace UnityEngine
             public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
 
             public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public Gradient gradientMax { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Gradient gradientMin { get { return m_GradientMin; } set { m_GradientMin = value; } }
-            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
             public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
             public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
 
@@ -708,27 +684,17 @@ namespace UnityEngine
             public uint randomSeed { get { return m_RandomSeed; } set { m_RandomSeed = value; m_RandomSeedSet = true; } }
 
             public void ResetPosition() { m_PositionSet = false; }
-            public void ResetVelocity() { m_VelocitySet = false; }
-            public void ResetStartLifetime() { m_StartLifetimeSet = false; }
-            public void ResetStartSize() { m_StartSizeSet = false; }
-            public void ResetStartColor() { m_StartColorSet = false; }
             public void ResetRotation() { m_RotationSet = false; }
-            public void ResetAngularVelocity() { m_AngularVelocitySet = false; }
-            public void ResetRandomSeed() { m_RandomSeedSet = false; }
         }
     }
 
     public sealed class ParticleSystemRenderer : Renderer
     {
         [SerializeField] private ParticleSystemRenderMode m_RenderMode = ParticleSystemRenderMode.Billboard;
-        [SerializeField] private Material m_TrailMaterial;
-        [SerializeField] private float m_LengthScale = 2f;
 
         internal override string DefaultMaterialName { get { return "Default-Particle"; } }
 
         public ParticleSystemRenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public Material trailMaterial { get { return m_TrailMaterial; } set { m_TrailMaterial = value; } }
-        public float lengthScale { get { return m_LengthScale; } set { m_LengthScale = value; } }
 
         internal override Bounds ComputeBounds()
         {

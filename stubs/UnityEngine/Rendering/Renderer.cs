@@ -2,14 +2,9 @@
 // TrailRenderer) and SortingLayer: they keep what is set on them, have approximate world bounds, and send
 // OnBecameVisible/OnBecameInvisible as their bounds enter and leave a camera's view. Nothing is drawn.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-    public enum LineAlignment { View = 0, Local = 1, TransformZ = 1 }
-    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
-
     // Unity's Renderer is a Component with its own enabled flag; here it is a Behaviour so that the
     // flag is read from assets, copied by Instantiate and followed by the player loop like any other.
     public class Renderer : Behaviour
@@ -17,7 +12,6 @@ namespace UnityEngine
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private int m_SortingOrder;
         [SerializeField] private int m_SortingLayerID;
-        [SerializeField] private List<MaterialProperty> m_PropertyBlock;
         [NonSerialized] private bool _materialInstanced;
         [NonSerialized] private bool _visible;
 
@@ -59,11 +53,6 @@ namespace UnityEngine
                 _materialInstanced = true;
             }
         }
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); _materialInstanced = false; }
-        }
         public Material[] materials
         {
             get { if (m_Materials.Length > 0) { Material first = material; } return (Material[])m_Materials.Clone(); }
@@ -72,17 +61,9 @@ namespace UnityEngine
 
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            m_PropertyBlock = properties == null ? null : MaterialProperty.CopyList(properties.Properties);
-        }
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Properties.Clear();
-            if (m_PropertyBlock != null) dest.Properties.AddRange(MaterialProperty.CopyList(m_PropertyBlock));
-        }
+        /// <summary>Nothing is drawn, so the block is not kept.</summary>
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 
         /// <summary>The world-space box around what this renderer would draw.</summary>
         public Bounds bounds { get { return ComputeBounds(); } }
@@ -129,8 +110,6 @@ namespace UnityEngine
     {
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_FlipX, m_FlipY;
-        [SerializeField] private SpriteDrawMode m_DrawMode;
         [SerializeField] private Vector2 m_Size = Vector2.one;
 
         internal override string DefaultMaterialName { get { return "Sprites-Default"; } }
@@ -138,23 +117,16 @@ namespace UnityEngine
         public Sprite sprite
         {
             get { return m_Sprite; }
-            set { m_Sprite = value; if (value != null && m_DrawMode == SpriteDrawMode.Simple) m_Size = value.bounds.size; }
+            set { m_Sprite = value; if (value != null) m_Size = value.bounds.size; }
         }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
-        public SpriteDrawMode drawMode { get { return m_DrawMode; } set { m_DrawMode = value; } }
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
 
         internal override Bounds ComputeBounds()
         {
             if (m_Sprite == null) return base.ComputeBounds();
             Bounds s = m_Sprite.bounds;
-            Vector3 c = s.center, e = s.extents;
-            if (m_DrawMode != SpriteDrawMode.Simple) e = new Vector3(m_Size.x * 0.5f, m_Size.y * 0.5f, 0f);
-            if (m_FlipX) c.x = -c.x;
-            if (m_FlipY) c.y = -c.y;
-            return BoundsOfLocalBox(transform, c - e, c + e);
+            return BoundsOfLocalBox(transform, s.min, s.max);
         }
     }
 
@@ -201,9 +173,6 @@ namespace UnityEngine
         public AnimationCurve widthCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
         public float widthMultiplier = 1f;
         public Gradient colorGradient = new Gradient();
-        public int numCapVertices, numCornerVertices;
-        public LineAlignment alignment;
-        public LineTextureMode textureMode;
 
         public AnimationCurve WidthCurve
         {
@@ -261,10 +230,6 @@ namespace UnityEngine
         public Gradient colorGradient { get { return m_Style.ColorGradient; } set { m_Style.ColorGradient = value; } }
         public Color startColor { get { return m_Style.StartColor; } set { m_Style.StartColor = value; } }
         public Color endColor { get { return m_Style.EndColor; } set { m_Style.EndColor = value; } }
-        public int numCapVertices { get { return m_Style.numCapVertices; } set { m_Style.numCapVertices = Math.Max(0, value); } }
-        public int numCornerVertices { get { return m_Style.numCornerVertices; } set { m_Style.numCornerVertices = Math.Max(0, value); } }
-        public LineAlignment alignment { get { return m_Style.alignment; } set { m_Style.alignment = value; } }
-        public LineTextureMode textureMode { get { return m_Style.textureMode; } set { m_Style.textureMode = value; } }
     }
 
     public class LineRenderer : LineStyleRenderer
@@ -320,13 +285,9 @@ namespace UnityEngine
     public class TrailRenderer : LineStyleRenderer
     {
         [SerializeField] private float m_Time = 5f;
-        [SerializeField] private float m_MinVertexDistance = 0.1f;
-        [SerializeField] private bool m_Autodestruct;
         [SerializeField] private bool m_Emitting = true;
 
         public float time { get { return m_Time; } set { m_Time = value; } }
-        public float minVertexDistance { get { return m_MinVertexDistance; } set { m_MinVertexDistance = value; } }
-        public bool autodestruct { get { return m_Autodestruct; } set { m_Autodestruct = value; } }
         public bool emitting { get { return m_Emitting; } set { m_Emitting = value; } }
         public void Clear() { }
 
@@ -357,10 +318,8 @@ namespace UnityEngine
         public int value { get { return GetLayerValueFromID(m_Id); } }
 
         public static SortingLayer[] layers { get { return (SortingLayer[])_layers.Clone(); } }
-        public static int NameToID(string name) { foreach (SortingLayer l in _layers) if (l.m_Name == name) return l.m_Id; return 0; }
         public static string IDToName(int id) { foreach (SortingLayer l in _layers) if (l.m_Id == id) return l.m_Name; return "<unknown layer>"; }
         public static bool IsValid(int id) { foreach (SortingLayer l in _layers) if (l.m_Id == id) return true; return false; }
         public static int GetLayerValueFromID(int id) { return Array.FindIndex(_layers, l => l.m_Id == id); }
-        public static int GetLayerValueFromName(string name) { return Array.FindIndex(_layers, l => l.m_Name == name); }
     }
 }

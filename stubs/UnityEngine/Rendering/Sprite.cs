@@ -42,7 +42,6 @@ namespace UnityEngine
             internal set { m_Rect = value; }
         }
         public Rect textureRect { get { return rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
         /// <summary>In pixels from the rect's bottom-left corner; the rect's centre when not given.</summary>
         public Vector2 pivot
         {
@@ -52,7 +51,6 @@ namespace UnityEngine
         public float pixelsPerUnit { get { return m_PixelsPerUnit; } internal set { m_PixelsPerUnit = value; } }
         /// <summary>Left, bottom, right, top borders in pixels.</summary>
         public Vector4 border { get { return m_Border; } internal set { m_Border = value; } }
-        public bool packed { get { return false; } }
 
         /// <summary>The sprite's box in its own units, the pivot at the origin.</summary>
         public Bounds bounds

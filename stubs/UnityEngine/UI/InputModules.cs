@@ -19,15 +19,11 @@ namespace UnityEngine.EventSystems
         [NonSerialized] private BaseEventData m_BaseEventData;
         [NonSerialized] private EventSystem m_EventSystem;
         [NonSerialized] private BaseInput m_DefaultInput;
-        [NonSerialized] protected BaseInput m_InputOverride;
-
-        public BaseInput inputOverride { get { return m_InputOverride; } set { m_InputOverride = value; } }
 
         public BaseInput input
         {
             get
             {
-                if (m_InputOverride != null) return m_InputOverride;
                 if (m_DefaultInput == null)
                 {
                     m_DefaultInput = GetComponent<BaseInput>();
@@ -91,9 +87,6 @@ namespace UnityEngine.EventSystems
     public abstract class PointerInputModule : BaseInputModule
     {
         public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
 
         /// <summary>No pointer raycasting in the stand-in: the pointer is never over a UI object.</summary>
         public override bool IsPointerOverGameObject(int pointerId) { return false; }
@@ -112,24 +105,14 @@ namespace UnityEngine.EventSystems
         [SerializeField] private string m_CancelButton = "Cancel";
         [SerializeField] private float m_InputActionsPerSecond = 10f;
         [SerializeField] private float m_RepeatDelay = 0.5f;
-        [SerializeField] private bool m_ForceModuleActive;
 
         [NonSerialized] private bool m_MoveHeld;
         [NonSerialized] private float m_NextMoveTime;
 
-        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
-        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
-        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
-        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
-        public float inputActionsPerSecond { get { return m_InputActionsPerSecond; } set { m_InputActionsPerSecond = value; } }
-        public float repeatDelay { get { return m_RepeatDelay; } set { m_RepeatDelay = value; } }
-        public bool forceModuleActive { get { return m_ForceModuleActive; } set { m_ForceModuleActive = value; } }
-
         public override bool ShouldActivateModule()
         {
             if (!base.ShouldActivateModule()) return false;
-            return m_ForceModuleActive
-                || input.GetButtonDown(m_SubmitButton) || input.GetButtonDown(m_CancelButton)
+            return input.GetButtonDown(m_SubmitButton) || input.GetButtonDown(m_CancelButton)
                 || !Mathf.Approximately(input.GetAxisRaw(m_HorizontalAxis), 0f)
                 || !Mathf.Approximately(input.GetAxisRaw(m_VerticalAxis), 0f);
         }
@@ -178,8 +161,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// Sends the held move to the selected object when it is due: at once when pressed or newly
-        /// held, again after repeatDelay, then every 1/inputActionsPerSecond (unscaled time). A zero
-        /// move lets go. Returns the event sent, or null.
+        /// held, again after m_RepeatDelay, then every 1/m_InputActionsPerSecond (unscaled time). A
+        /// zero move lets go. Returns the event sent, or null.
         /// </summary>
         protected AxisEventData SendMoveWhenDue(Vector2 move, bool pressed)
         {

@@ -1,7 +1,6 @@
-// Stand-in for uGUI's Selectable with Navigation, ColorBlock and SpriteState: interactability (with
+// Stand-in for uGUI's Selectable with Navigation and ColorBlock: interactability (with
 // parent CanvasGroups), selection states and transitions, explicit and automatic navigation.
 using System;
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -61,18 +60,6 @@ namespace UnityEngine.UI
         }
     }
 
-    [Serializable]
-    public struct SpriteState
-    {
-        [SerializeField] private Sprite m_HighlightedSprite;
-        [SerializeField] private Sprite m_PressedSprite;
-        [SerializeField] private Sprite m_DisabledSprite;
-
-        public Sprite highlightedSprite { get { return m_HighlightedSprite; } set { m_HighlightedSprite = value; } }
-        public Sprite pressedSprite { get { return m_PressedSprite; } set { m_PressedSprite = value; } }
-        public Sprite disabledSprite { get { return m_DisabledSprite; } set { m_DisabledSprite = value; } }
-    }
-
     [DisallowMultipleComponent]
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
@@ -82,20 +69,15 @@ namespace UnityEngine.UI
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-        [SerializeField] private SpriteState m_SpriteState;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
         [NonSerialized] private SelectionState m_CurrentSelectionState;
         [NonSerialized] private bool m_PointerInside, m_PointerDown, m_HasSelection;
 
-        /// <summary>Every enabled Selectable.</summary>
-        public static List<Selectable> allSelectables { get { return UIState.Selectables; } }
-
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
@@ -185,20 +167,20 @@ namespace UnityEngine.UI
             DoStateTransition(IsInteractable() ? m_CurrentSelectionState : SelectionState.Disabled, instant);
         }
 
-        /// <summary>Tints the target graphic or swaps its sprite for the state.</summary>
+        /// <summary>Tints the target graphic for the state; a sprite swap has no state sprites, so it shows the image's own.</summary>
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
             if (!gameObject.activeInHierarchy) return;
-            Color tint; Sprite sprite;
+            Color tint;
             switch (state)
             {
-                case SelectionState.Highlighted: tint = m_Colors.highlightedColor; sprite = m_SpriteState.highlightedSprite; break;
-                case SelectionState.Pressed: tint = m_Colors.pressedColor; sprite = m_SpriteState.pressedSprite; break;
-                case SelectionState.Disabled: tint = m_Colors.disabledColor; sprite = m_SpriteState.disabledSprite; break;
-                default: tint = m_Colors.normalColor; sprite = null; break;
+                case SelectionState.Highlighted: tint = m_Colors.highlightedColor; break;
+                case SelectionState.Pressed: tint = m_Colors.pressedColor; break;
+                case SelectionState.Disabled: tint = m_Colors.disabledColor; break;
+                default: tint = m_Colors.normalColor; break;
             }
             if (m_Transition == Transition.ColorTint) StartColorTween(tint * m_Colors.colorMultiplier, instant);
-            else if (m_Transition == Transition.SpriteSwap) DoSpriteSwap(sprite);
+            else if (m_Transition == Transition.SpriteSwap) DoSpriteSwap(null);
         }
 
         private void StartColorTween(Color target, bool instant)

@@ -44,17 +44,12 @@ namespace TMPro
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
         public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
         public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
-        public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; } }
 
         public void SetText(string text) { this.text = text; }
 
         public TMP_TextInfo textInfo { get { Layout(); return m_TextInfo; } }
         /// <summary>The characterInfo index of the first character below the rect's bottom, -1 when all fit.</summary>
         public int firstOverflowCharacterIndex { get { Layout(); return m_FirstOverflow; } }
-        public bool isTextOverflowing { get { return firstOverflowCharacterIndex != -1; } }
-
-        public void ForceMeshUpdate() { m_LaidOutKey = null; Layout(); }
 
         /// <summary>Characters after tags are stripped, each with its source index; "br" tags break lines.</summary>
         private List<TMP_CharacterInfo> ParseCharacters()
