@@ -133,10 +133,7 @@ namespace Steamworks
 			if (!Ready) return false;
 			foreach (string name in SteamStandIn.NewlyAchieved) SteamStandIn.Queue(AchievementStored(name, 0u, 0u));
 			SteamStandIn.NewlyAchieved.Clear();
-			UserStatsStored_t cb = new UserStatsStored_t();
-			cb.m_nGameID = SteamStandIn.GameId;
-			cb.m_eResult = EResult.k_EResultOK;
-			SteamStandIn.Queue(cb);
+			QueueStatsStored();
 			return true;
 		}
 
@@ -213,11 +210,16 @@ namespace Steamworks
 				SteamStandIn.Achievements.Clear();
 				SteamStandIn.NewlyAchieved.Clear();
 			}
+			QueueStatsStored();
+			return true;
+		}
+
+		private static void QueueStatsStored()
+		{
 			UserStatsStored_t cb = new UserStatsStored_t();
 			cb.m_nGameID = SteamStandIn.GameId;
 			cb.m_eResult = EResult.k_EResultOK;
 			SteamStandIn.Queue(cb);
-			return true;
 		}
 
 		private static UserAchievementStored_t AchievementStored(string name, uint cur, uint max)
