@@ -127,8 +127,8 @@ public class AInput : MonoBehaviour
     }
 
     /// <summary>
-    /// Tracked axes and joystick controls ("joystick 1 button 0", "joystick 2 analog 3") read as
-    /// buttons; any other name is a Unity key name ("space", "mouse 0").
+    /// Tracked axes read as buttons; any other name is a Unity key name ("space", "mouse 0",
+    /// "joystick 1 button 0").
     /// </summary>
     public static bool Get(string name)
     {
@@ -193,18 +193,11 @@ public class AInput : MonoBehaviour
 
     #region Implementation
 
-    /// <summary>
-    /// Joystick controls are tracked on first use, so their edges work without TrackAxis.
-    /// </summary>
     private static TrackedAxis Find(string name)
     {
         TrackedAxis axis;
-        if (Instance._axes.TryGetValue(name, out axis)) return axis;
-        int joystick, control;
-        bool analog;
-        if (!ParseJoystickName(name, out joystick, out analog, out control)) return null;
-        TrackAxis(name, false, false);
-        return Instance._axes[name];
+        Instance._axes.TryGetValue(name, out axis);
+        return axis;
     }
 
     private static void Sample(TrackedAxis axis, float raw)
@@ -223,76 +216,7 @@ public class AInput : MonoBehaviour
 
     private static float RawValue(string name)
     {
-        int joystick, control;
-        bool analog;
-        if (ParseJoystickName(name, out joystick, out analog, out control))
-        {
-            if (analog) return PadAxis(joystick, control);
-            return PadButton(joystick, control) || Input.GetKey(name) ? 1f : 0f;
-        }
         return Input.GetAxisRaw(name);
-    }
-
-    /// <summary>
-    /// Reads "joystick N analog M" and "joystick N button M" (N from 1, M from 0).
-    /// </summary>
-    private static bool ParseJoystickName(string name, out int joystick, out bool analog, out int control)
-    {
-        joystick = control = 0;
-        analog = false;
-        string[] parts = name.Split(' ');
-        if (parts.Length != 4 || parts[0] != "joystick" || (parts[2] != "analog" && parts[2] != "button")) return false;
-        analog = parts[2] == "analog";
-        return int.TryParse(parts[1], out joystick) && int.TryParse(parts[3], out control);
-    }
-
-    /// <summary>
-    /// Joystick N is XInput pad N - 1. Axes follow Unity's Windows layout of an XInput pad: 0/1 left
-    /// stick (Y down positive), 2 both triggers (left positive), 3/4 right stick (Y down positive),
-    /// 5/6 DPad, 8/9 left and right trigger. Values are raw, as Unity's joystick axes are.
-    /// </summary>
-    private static float PadAxis(int joystick, int axis)
-    {
-        if (joystick < 1 || joystick > 4) return 0f;
-        GamePadState s = GamePad.GetState((PlayerIndex)(joystick - 1), GamePadDeadZone.None);
-        switch (axis)
-        {
-        case 0: return s.ThumbSticks.Left.X;
-        case 1: return -s.ThumbSticks.Left.Y;
-        case 2: return s.Triggers.Left - s.Triggers.Right;
-        case 3: return s.ThumbSticks.Right.X;
-        case 4: return -s.ThumbSticks.Right.Y;
-        case 5: return (s.DPad.Right == ButtonState.Pressed ? 1f : 0f) - (s.DPad.Left == ButtonState.Pressed ? 1f : 0f);
-        case 6: return (s.DPad.Up == ButtonState.Pressed ? 1f : 0f) - (s.DPad.Down == ButtonState.Pressed ? 1f : 0f);
-        case 8: return s.Triggers.Left;
-        case 9: return s.Triggers.Right;
-        default: return 0f;
-        }
-    }
-
-    /// <summary>
-    /// Buttons in Unity's Windows order: A, B, X, Y, LB, RB, Back, Start, left and right stick.
-    /// </summary>
-    private static bool PadButton(int joystick, int button)
-    {
-        if (joystick < 1 || joystick > 4) return false;
-        GamePadButtons b = GamePad.GetState((PlayerIndex)(joystick - 1), GamePadDeadZone.None).Buttons;
-        ButtonState state;
-        switch (button)
-        {
-        case 0: state = b.A; break;
-        case 1: state = b.B; break;
-        case 2: state = b.X; break;
-        case 3: state = b.Y; break;
-        case 4: state = b.LeftShoulder; break;
-        case 5: state = b.RightShoulder; break;
-        case 6: state = b.Back; break;
-        case 7: state = b.Start; break;
-        case 8: state = b.LeftStick; break;
-        case 9: state = b.RightStick; break;
-        default: return false;
-        }
-        return state == ButtonState.Pressed;
     }
 
     #endregion
