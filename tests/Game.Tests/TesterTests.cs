@@ -65,17 +65,6 @@ namespace Game.Tests
             Assert.False(GameplayDevopsCycleTester.Instance.enabled);
         }
 
-        /// <summary>Places a Test_* behaviour on its own object, set up before it wakes, as a scene holds it.</summary>
-        private static T Place<T>(System.Action<T> setup) where T : Component
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            T behaviour = go.AddComponent<T>();
-            setup(behaviour);
-            go.SetActive(true);
-            return behaviour;
-        }
-
         [Fact]
         public void TheTestBehavioursRunTheirChecksWhenTheirKeysArePressed()
         {

@@ -8,18 +8,6 @@ namespace Game.Tests
     /// <summary>The game's visual helpers on objects as a prefab holds them: tweens, phased tweens, line and trail renderers, particles, renderer helpers.</summary>
     public class VisualTests : World
     {
-        /// <summary>An object with the given engine components and a game component set up before it wakes.</summary>
-        private static T Place<T>(Action<T> setup, params Type[] engine) where T : Component
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            foreach (Type type in engine) go.AddComponent(type);
-            T component = go.AddComponent<T>();
-            setup(component);
-            go.SetActive(true);
-            return component;
-        }
-
         [Fact]
         public void ThePlexusLinksNearParticlesInTheirColoursAndSwitchedToItsLineRendererModeTakesThePrefabsColours()
         {

@@ -59,6 +59,18 @@ namespace Game.Tests
             return () => ctor.Invoke(null);
         }
 
+        /// <summary>An object with the given engine components and a game component set up before it wakes, as a scene holds it.</summary>
+        protected static T Place<T>(Action<T> setup, params Type[] engine) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            foreach (Type type in engine) go.AddComponent(type);
+            T component = go.AddComponent<T>();
+            setup(component);
+            go.SetActive(true);
+            return component;
+        }
+
         /// <summary>Runs frames with the key script's input, as the Host does.</summary>
         protected void Run(int frames, string keys = null)
         {
