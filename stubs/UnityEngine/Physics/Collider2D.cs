@@ -73,9 +73,6 @@ namespace UnityEngine
 
         internal Shape2D WorldShape { get { Refresh(); return _shape; } }
 
-        private static bool Same(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
-        private static bool Same(Quaternion a, Quaternion b) { return a.x == b.x && a.y == b.y && a.z == b.z && a.w == b.w; }
-
         private bool ChainValid()
         {
             Transform[] chain = _chain;
@@ -84,7 +81,7 @@ namespace UnityEngine
             for (Transform t = _gameObject._transform; !ReferenceEquals(t, null); t = t._parent, i++)
             {
                 if (i >= chain.Length || !ReferenceEquals(chain[i], t)) return false;
-                if (!Same(t._localPosition, _chainPos[i]) || !Same(t._localRotation, _chainRot[i]) || !Same(t._localScale, _chainScale[i])) return false;
+                if (!t._localPosition.Equals(_chainPos[i]) || !t._localRotation.Equals(_chainRot[i]) || !t._localScale.Equals(_chainScale[i])) return false;
             }
             return i == chain.Length;
         }
