@@ -135,9 +135,9 @@ namespace UnityEngine
             foreach (Collider2D c in Colliders)
             {
                 if (c._destroyed || !c._live) continue;
-                Rigidbody2D b = c.attachedRigidbody;
-                if (b != null && !b.simulated) continue;
                 Shape2D s = c.WorldShape;
+                Rigidbody2D b = c.CachedBody;
+                if (b != null && !b.simulated) continue;
                 if (s.Count > 0) live.Add((c, s, b));
             }
             live.Sort((p, q) => p.s.Min.x != q.s.Min.x ? p.s.Min.x.CompareTo(q.s.Min.x) : p.c._worldIndex.CompareTo(q.c._worldIndex));
