@@ -212,8 +212,7 @@ namespace UnityEngine
             a = Normalize(a); b = Normalize(b);
             float cos = Dot(a, b);
             if (cos < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); cos = -cos; }
-            if (cos > 0.9995f)
-                return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+            if (cos > 0.9995f) return LerpUnclamped(a, b, t);
             double theta = Math.Acos(Math.Min(cos, 1f));
             double sin = Math.Sin(theta);
             float wa = (float)(Math.Sin((1 - t) * theta) / sin);
