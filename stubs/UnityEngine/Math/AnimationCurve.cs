@@ -137,7 +137,6 @@ namespace UnityEngine
             k.inTangent = slope; k.outTangent = slope;
             m_Keys[index] = k;
         }
-        // Replaces the key at index and returns its new index; a time already taken keeps the old key's time.
         public void RemoveKey(int index)
         {
             if (index < 0 || index >= m_Keys.Length) throw new ArgumentException("Index out of bounds.");
