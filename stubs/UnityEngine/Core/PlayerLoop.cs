@@ -272,7 +272,6 @@ namespace UnityEngine
             }
             Transform p = go.transform._parent;
             if (p != null) p._children.Remove(go.transform);
-            else if (inScene) SceneManager.RootsChanged(go);
             foreach (GameObject g in all)
             {
                 foreach (Component c in g.ComponentList) c._destroyed = true;

@@ -135,8 +135,6 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject g in go.SelfAndDescendants(true)) g._sceneHandle = _ddol;
         }
 
-        internal static void RootsChanged(GameObject go) { }
-
         private static void Unload(SceneData d)
         {
             foreach (GameObject g in new Scene(d.Handle).GetRootGameObjects()) PlayerLoop.DestroyNow(g);

@@ -97,7 +97,6 @@ namespace UnityEngine
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             GameObject go = gameObject;
             bool wasActive = go.activeInHierarchy;
-            bool wasRoot = _parent == null;
             if (_parent != null) _parent._children.Remove(this);
             _parent = p;
             if (p != null)
@@ -115,7 +114,6 @@ namespace UnityEngine
             hasChanged = true;
             if (go.InScene)
             {
-                if (wasRoot != (p == null)) SceneManagement.SceneManager.RootsChanged(go);
                 bool nowActive = go.activeInHierarchy;
                 if (wasActive != nowActive) PlayerLoop.HierarchyActivationChanged(go, nowActive);
                 Messages.Send(go, "OnTransformParentChanged", null);
