@@ -159,8 +159,7 @@ namespace UnityEngine
             foreach (Behaviour b in _live.ToArray())
             {
                 if (!(b is MonoBehaviour mb) || !mb._live || !mb._started || mb._destroyed) continue;
-                MethodInfo m = Messages.Find(mb.GetType(), method);
-                if (m != null && m.GetParameters().Length == 0) Messages.Call(mb, m, null);
+                Call(mb, method);
             }
         }
 
