@@ -62,6 +62,13 @@ namespace UnityEngine
 
         internal bool InScene { get { return !_isAsset && !_destroyed; } }
 
+        /// <summary>The object and its components read as destroyed from now on; nothing is called.</summary>
+        internal void MarkDestroyed()
+        {
+            foreach (Component c in ComponentList) c._destroyed = true;
+            _destroyed = true;
+        }
+
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;

@@ -37,11 +37,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             // Everything of the old world reads as destroyed, so the game's singletons load anew.
-            foreach (GameObject g in GameObjects)
-            {
-                foreach (Component c in g.ComponentList) c._destroyed = true;
-                g._destroyed = true;
-            }
+            foreach (GameObject g in GameObjects) g.MarkDestroyed();
             foreach (ScriptableObject so in ScriptableObjects) so._destroyed = true;
             GameObjects = new List<GameObject>();
             ScriptableObjects = new List<ScriptableObject>();
@@ -271,11 +267,7 @@ namespace UnityEngine
             }
             Transform p = go.transform._parent;
             if (p != null) p._children.Remove(go.transform);
-            foreach (GameObject g in all)
-            {
-                foreach (Component c in g.ComponentList) c._destroyed = true;
-                g._destroyed = true;
-            }
+            foreach (GameObject g in all) g.MarkDestroyed();
             GameObjects.RemoveAll(g => g._destroyed);
         }
 
