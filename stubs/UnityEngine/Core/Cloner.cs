@@ -33,7 +33,7 @@ namespace UnityEngine
             GameObject clone = CloneHierarchy(source, map);
             foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
                 if (kv.Key is Component c && !(kv.Key is Transform)) CopyFields(c, kv.Value, map);
-                else if (kv.Key is Transform t) CopyTransform(t, (Transform)kv.Value, map);
+                else if (kv.Key is Transform t) CopyTransform(t, (Transform)kv.Value);
 
             clone.name = source.name + "(Clone)";
             Transform ct = clone._transform;
@@ -94,7 +94,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static void CopyTransform(Transform s, Transform d, Dictionary<object, object> map)
+        private static void CopyTransform(Transform s, Transform d)
         {
             d._localPosition = s._localPosition;
             d._localRotation = s._localRotation;
@@ -108,10 +108,10 @@ namespace UnityEngine
         internal static void CopyFields(object source, object dest, Dictionary<object, object> map, int depth = 0)
         {
             foreach (FieldInfo f in SerializedFields.Fields(source.GetType()))
-                f.SetValue(dest, Copy(f.GetValue(source), f.FieldType, map, depth));
+                f.SetValue(dest, Copy(f.GetValue(source), map, depth));
         }
 
-        private static object Copy(object v, Type declared, Dictionary<object, object> map, int depth)
+        private static object Copy(object v, Dictionary<object, object> map, int depth)
         {
             if (v == null) return null;
             Type t = v.GetType();
@@ -126,14 +126,14 @@ namespace UnityEngine
             {
                 Array a = (Array)v;
                 Array r = Array.CreateInstance(t.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) r.SetValue(Copy(a.GetValue(i), t.GetElementType(), map, depth + 1), i);
+                for (int i = 0; i < a.Length; i++) r.SetValue(Copy(a.GetValue(i), map, depth + 1), i);
                 return r;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 IList l = (IList)v;
                 IList r = (IList)Activator.CreateInstance(t);
-                foreach (object e in l) r.Add(Copy(e, t.GetGenericArguments()[0], map, depth + 1));
+                foreach (object e in l) r.Add(Copy(e, map, depth + 1));
                 return r;
             }
             if (t.IsValueType && !SerializedFields.Fields(t).Any(f => !f.FieldType.IsValueType && f.FieldType != typeof(string)))
