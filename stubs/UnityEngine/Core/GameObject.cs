@@ -213,7 +213,8 @@ namespace UnityEngine
     {
         private static readonly Dictionary<(Type, string), MethodInfo[]> _cache = new Dictionary<(Type, string), MethodInfo[]>();
 
-        internal static MethodInfo Find(Type type, string name)
+        /// <summary>The methods of that name and at most one parameter, from the lowest class that declares one, fewest parameters first.</summary>
+        private static MethodInfo[] All(Type type, string name)
         {
             MethodInfo[] all;
             if (!_cache.TryGetValue((type, name), out all))
@@ -228,13 +229,18 @@ namespace UnityEngine
                 all = found.OrderBy(m => m.GetParameters().Length).ToArray();
                 _cache[(type, name)] = all;
             }
+            return all;
+        }
+
+        internal static MethodInfo Find(Type type, string name)
+        {
+            MethodInfo[] all = All(type, name);
             return all.Length > 0 ? all[0] : null;
         }
 
         internal static MethodInfo Find(Type type, string name, object arg)
         {
-            Find(type, name);
-            MethodInfo[] all = _cache[(type, name)];
+            MethodInfo[] all = All(type, name);
             foreach (MethodInfo m in all)
             {
                 ParameterInfo[] ps = m.GetParameters();
