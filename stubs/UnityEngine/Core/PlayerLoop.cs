@@ -232,13 +232,10 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
-            if (obj is Transform t && !(obj is null))
+            if (obj is Transform t && t.gameObject != null && !t.gameObject._destroyed && t.gameObject._transform == t)
             {
-                if (t.gameObject != null && !t.gameObject._destroyed && t.gameObject._transform == t)
-                {
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    return;
-                }
+                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                return;
             }
             if (obj is GameObject go) DestroyGameObject(go);
             else if (obj is Component c) DestroyComponent(c, true);
