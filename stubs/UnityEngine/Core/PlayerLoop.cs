@@ -37,11 +37,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             // Everything of the old world reads as destroyed, so the game's singletons load anew.
-            foreach (GameObject g in GameObjects)
-            {
-                foreach (Component c in g.ComponentList) c._destroyed = true;
-                g._destroyed = true;
-            }
+            foreach (GameObject g in GameObjects) g.MarkDestroyed();
             foreach (ScriptableObject so in ScriptableObjects) so._destroyed = true;
             GameObjects = new List<GameObject>();
             ScriptableObjects = new List<ScriptableObject>();
@@ -159,8 +155,7 @@ namespace UnityEngine
             foreach (Behaviour b in _live.ToArray())
             {
                 if (!(b is MonoBehaviour mb) || !mb._live || !mb._started || mb._destroyed) continue;
-                MethodInfo m = Messages.Find(mb.GetType(), method);
-                if (m != null && m.GetParameters().Length == 0) Messages.Call(mb, m, null);
+                Call(mb, method);
             }
         }
 
@@ -237,13 +232,10 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
-            if (obj is Transform t && !(obj is null))
+            if (obj is Transform t && t.gameObject != null && !t.gameObject._destroyed && t.gameObject._transform == t)
             {
-                if (t.gameObject != null && !t.gameObject._destroyed && t.gameObject._transform == t)
-                {
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    return;
-                }
+                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                return;
             }
             if (obj is GameObject go) DestroyGameObject(go);
             else if (obj is Component c) DestroyComponent(c, true);
@@ -272,12 +264,7 @@ namespace UnityEngine
             }
             Transform p = go.transform._parent;
             if (p != null) p._children.Remove(go.transform);
-            else if (inScene) SceneManager.RootsChanged(go);
-            foreach (GameObject g in all)
-            {
-                foreach (Component c in g.ComponentList) c._destroyed = true;
-                g._destroyed = true;
-            }
+            foreach (GameObject g in all) g.MarkDestroyed();
             GameObjects.RemoveAll(g => g._destroyed);
         }
 
