@@ -164,10 +164,8 @@ namespace Spine
 			{
 				DisposeQueued(current);
 				current.Next = null;
-				entry.Previous = current;
 				FireInterrupt(current);
 				FireEnd(current);
-				entry.Previous = null;
 			}
 			if (tracks.Items[trackIndex] == entry) FireStart(entry);
 		}
@@ -218,8 +216,6 @@ namespace Spine
 		public float AnimationEnd { get; set; }
 		public float TimeScale { get; set; }
 		public TrackEntry Next { get; internal set; }
-		/// <summary>The entry this one replaced, while that one's Interrupt and End run.</summary>
-		public TrackEntry Previous { get; internal set; }
 
 		internal void RaiseStart() { if (Start != null) Start(this); }
 		internal void RaiseInterrupt() { if (Interrupt != null) Interrupt(this); }

@@ -10,9 +10,6 @@ namespace Spine
 		public BoneData Parent { get; private set; }
 		public float X { get; set; }
 		public float Y { get; set; }
-		public float Rotation { get; set; }
-		public float ScaleX { get; set; } = 1f;
-		public float ScaleY { get; set; } = 1f;
 
 		public BoneData(int index, string name, BoneData parent)
 		{
@@ -74,29 +71,16 @@ namespace Spine
 	public class Bone
 	{
 		public BoneData Data { get; private set; }
-		public Skeleton Skeleton { get; private set; }
 		public Bone Parent { get; private set; }
 		public ExposedList<Bone> Children { get; private set; }
 
 		public float X { get; set; }
 		public float Y { get; set; }
-		public float Rotation { get; set; }
-		public float ScaleX { get; set; }
-		public float ScaleY { get; set; }
 
-		/// <summary>World transform, set by UpdateWorldTransform: the 2x2 matrix (A B / C D) and the world position.</summary>
-		public float A { get; private set; }
-		public float B { get; private set; }
-		public float C { get; private set; }
-		public float D { get; private set; }
-		public float WorldX { get; private set; }
-		public float WorldY { get; private set; }
-
-		public Bone(BoneData data, Skeleton skeleton, Bone parent)
+		public Bone(BoneData data, Bone parent)
 		{
 			if (data == null) throw new ArgumentNullException("data");
 			Data = data;
-			Skeleton = skeleton;
 			Parent = parent;
 			Children = new ExposedList<Bone>();
 			SetToSetupPose();
@@ -106,31 +90,6 @@ namespace Spine
 		{
 			X = Data.X;
 			Y = Data.Y;
-			Rotation = Data.Rotation;
-			ScaleX = Data.ScaleX;
-			ScaleY = Data.ScaleY;
-		}
-
-		public void UpdateWorldTransform()
-		{
-			float r = Rotation * (float)(Math.PI / 180.0);
-			float cos = (float)Math.Cos(r), sin = (float)Math.Sin(r);
-			float la = cos * ScaleX, lb = -sin * ScaleY, lc = sin * ScaleX, ld = cos * ScaleY;
-			if (Parent == null)
-			{
-				float sx = Skeleton == null ? 1f : Skeleton.ScaleX, sy = Skeleton == null ? 1f : Skeleton.ScaleY;
-				A = la * sx; B = lb * sx; C = lc * sy; D = ld * sy;
-				WorldX = X * sx + (Skeleton == null ? 0f : Skeleton.X);
-				WorldY = Y * sy + (Skeleton == null ? 0f : Skeleton.Y);
-				return;
-			}
-			Bone p = Parent;
-			WorldX = p.A * X + p.B * Y + p.WorldX;
-			WorldY = p.C * X + p.D * Y + p.WorldY;
-			A = p.A * la + p.B * lc;
-			B = p.A * lb + p.B * ld;
-			C = p.C * la + p.D * lc;
-			D = p.C * lb + p.D * ld;
 		}
 
 		public override string ToString() { return Data.Name; }
@@ -140,10 +99,6 @@ namespace Spine
 	{
 		public SkeletonData Data { get; private set; }
 		public ExposedList<Bone> Bones { get; private set; }
-		public float X { get; set; }
-		public float Y { get; set; }
-		public float ScaleX { get; set; } = 1f;
-		public float ScaleY { get; set; } = 1f;
 		public float Time { get; set; }
 
 		public Skeleton(SkeletonData data)
@@ -155,11 +110,10 @@ namespace Spine
 			{
 				BoneData bd = data.Bones.Items[i];
 				Bone parent = bd.Parent == null ? null : Bones.Items[bd.Parent.Index];
-				Bone bone = new Bone(bd, this, parent);
+				Bone bone = new Bone(bd, parent);
 				if (parent != null) parent.Children.Add(bone);
 				Bones.Add(bone);
 			}
-			UpdateWorldTransform();
 		}
 
 		public Bone FindBone(string boneName)
@@ -168,19 +122,6 @@ namespace Spine
 			for (int i = 0; i < Bones.Count; i++)
 				if (Bones.Items[i].Data.Name == boneName) return Bones.Items[i];
 			return null;
-		}
-
-		public void SetToSetupPose() { SetBonesToSetupPose(); }
-
-		public void SetBonesToSetupPose()
-		{
-			for (int i = 0; i < Bones.Count; i++) Bones.Items[i].SetToSetupPose();
-		}
-
-		/// <summary>Bones are in parent-first order, so one pass updates every world transform.</summary>
-		public void UpdateWorldTransform()
-		{
-			for (int i = 0; i < Bones.Count; i++) Bones.Items[i].UpdateWorldTransform();
 		}
 
 		public void Update(float delta) { Time += delta; }

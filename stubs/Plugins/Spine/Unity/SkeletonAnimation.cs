@@ -31,7 +31,7 @@ namespace Spine.Unity
 		}
 
 		/// <summary>
-		/// Advances the skeleton and its animation state by Time.deltaTime (times timeScale) and updates the bones.
+		/// Advances the skeleton and its animation state by Time.deltaTime (times timeScale), then raises the bone events.
 		/// (Spine's Update(float) overload is left out: the stand-in's message lookup would take it for the Update message.)
 		/// </summary>
 		public virtual void Update()
@@ -42,12 +42,7 @@ namespace Spine.Unity
 			skeleton.Update(deltaTime);
 			state.Update(deltaTime);
 			if (UpdateLocal != null) UpdateLocal(this);
-			skeleton.UpdateWorldTransform();
-			if (UpdateWorld != null)
-			{
-				UpdateWorld(this);
-				skeleton.UpdateWorldTransform();
-			}
+			if (UpdateWorld != null) UpdateWorld(this);
 			if (UpdateComplete != null) UpdateComplete(this);
 		}
 	}
