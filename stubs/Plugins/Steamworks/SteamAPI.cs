@@ -17,19 +17,17 @@ namespace Steamworks
 		internal static bool Initialized;
 		internal static bool StatsReceived;
 		internal static readonly Dictionary<string, int> IntStats = new Dictionary<string, int>();
-		internal static readonly Dictionary<string, float> FloatStats = new Dictionary<string, float>();
 		internal static readonly Dictionary<string, bool> Achievements = new Dictionary<string, bool>();
 		/// <summary>Achievements set since the last store, in the order they were set.</summary>
 		internal static readonly List<string> NewlyAchieved = new List<string>();
 		private static readonly Queue<KeyValuePair<Type, object>> Pending = new Queue<KeyValuePair<Type, object>>();
-		private static readonly Dictionary<Type, List<KeyValuePair<object, Action<object>>>> Handlers = new Dictionary<Type, List<KeyValuePair<object, Action<object>>>>();
+		private static readonly Dictionary<Type, List<Action<object>>> Handlers = new Dictionary<Type, List<Action<object>>>();
 
 		public static void Reset()
 		{
 			Initialized = false;
 			StatsReceived = false;
 			IntStats.Clear();
-			FloatStats.Clear();
 			Achievements.Clear();
 			NewlyAchieved.Clear();
 			Pending.Clear();
@@ -40,17 +38,11 @@ namespace Steamworks
 
 		internal static void Queue<T>(T callback) where T : struct { Pending.Enqueue(new KeyValuePair<Type, object>(typeof(T), callback)); }
 
-		internal static void Register(Type type, object owner, Action<object> dispatch)
+		internal static void Register(Type type, Action<object> dispatch)
 		{
-			List<KeyValuePair<object, Action<object>>> list;
-			if (!Handlers.TryGetValue(type, out list)) Handlers[type] = list = new List<KeyValuePair<object, Action<object>>>();
-			list.Add(new KeyValuePair<object, Action<object>>(owner, dispatch));
-		}
-
-		internal static void Unregister(Type type, object owner)
-		{
-			List<KeyValuePair<object, Action<object>>> list;
-			if (Handlers.TryGetValue(type, out list)) list.RemoveAll(h => ReferenceEquals(h.Key, owner));
+			List<Action<object>> list;
+			if (!Handlers.TryGetValue(type, out list)) Handlers[type] = list = new List<Action<object>>();
+			list.Add(dispatch);
 		}
 
 		/// <summary>Delivers the callbacks queued so far; those queued by a handler wait for the next call.</summary>
@@ -61,11 +53,11 @@ namespace Steamworks
 			{
 				KeyValuePair<Type, object> item = Pending.Dequeue();
 				if (item.Key == typeof(UserStatsReceived_t) && ((UserStatsReceived_t)item.Value).m_eResult == EResult.k_EResultOK) StatsReceived = true;
-				List<KeyValuePair<object, Action<object>>> list;
+				List<Action<object>> list;
 				if (!Handlers.TryGetValue(item.Key, out list)) continue;
-				foreach (KeyValuePair<object, Action<object>> h in list.ToArray())
+				foreach (Action<object> h in list.ToArray())
 				{
-					try { h.Value(item.Value); }
+					try { h(item.Value); }
 					catch (Exception e) { UnityEngine.Debug.LogException(e); }
 				}
 			}
@@ -122,7 +114,6 @@ namespace Steamworks
 			UserStatsReceived_t cb = new UserStatsReceived_t();
 			cb.m_nGameID = SteamStandIn.GameId;
 			cb.m_eResult = EResult.k_EResultOK;
-			cb.m_steamIDUser = SteamUser.GetSteamID();
 			SteamStandIn.Queue(cb);
 			return true;
 		}
@@ -145,25 +136,10 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool GetStat(string pchName, out float pData)
-		{
-			pData = 0f;
-			if (!Ready || pchName == null) return false;
-			SteamStandIn.FloatStats.TryGetValue(pchName, out pData);
-			return true;
-		}
-
 		public static bool SetStat(string pchName, int nData)
 		{
 			if (!Ready || pchName == null) return false;
 			SteamStandIn.IntStats[pchName] = nData;
-			return true;
-		}
-
-		public static bool SetStat(string pchName, float fData)
-		{
-			if (!Ready || pchName == null) return false;
-			SteamStandIn.FloatStats[pchName] = fData;
 			return true;
 		}
 
@@ -204,7 +180,6 @@ namespace Steamworks
 		{
 			if (!SteamStandIn.Initialized) return false;
 			SteamStandIn.IntStats.Clear();
-			SteamStandIn.FloatStats.Clear();
 			if (bAchievementsToo)
 			{
 				SteamStandIn.Achievements.Clear();
