@@ -7,7 +7,7 @@ namespace XInputDotNetPure
 
 	public enum PlayerIndex { One, Two, Three, Four }
 
-	public enum GamePadDeadZone { IndependentAxes, Circular, None }
+	public enum GamePadDeadZone { Circular, None }
 
 	public struct GamePadButtons
 	{
@@ -76,24 +76,22 @@ namespace XInputDotNetPure
 		public float Right { get { return right; } }
 	}
 
-	/// <summary>A snapshot of one pad; PacketNumber changes whenever the pad's input changes.</summary>
+	/// <summary>A snapshot of one pad.</summary>
 	public struct GamePadState
 	{
 		private readonly bool isConnected;
-		private readonly uint packetNumber;
 		private readonly GamePadButtons buttons;
 		private readonly GamePadDPad dPad;
 		private readonly GamePadThumbSticks thumbSticks;
 		private readonly GamePadTriggers triggers;
 
-		internal GamePadState(bool isConnected, uint packetNumber, GamePadButtons buttons, GamePadDPad dPad, GamePadThumbSticks thumbSticks, GamePadTriggers triggers)
+		internal GamePadState(bool isConnected, GamePadButtons buttons, GamePadDPad dPad, GamePadThumbSticks thumbSticks, GamePadTriggers triggers)
 		{
-			this.isConnected = isConnected; this.packetNumber = packetNumber; this.buttons = buttons;
+			this.isConnected = isConnected; this.buttons = buttons;
 			this.dPad = dPad; this.thumbSticks = thumbSticks; this.triggers = triggers;
 		}
 
 		public bool IsConnected { get { return isConnected; } }
-		public uint PacketNumber { get { return packetNumber; } }
 		public GamePadButtons Buttons { get { return buttons; } }
 		public GamePadDPad DPad { get { return dPad; } }
 		public GamePadThumbSticks ThumbSticks { get { return thumbSticks; } }
@@ -107,21 +105,15 @@ namespace XInputDotNetPure
 		private const float RightStickDeadZone = 8689f / 32767f;
 		private const float TriggerDeadZone = 30f / 255f;
 
-		/// <summary>The state with the default dead zone, IndependentAxes.</summary>
-		public static GamePadState GetState(PlayerIndex playerIndex)
-		{
-			return GetState(playerIndex, GamePadDeadZone.IndependentAxes);
-		}
-
 		/// <summary>
-		/// The pad's state with the dead zone applied: IndependentAxes per stick axis, Circular on the
-		/// stick's length, None leaves the raw values; outside the dead zone values are rescaled to
-		/// run from 0 at its edge to 1 at full travel. Triggers get their dead zone unless None.
+		/// The pad's state with the dead zone applied: Circular on the stick's length, None leaves the
+		/// raw values; outside the dead zone values are rescaled to run from 0 at its edge to 1 at full
+		/// travel. Triggers get their dead zone unless None.
 		/// </summary>
 		public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZone)
 		{
 			StandInPads.Pad p = StandInPads.Get((int)playerIndex);
-			if (p == null || !p.Connected) return new GamePadState(false, p == null ? 0u : p.Packet, new GamePadButtons(), new GamePadDPad(), new GamePadThumbSticks(), new GamePadTriggers());
+			if (p == null || !p.Connected) return new GamePadState(false, new GamePadButtons(), new GamePadDPad(), new GamePadThumbSticks(), new GamePadTriggers());
 			bool[] b = p.Buttons;
 			float[] a = p.Axes;
 			GamePadButtons buttons = new GamePadButtons(b[StandInPads.Start], b[StandInPads.Back], b[StandInPads.LeftStick], b[StandInPads.RightStick],
@@ -131,7 +123,7 @@ namespace XInputDotNetPure
 				Stick(a[StandInPads.LeftStickX], a[StandInPads.LeftStickY], LeftStickDeadZone, deadZone),
 				Stick(a[StandInPads.RightStickX], a[StandInPads.RightStickY], RightStickDeadZone, deadZone));
 			GamePadTriggers triggers = new GamePadTriggers(Trigger(a[StandInPads.LeftTrigger], deadZone), Trigger(a[StandInPads.RightTrigger], deadZone));
-			return new GamePadState(true, p.Packet, buttons, dPad, sticks, triggers);
+			return new GamePadState(true, buttons, dPad, sticks, triggers);
 		}
 
 		/// <summary>Sets the motor speeds (0 to 1) of a pad; the stand-in records them (StandInPads.LastVibration).</summary>
@@ -155,7 +147,6 @@ namespace XInputDotNetPure
 		private static GamePadThumbSticks.StickValue Stick(float x, float y, float dz, GamePadDeadZone mode)
 		{
 			if (mode == GamePadDeadZone.None) return new GamePadThumbSticks.StickValue(x, y);
-			if (mode == GamePadDeadZone.IndependentAxes) return new GamePadThumbSticks.StickValue(Axis(x, dz), Axis(y, dz));
 			float len = (float)Math.Sqrt(x * x + y * y);
 			if (len <= dz) return new GamePadThumbSticks.StickValue(0f, 0f);
 			float scaled = Math.Min(1f, (len - dz) / (1f - dz)) / len;

@@ -9,7 +9,6 @@ namespace XInputDotNetPure
 	/// Connect is called. Button names: A, B, X, Y, Start, Back, LeftShoulder, RightShoulder,
 	/// LeftStick, RightStick, Guide, DPadUp, DPadDown, DPadLeft, DPadRight. Axis names: LeftStickX,
 	/// LeftStickY, RightStickX, RightStickY (raw, -1 to 1), LeftTrigger, RightTrigger (raw, 0 to 1).
-	/// Every change of a pad's input raises its PacketNumber.
 	/// </summary>
 	public static class StandInPads
 	{
@@ -24,7 +23,6 @@ namespace XInputDotNetPure
 		internal sealed class Pad
 		{
 			public bool Connected;
-			public uint Packet;
 			public readonly bool[] Buttons = new bool[15];
 			public readonly float[] Axes = new float[6];
 			public float LeftMotor, RightMotor;
@@ -50,12 +48,7 @@ namespace XInputDotNetPure
 		/// <summary>Connects pads 0 to count-1 (at most 4); pads already connected keep their input.</summary>
 		public static void Connect(int count)
 		{
-			for (int i = 0; i < Pads.Length && i < count; i++)
-			{
-				if (Pads[i].Connected) continue;
-				Pads[i].Connected = true;
-				Pads[i].Packet++;
-			}
+			for (int i = 0; i < Pads.Length && i < count; i++) Pads[i].Connected = true;
 		}
 
 		/// <summary>Disconnects one pad; its input is released.</summary>
@@ -65,7 +58,6 @@ namespace XInputDotNetPure
 			if (!p.Connected) return;
 			p.Connected = false;
 			p.ClearInput();
-			p.Packet++;
 		}
 
 		public static bool IsConnected(int pad) { return Require(pad).Connected; }
@@ -73,10 +65,7 @@ namespace XInputDotNetPure
 		public static void SetButton(int pad, string button, bool down)
 		{
 			Pad p = Require(pad);
-			int i = IndexOf(ButtonNames, button, "button");
-			if (p.Buttons[i] == down) return;
-			p.Buttons[i] = down;
-			p.Packet++;
+			p.Buttons[IndexOf(ButtonNames, button, "button")] = down;
 		}
 
 		public static void SetAxis(int pad, string axis, float value)
@@ -84,10 +73,7 @@ namespace XInputDotNetPure
 			Pad p = Require(pad);
 			int i = IndexOf(AxisNames, axis, "axis");
 			float min = i >= LeftTrigger ? 0f : -1f;
-			value = value < min ? min : (value > 1f ? 1f : value);
-			if (p.Axes[i] == value) return;
-			p.Axes[i] = value;
-			p.Packet++;
+			p.Axes[i] = value < min ? min : (value > 1f ? 1f : value);
 		}
 
 		/// <summary>The motor speeds last given to GamePad.SetVibration for this pad (0, 0 if never).</summary>
@@ -97,7 +83,7 @@ namespace XInputDotNetPure
 			return (p.LeftMotor, p.RightMotor);
 		}
 
-		/// <summary>All pads disconnected, input released, vibration and packet numbers back to 0.</summary>
+		/// <summary>All pads disconnected, input released, vibration back to 0.</summary>
 		public static void Reset()
 		{
 			for (int i = 0; i < Pads.Length; i++) Pads[i] = new Pad();
