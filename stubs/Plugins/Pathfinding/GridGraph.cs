@@ -145,12 +145,9 @@ namespace Pathfinding
         {
             if (nodes == null) return;
             int x0, z0, x1, z1;
-            if (o.updatePhysics && CellsIn(o.bounds, Mathf.CeilToInt(collision.diameter * 0.5f), out x0, out z0, out x1, out z1))
+            if (CellsIn(o.bounds, Mathf.CeilToInt(collision.diameter * 0.5f), out x0, out z0, out x1, out z1))
                 for (int z = z0; z <= z1; z++)
                     for (int x = x0; x <= x1; x++) UpdateNodePositionCollision(nodes[z * _layout.w + x], x, z, false);
-            if (o.modifyWalkability && CellsIn(o.bounds, 0, out x0, out z0, out x1, out z1))
-                for (int z = z0; z <= z1; z++)
-                    for (int x = x0; x <= x1; x++) nodes[z * _layout.w + x].Walkable = o.setWalkability;
         }
 
         /// <summary>The walkable node closest to a world point, searched in growing rings around its cell.</summary>

@@ -31,11 +31,7 @@ namespace Pathfinding
     public class GraphUpdateObject
     {
         public Bounds bounds;
-        public bool updatePhysics = true;
-        public bool modifyWalkability;
-        public bool setWalkability;
 
-        public GraphUpdateObject() { }
         public GraphUpdateObject(Bounds b) { bounds = b; }
     }
 

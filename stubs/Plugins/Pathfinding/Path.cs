@@ -17,10 +17,7 @@ namespace Pathfinding
         private readonly List<object> _claimed = new List<object>();
 
         public PathCompleteState CompleteState { get; internal set; }
-        public bool error { get { return CompleteState == PathCompleteState.Error; } }
         public string errorLog { get; private set; } = "";
-
-        public bool IsDone() { return CompleteState != PathCompleteState.NotCalculated; }
 
         internal void Fail(string message)
         {
