@@ -35,8 +35,5 @@ namespace BehaviorDesigner.Runtime
     }
 
     [Serializable]
-    public class SharedRotation : SharedVariable<Quaternion>
-    {
-        public static implicit operator SharedRotation(Quaternion value) { return new SharedRotation { mValue = value }; }
-    }
+    public class SharedRotation : SharedVariable<Quaternion> { }
 }

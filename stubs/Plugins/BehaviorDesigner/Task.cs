@@ -63,7 +63,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         public virtual bool CanExecute() { return true; }
         public virtual TaskStatus Decorate(TaskStatus status) { return status; }
         public virtual TaskStatus OverrideStatus(TaskStatus status) { return status; }
-        public virtual void OnChildStarted() { }
         public virtual void OnChildStarted(int childIndex) { }
         public virtual void OnChildExecuted(TaskStatus childStatus) { }
         public virtual void OnChildExecuted(int childIndex, TaskStatus childStatus) { }

@@ -217,7 +217,6 @@ namespace BehaviorDesigner.Runtime
                     int i = p.CurrentChildIndex();
                     if (i < 0 || i >= p.Children.Count) break;
                     p.runChild = i;
-                    p.OnChildStarted();
                 }
                 int index = p.runChild;
                 TaskStatus s = Execute(p.Children[index]);
@@ -301,7 +300,6 @@ namespace BehaviorDesigner.Runtime
                 Interrupt(p.Children[running]);
                 p.OnConditionalAbort(k);
                 p.runChild = k;
-                p.OnChildStarted();
                 c.runActive = true;
                 c.runStartTick = _tick;
                 Begin(c);
@@ -345,7 +343,6 @@ namespace BehaviorDesigner.Runtime
         {
             c.runChild = -1;
             c.OnConditionalAbort(index);
-            c.OnChildStarted();
             c.runChildStatus = status;
             c.OnChildExecuted(status);
         }
