@@ -49,14 +49,6 @@ namespace Spine
 			Animations = new ExposedList<Animation>();
 		}
 
-		public BoneData FindBone(string boneName)
-		{
-			if (boneName == null) throw new ArgumentNullException("boneName");
-			for (int i = 0; i < Bones.Count; i++)
-				if (Bones.Items[i].Name == boneName) return Bones.Items[i];
-			return null;
-		}
-
 		public Animation FindAnimation(string animationName)
 		{
 			if (animationName == null) throw new ArgumentNullException("animationName");
