@@ -1,11 +1,12 @@
-// Stand-in for Unity's Material, MaterialPropertyBlock and Shader: named properties (floats, colours,
-// vectors, textures with offset and scale) that are kept and reported back; nothing is drawn.
+// Stand-in for Unity's Material, MaterialPropertyBlock and Shader: a material's named properties (floats,
+// colours, textures with offset and scale) are kept and reported back; nothing is drawn, so no renderer
+// keeps a property block.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>One named shader property as a material or property block keeps it.</summary>
+    /// <summary>One named shader property as a material keeps it.</summary>
     [Serializable]
     internal class MaterialProperty
     {
@@ -15,11 +16,11 @@ namespace UnityEngine
         public Texture texture;
         public Vector2 offset;
         public Vector2 scale = Vector2.one;
-        public bool hasNumber, hasVector, hasTexture;
+        public bool hasVector;
 
         internal MaterialProperty Copy()
         {
-            return new MaterialProperty { name = name, number = number, vector = vector, texture = texture, offset = offset, scale = scale, hasNumber = hasNumber, hasVector = hasVector, hasTexture = hasTexture };
+            return new MaterialProperty { name = name, number = number, vector = vector, texture = texture, offset = offset, scale = scale, hasVector = hasVector };
         }
         internal static List<MaterialProperty> CopyList(List<MaterialProperty> source)
         {
@@ -78,13 +79,13 @@ namespace UnityEngine
         [SerializeField] private List<MaterialProperty> m_Properties = new List<MaterialProperty>();
 
         internal Material() { }
-        public Material(Shader shader) { m_Shader = shader; }
         /// <summary>A copy of the source's shader and properties (a blank material when the source is missing).</summary>
         public Material(Material source)
         {
             if (source == null) return;
             name = source.name;
-            CopyPropertiesFromMaterial(source);
+            m_Shader = source.m_Shader;
+            m_Properties = MaterialProperty.CopyList(source.m_Properties);
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
@@ -97,64 +98,25 @@ namespace UnityEngine
         private MaterialProperty Get(string name) { return MaterialProperty.Find(m_Properties, name, false); }
         private MaterialProperty Set(string name) { return MaterialProperty.Find(m_Properties, name, true); }
 
-        public void SetFloat(string name, float value) { MaterialProperty p = Set(name); p.number = value; p.hasNumber = true; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
-        public float GetFloat(string name) { MaterialProperty p = Get(name); return p == null ? 0f : p.number; }
-        public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
+        public void SetFloat(string name, float value) { Set(name).number = value; }
 
-        public void SetColor(string name, Color value) { SetVector(name, value); }
-        public void SetColor(int nameID, Color value) { SetVector(nameID, value); }
+        public void SetColor(string name, Color value) { MaterialProperty p = Set(name); p.vector = value; p.hasVector = true; }
+        public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
         public Color GetColor(string name) { MaterialProperty p = Get(name); return p == null || !p.hasVector ? Color.white : (Color)p.vector; }
         public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
-        public void SetVector(string name, Vector4 value) { MaterialProperty p = Set(name); p.vector = value; p.hasVector = true; }
-        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
-        public Vector4 GetVector(string name) { MaterialProperty p = Get(name); return p == null ? Vector4.zero : p.vector; }
-        public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
 
-        public void SetTexture(string name, Texture value) { MaterialProperty p = Set(name); p.texture = value; p.hasTexture = true; }
+        public void SetTexture(string name, Texture value) { Set(name).texture = value; }
         public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
         public Texture GetTexture(string name) { MaterialProperty p = Get(name); return p == null ? null : p.texture; }
-        public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
-        public void SetTextureOffset(string name, Vector2 value) { MaterialProperty p = Set(name); p.offset = value; p.hasTexture = true; }
-        public void SetTextureOffset(int nameID, Vector2 value) { SetTextureOffset(Shader.IDToName(nameID), value); }
+        public void SetTextureOffset(string name, Vector2 value) { Set(name).offset = value; }
         public Vector2 GetTextureOffset(string name) { MaterialProperty p = Get(name); return p == null ? Vector2.zero : p.offset; }
-        public Vector2 GetTextureOffset(int nameID) { return GetTextureOffset(Shader.IDToName(nameID)); }
-        public void SetTextureScale(string name, Vector2 value) { MaterialProperty p = Set(name); p.scale = value; p.hasTexture = true; }
-        public void SetTextureScale(int nameID, Vector2 value) { SetTextureScale(Shader.IDToName(nameID), value); }
+        public void SetTextureScale(string name, Vector2 value) { Set(name).scale = value; }
         public Vector2 GetTextureScale(string name) { MaterialProperty p = Get(name); return p == null ? Vector2.one : p.scale; }
-        public Vector2 GetTextureScale(int nameID) { return GetTextureScale(Shader.IDToName(nameID)); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            m_Shader = mat.m_Shader;
-            m_Properties = MaterialProperty.CopyList(mat.m_Properties);
-        }
     }
 
+    /// <summary>Per-renderer property overrides; Renderer.SetPropertyBlock does not keep them, so the block keeps nothing.</summary>
     public sealed class MaterialPropertyBlock
     {
-        internal readonly List<MaterialProperty> Properties = new List<MaterialProperty>();
-
-        public void Clear() { Properties.Clear(); }
-
-        private MaterialProperty Get(int id) { return MaterialProperty.Find(Properties, Shader.IDToName(id), false); }
-        private MaterialProperty Set(int id) { return MaterialProperty.Find(Properties, Shader.IDToName(id), true); }
-
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public void SetFloat(int nameID, float value) { MaterialProperty p = Set(nameID); p.number = value; p.hasNumber = true; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { MaterialProperty p = Get(nameID); return p == null ? 0f : p.number; }
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-        public void SetVector(int nameID, Vector4 value) { MaterialProperty p = Set(nameID); p.vector = value; p.hasVector = true; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { MaterialProperty p = Get(nameID); return p == null ? Vector4.zero : p.vector; }
-        public void SetColor(string name, Color value) { SetVector(name, value); }
-        public void SetColor(int nameID, Color value) { SetVector(nameID, value); }
-        public Color GetColor(string name) { return GetVector(name); }
-        public Color GetColor(int nameID) { return GetVector(nameID); }
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-        public void SetTexture(int nameID, Texture value) { MaterialProperty p = Set(nameID); p.texture = value; p.hasTexture = true; }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { MaterialProperty p = Get(nameID); return p == null ? null : p.texture; }
+        public void SetTexture(int nameID, Texture value) { }
     }
 }
