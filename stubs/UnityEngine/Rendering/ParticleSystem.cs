@@ -124,7 +124,6 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p._state = RunState.Paused; }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p._particles.Clear(); }
-        public bool IsAlive() { return IsAlive(true); }
         public bool IsAlive(bool withChildren)
         {
             foreach (ParticleSystem p in Family(withChildren))
@@ -133,8 +132,6 @@ namespace UnityEngine
         }
 
         /// <summary>Fast-forwards by t seconds (from the start when restart is set), then leaves the system paused.</summary>
-        public void Simulate(float t) { Simulate(t, true, true, true); }
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true, true); }
         public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
         public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
         {
@@ -365,7 +362,6 @@ namespace UnityEngine
             _particles.CopyTo(0, particles, 0, n);
             return n;
         }
-        public void SetParticles(Particle[] particles) { SetParticles(particles, particles.Length); }
         public void SetParticles(Particle[] particles, int size)
         {
             _particles.Clear();
@@ -510,12 +506,6 @@ namespace UnityEngine
             [SerializeField] private float m_ConstantMax;
 
             public MinMaxCurve(float constant) : this() { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMax = constant; }
-            public MinMaxCurve(float min, float max) : this() { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; }
-            public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { m_Mode = ParticleSystemCurveMode.Curve; m_CurveMultiplier = multiplier; m_CurveMax = curve; }
-            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this()
-            {
-                m_Mode = ParticleSystemCurveMode.TwoCurves; m_CurveMultiplier = multiplier; m_CurveMin = min; m_CurveMax = max;
-            }
 
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
@@ -584,14 +574,11 @@ namespace UnityEngine
 
             public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMax = color; }
             public MinMaxGradient(Gradient gradient) : this() { m_Mode = ParticleSystemGradientMode.Gradient; m_GradientMax = gradient; }
-            public MinMaxGradient(Color min, Color max) : this() { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
-            public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
 
             public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
             public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
 
-            public Color Evaluate(float time) { return Evaluate(time, 1f); }
             public Color Evaluate(float time, float lerpFactor)
             {
                 switch (m_Mode)
@@ -625,12 +612,6 @@ namespace UnityEngine
             [SerializeField] private MinMaxCurve m_Count;
             [SerializeField] private int m_CycleCount;
             [SerializeField] private float m_RepeatInterval;
-
-            public Burst(float _time, short _count) : this(_time, new MinMaxCurve(_count)) { }
-            public Burst(float _time, short _minCount, short _maxCount) : this(_time, new MinMaxCurve(_minCount, _maxCount)) { }
-            public Burst(float _time, short _minCount, short _maxCount, int _cycleCount, float _repeatInterval)
-                : this(_time, new MinMaxCurve(_minCount, _maxCount)) { m_CycleCount = _cycleCount; m_RepeatInterval = _repeatInterval; }
-            public Burst(float _time, MinMaxCurve _count) : this() { m_Time = _time; m_Count = _count; m_CycleCount = 1; m_RepeatInterval = 0.01f; }
 
             public float time { get { return m_Time; } set { m_Time = value; } }
             public MinMaxCurve count { get { return m_Count; } set { m_Count = value; } }
@@ -682,9 +663,6 @@ namespace UnityEngine
             public float rotation { get { return m_Rotation; } set { m_Rotation = value; m_RotationSet = true; } }
             public float angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; m_AngularVelocitySet = true; } }
             public uint randomSeed { get { return m_RandomSeed; } set { m_RandomSeed = value; m_RandomSeedSet = true; } }
-
-            public void ResetPosition() { m_PositionSet = false; }
-            public void ResetRotation() { m_RotationSet = false; }
         }
     }
 
