@@ -53,6 +53,7 @@ namespace UnityEngine.EventSystems
 
         public abstract void Process();
 
+        /// <summary>No pointer raycasting in the stand-in: the pointer is never over a UI object.</summary>
         public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
         public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
         public virtual void DeactivateModule() { }
@@ -87,9 +88,6 @@ namespace UnityEngine.EventSystems
     public abstract class PointerInputModule : BaseInputModule
     {
         public const int kMouseLeftId = -1;
-
-        /// <summary>No pointer raycasting in the stand-in: the pointer is never over a UI object.</summary>
-        public override bool IsPointerOverGameObject(int pointerId) { return false; }
 
         protected void ClearSelection()
         {
