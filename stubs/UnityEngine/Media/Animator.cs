@@ -28,7 +28,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }
         public void SetTrigger(int id) { _bools[id] = true; }
         public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { _bools[id] = value; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
         public float radius;
 
         public BoundingSphere(Vector3 pos, float rad) { position = pos; radius = rad; }
-        public BoundingSphere(Vector4 packedSphere) { position = new Vector3(packedSphere.x, packedSphere.y, packedSphere.z); radius = packedSphere.w; }
     }
 
     public struct CullingGroupEvent

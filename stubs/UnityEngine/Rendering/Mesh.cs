@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
 
-        public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout)
         {
             m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_Colors = new Color[0]; m_UV = new Vector2[0];

@@ -318,8 +318,6 @@ namespace UnityEngine
         public int value { get { return GetLayerValueFromID(m_Id); } }
 
         public static SortingLayer[] layers { get { return (SortingLayer[])_layers.Clone(); } }
-        public static string IDToName(int id) { foreach (SortingLayer l in _layers) if (l.m_Id == id) return l.m_Name; return "<unknown layer>"; }
-        public static bool IsValid(int id) { foreach (SortingLayer l in _layers) if (l.m_Id == id) return true; return false; }
         public static int GetLayerValueFromID(int id) { return Array.FindIndex(_layers, l => l.m_Id == id); }
     }
 }
