@@ -72,6 +72,15 @@ namespace Game.Tests
                 Assert.True((x.f.Marker1Pos - x.f.Line1Pos).magnitude < 0.01f && (x.f.Marker2Pos - x.f.Line2Pos).magnitude < 0.01f);
                 Assert.True(Vector2.Angle(x.f.Line2Pos - x.f.Line1Pos, x.e.Vertex2.WorldPosition - x.e.Vertex1.WorldPosition) < 1f);
             });
+            // and lays its pieces along the border between its two markers.
+            Assert.All(galaxy.GridEdges.Cells.SelectMany(e => e.FillerSituations), filler =>
+            {
+                EdgeFillerData data = filler.GetComponent<EdgeFillerCellSetupBehaviour>().MyFillerData;
+                Vector2 along = data.Marker2Pos - data.Marker1Pos;
+                Assert.All(filler.GetComponentsInChildren<EdgeFillerContent>().Select(p => (Vector2)p.transform.position - data.Marker1Pos), off =>
+                    Assert.True(Mathf.Abs(along.x * off.y - along.y * off.x) / along.magnitude < 0.01f && Vector2.Dot(off, along) > 0 && Vector2.Dot(off, along) < along.sqrMagnitude));
+                Assert.True(filler.GetComponentsInChildren<EdgeFillerContent>().Length > 2);
+            });
             Assert.Equal(1, SceneManager.sceneCount);
 
             // The player arrives in the starting sector's arrival cell.
