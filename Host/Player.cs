@@ -94,7 +94,6 @@ namespace Host
                 string id = e.Pad < 0 ? e.Key.ToString() : e.Pad + "." + e.PadInput;
                 bool on = frame >= e.From && frame <= e.To;
                 if (on || !active.ContainsKey(id)) active[id] = on ? e : null;
-                if (e.Pad < 0) { if (on) StandIn.SetKey(e.Key, true); }
             }
             foreach (KeyEntry e in keys)
             {
