@@ -22,15 +22,10 @@ public class PlayerEngineController : MonoBehaviour
 
 	/// <summary>
 	/// The colour replaces the start colour of every particle system and the colour of every
-	/// sprite; each keeps its own alpha.
+	/// sprite; each keeps its own alpha. Needs Setup first.
 	/// </summary>
 	public void SetColor(Color color)
 	{
-		if (_particleSystems == null)
-		{
-			Setup();
-		}
-
 		for (int i = 0; i < _particleSystems.Length; i++)
 		{
 			ParticleSystem.MainModule main = _particleSystems[i].main;
