@@ -4,17 +4,13 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The kiosk session timer (TemporarySessionTimer) placed in the first scene as a kiosk build holds it, with its shipped 15 minutes.</summary>
-    public class KioskTimerTests : World
+    public class KioskTimerTests : CombatWorld
     {
         [Fact]
         public void AfterItsTimeTheNextEndOfARunLocksTheGameUntilTheStaffKeys()
         {
-            Start("GameplayScene");
-            Run(1);
-            Object.Instantiate(Resources.Load<GameObject>("Players/PlayerPositionManager"));
-            TemporarySessionTimer timer = Object.Instantiate(Resources.Load<GameObject>("TemporarySessionTimer")).GetComponent<TemporarySessionTimer>();
-            Run(119);
-            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            StartRun(0, ("TemporarySessionTimer", Vector2.zero));
+            TemporarySessionTimer timer = Object.FindObjectOfType<TemporarySessionTimer>();
             Assert.Equal(TemporarySessionTimer.TimerStateType.Running, timer.State);
 
             // The whole session is played out frame by frame.
