@@ -76,7 +76,7 @@ namespace Game.Tests
 
             // The player arrives in the starting sector's arrival cell.
             GalaxyHexCell start = galaxy.StartingSectorGet.ArriveCell;
-            Assert.Equal(start.CentralSituation.ArrivalGroup.transform.position, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface.Position);
+            Assert.Equal(start.CentralSituation.ArrivalGroup.transform.position, Player.Position);
 
             // Restarting the run with the same seed generates the same galaxy.
             string first = Signature(galaxy);

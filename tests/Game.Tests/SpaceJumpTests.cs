@@ -40,8 +40,7 @@ namespace Game.Tests
             // After the wait the jump is ready; an engaging drone puts the player in combat, and its death clears it.
             Run(200, "Escape@160");
             Assert.Equal(new[] { true }, statuses);
-            Vector3 player = PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface.Position;
-            GameObject drone = Place("Enemies/Drone", player + new Vector3(6, 0));
+            GameObject drone = Place("Enemies/Drone", Player.Position + new Vector3(6, 0));
             Run(60);
             Assert.True(AggroManager.EngagedThreatLevel > 0);
             Assert.False(jump.GetCurrentJumpStatus(out message));
@@ -56,7 +55,7 @@ namespace Game.Tests
             tile.VisitedButton.onClick.Invoke();
             Run(240);
             Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
-            Assert.Equal(target.CentralSituation.ArrivalGroup.transform.position, PlayerReferenceManager.Instance.GetPlayer(0).SessionData.Interface.Position);
+            Assert.Equal(target.CentralSituation.ArrivalGroup.transform.position, Player.Position);
             Assert.Same(target, GalaxyHexCellDiscoveryTracker.Instance.GetCurrentPlayerCell());
             Assert.Equal(new[] { true, false, true, false }, statuses);
         }
