@@ -38,7 +38,7 @@ namespace Game.Tests
         public void TheHotkeysAndTheTabsActionsWorkFromTheMenu()
         {
             Start();
-            Run(60, ToMenu + "P@40,A@42,S@44,S@46,W@48,O@50,R@52,D@54,F11@56");
+            Run(60, ToMenu + OpenDeveloperPanel(40));
             DeveloperOptions options = DeveloperOptions.Instance;
 
             Run(10, "K@62,F9@64");
@@ -75,7 +75,7 @@ namespace Game.Tests
         {
             PlayerInterface pad = StartRun(1);
             PlayerInterface keyboard = PlayerReferenceManager.Instance.GetPlayer(1).SessionData.Interface;
-            Run(20, "P@121,A@123,S@125,S@127,W@129,O@131,R@133,D@135,F11@137,I@139");
+            Run(20, OpenDeveloperPanel(121) + ",I@139");
             DeveloperOptions options = DeveloperOptions.Instance;
             Assert.True(pad.PlayerEntity.IsInvulnerableOverride && keyboard.PlayerEntity.IsInvulnerableOverride);
 

@@ -29,7 +29,7 @@ namespace Game.Tests
             new GameObject("GameCycleTester").AddComponent<GameCycleTester>().MaxJumpCount = 1;
             GameLogic.Instance.OnStateChanged.AddListener((from, to) => states.Add(to.GetType().Name.Substring(9)));
 
-            Run(69, "Space@30,P@40,A@42,S@44,S@46,W@48,O@50,R@52,D@54,F11@56,F2@60");
+            Run(69, "Space@30," + OpenDeveloperPanel(40) + ",F2@60");
             for (int i = 0; i < 900 && (GameCycleTester.RawInstance.PhaseCount < 2); i++) Run(1);
             Run(1);
             Assert.Equal(new[] { "Menu", "Loading", "Lobby", "Loading", "Playing", "Hub", "Playing", "Paused", "Loading", "Lobby" }, states);
@@ -57,7 +57,7 @@ namespace Game.Tests
             });
 
             int f = Time.frameCount;
-            Run(40, $"P@{f + 2},A@{f + 4},S@{f + 6},S@{f + 8},W@{f + 10},O@{f + 12},R@{f + 14},D@{f + 16},F11@{f + 18},F5@{f + 22}");
+            Run(40, OpenDeveloperPanel(f + 2) + ",F5@" + (f + 22));
             for (int i = 0; i < 1200 && biomes.Count < 2; i++) Run(1);
 
             Assert.Equal(new[] { "Purple", "Green" }, biomes);

@@ -77,6 +77,12 @@ namespace Game.Tests
             Host.Player.Run(Host.Player.ParseKeys(keys), frames);
         }
 
+        /// <summary>The keys that open the developer panel from the given frame: GameplaySettings' password, a letter every other frame, then F11.</summary>
+        protected static string OpenDeveloperPanel(int frame)
+        {
+            return string.Join(",", "PASSWORD".Select((key, i) => key + "@" + (frame + 2 * i))) + ",F11@" + (frame + 16);
+        }
+
         public virtual void Dispose()
         {
             if (!StandIn.HasQuit) StandIn.Quit();
