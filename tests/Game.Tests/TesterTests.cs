@@ -48,8 +48,8 @@ namespace Game.Tests
         [Fact]
         public void F5TravelsBetweenTheBiomesOfItsListEachTimePlayStarts()
         {
-            StartGalaxy(120);
-            while (!(GameLogic.Instance.CurrentState is GameStatePlaying)) Run(1);
+            StartGalaxy(150);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
             var biomes = new List<string>();
             GameLogic.Instance.OnStateChanged.AddListener((from, to) =>
             {
