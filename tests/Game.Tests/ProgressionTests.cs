@@ -7,13 +7,6 @@ namespace Game.Tests
     /// <summary>The account progression: loaded at boot, changed through its own methods, saved on quit and loaded again.</summary>
     public class ProgressionTests : CombatWorld
     {
-        private GlobalProgressionManager StartAtTheMenu()
-        {
-            Start();
-            Run(35, "Return@30");
-            return AccountReferenceManager.Instance.GlobalProgressionManager;
-        }
-
         [Fact]
         public void UnlocksResearchDialogsBiomesAbilitiesAndFlagsRaiseTheirEventsAndSurviveARestart()
         {
@@ -53,7 +46,9 @@ namespace Game.Tests
             Assert.Equal(2, StartingGlobalProgression.Instance.Data.UnlockedShipIDs.Count);
             StandIn.Quit();
 
-            GlobalProgressionManager loaded = StartAtTheMenu();
+            Start();
+            Run(35, "Return@30");
+            GlobalProgressionManager loaded = AccountReferenceManager.Instance.GlobalProgressionManager;
             Assert.NotSame(progression, loaded);
             Assert.Equal(new[] { "Renegade", "Striker", "Bulwark" }, loaded.Data.UnlockedShipIDs);
             Assert.Equal(new[] { "Pilot", "Ace", "Rookie" }, loaded.Data.UnlockedAvatarIDs);
