@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.True(player.PlayerWeaponSystemManager.AimDirection.x > 0.9f * player.PlayerWeaponSystemManager.AimDirection.magnitude);
 
             Run(45);
-            GameObject terminal = Object.Instantiate(Resources.Load<GameObject>("Props/Terminal"), player.Position + Vector3.up, Quaternion.identity);
+            GameObject terminal = Place("Props/Terminal", player.Position + Vector3.up);
             Run(15, "E@205");
             Assert.Equal(0, terminal.transform.childCount);
 
