@@ -78,8 +78,6 @@ namespace Game.Tests
             string[] values = System.Array.ConvertAll(table.Columns[0].GetComponentsInChildren<UIStatisticsItem>(), i => i.StatValueText.text);
             Assert.Equal("Player 1", table.ColumnTitles[1].text);
             Assert.Equal(new[] { "Distance travelled", "Boosts used", "Abilities used", "Deaths", "Damage taken", "Damage dealt", "Killed" }, titles);
-            Assert.Equal("1 ", values[1]);
-            Assert.Equal("120.00", values[4]);
             Assert.Equal(new[] { "1 ", "1 ", "1 ", "120.00" }, values[1..5]);
             Assert.Equal("1 ", values[6]);
         }
