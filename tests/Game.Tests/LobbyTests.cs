@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -34,6 +35,7 @@ namespace Game.Tests
         private static UIPilotPickingPerPlayer Pilot(int player) { return (UIPilotPickingPerPlayer)UIPilotPickingRuntimeManager.Instance.PerPlayerUIs[player].UI; }
         private static UIShipPickingSingleShipManager Ship(int player) { return (UIShipPickingSingleShipManager)UIShipPickingRuntimeManager.Instance.PerPlayerUIs[player].UI; }
         private static PlayerData Player(int player) { return PlayerReferenceManager.Instance.GetPlayer(player); }
+        private static AudioSource Sfx { get { return AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource; } }
 
         [Fact]
         public void InteractJoinsThenPilotAndShipArePickedAndCancellingTheShipReopensThePilot()
@@ -59,8 +61,10 @@ namespace Game.Tests
             Assert.True(Ship(0).IsOpen);
             Assert.Equal("Renegade", Ship(0).TextShipName.text);
 
+            int played = Sfx.OneShotsPlayed.Count;
             Run(20, "RightArrow@375,Backspace@385");
             Assert.False(Ship(0).IsOpen);
+            Assert.Equal(new[] { "UISelect", "UICancel" }, Sfx.OneShotsPlayed.Skip(played).Select(c => c.name)); // the ship picking's change and cancel sounds
             Assert.True(Pilot(0).IsOpen);
             Assert.Equal("Ace", Pilot(0).TextAvatarName.text);
             Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
