@@ -86,6 +86,9 @@ namespace Game.Tests
             Click(options.PanelList[4], "Reinforced Hull");
             Click(options.PanelList[5], "PA_Afterburner");
             Assert.Equal(3, Object.FindObjectsOfType<PlayerPickupPuller>().Count(p => p.transform.position == pad.Position + new Vector3(5, 0)));
+            // The mechanics tab spawns a theme's object from the pool, one offset step past its spot beside the first player.
+            Click(options.PanelList[7], "Marker");
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Marker" && t.position == pad.Position + new Vector3(15, 0));
             Run(60, "E@" + (Time.frameCount + 30));
             Assert.Equal("WC_Rapid", keyboard.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
             Assert.Equal("WD_Charger", keyboard.PlayerWeaponComponentManager.WeaponDefinitionSlot.WeaponDefinitionReference.ID);
