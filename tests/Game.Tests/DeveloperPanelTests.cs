@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The developer panel: GameplaySettings' password (P, A, S, S, W, O, R, D) then F11, from the menu or in a run; its hotkeys and tabs.</summary>
-    public class DeveloperPanelTests : CombatWorld
+    public class DeveloperPanelTests : GalaxyWorld
     {
         private const string ToMenu = "Space@30,";
 
@@ -123,6 +123,36 @@ namespace Game.Tests
 
             ((DeveloperPanelSharedPlayerGameplayProperties)options.PanelList[0]).WinButton.onClick.Invoke();
             Assert.IsType<GameStateWin>(GameLogic.Instance.CurrentState);
+        }
+
+        [Fact]
+        public void InAGalaxyTheMinimapTabOverridesTheSpaceJumpAndKillsTheSectorsEnemies()
+        {
+            ScenePrefabs = new[] { "Galaxy/GalaxyHexGridGeneration", "Galaxy/GalaxyHexCellDiscoveryTracker", "Galaxy/GalaxySpaceJumpManager" };
+            StartGalaxy(150);
+            GalaxySector sector = GalaxyHexGridGeneration.Instance.StartingSectorGet;
+            EnemyEntity[] drones = { Place("Enemies/Drone", sector.ArriveCell.WorldPosition + new Vector3(25, 20)).GetComponentInChildren<EnemyEntity>(),
+                Place("Enemies/Drone", sector.ArriveCell.WorldPosition + new Vector3(-25, 20)).GetComponentInChildren<EnemyEntity>() };
+            Run(20, "P@152,A@154,S@156,S@158,W@160,O@162,R@164,D@166,F11@168");
+            DeveloperPanelMinimap minimap = (DeveloperPanelMinimap)DeveloperOptions.Instance.PanelList[8];
+            minimap.ActivationButton.onClick.Invoke();
+
+            // Just arrived, the timed condition holds the jump back; the override lets it through, tinting its buttons, until turned off.
+            GalaxySpaceJumpManager jump = GalaxySpaceJumpManager.Instance;
+            string message;
+            Assert.False(jump.GetCurrentJumpStatus(out message));
+            minimap.ButtonOverrideSpaceJumpTrue.onClick.Invoke();
+            Assert.True(jump.JumpStatus);
+            Assert.Equal(minimap.ButtonColorOverrideOn, minimap.ButtonOverrideSpaceJumpTurnOffOverride.targetGraphic.color);
+            minimap.ButtonOverrideSpaceJumpTurnOffOverride.onClick.Invoke();
+            Assert.False(jump.JumpStatus);
+            Assert.Equal(minimap.ButtonColorNeutral, minimap.ButtonOverrideSpaceJumpTrue.targetGraphic.color);
+
+            // Both drones of the player's sector die.
+            minimap.ButtonKillAllInSector.onClick.Invoke();
+            Run(1);
+            Assert.All(drones, d => Assert.False(d.IsAlive));
+            Assert.True(SectorRegistrationRuntimeManager.Instance.IsTagEmpty(sector.ID, "Enemy"));
         }
     }
 }
