@@ -119,6 +119,9 @@ namespace Game.Tests
             KeyBindingOptionController fire = Page<InputSettingsSubstate>().GetComponentsInChildren<KeyBindingOptionController>().First(o => o.Label.text == "Fire");
             Assert.Equal("F", fire.KeyboardText.text);
             Assert.Equal("RT", fire.JoystickText.text);
+            KeyboardControlsDisplaySetup shown = Page<InputSettingsSubstate>().GetComponentInChildren<KeyboardControlsDisplaySetup>();
+            Assert.Equal(new[] { "Move: W, S, A, D", "Fire: LMB", "Special ability: RMB/Q", "Boost: Space/L. Shift", "Interact: E", "Pick component slot: 1,2,3", "Switch component: Scroll Wheel", "Map: Tab/M" },
+                shown.DisplayParent.Cast<Transform>().Select(row => string.Join(": ", row.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text))));
 
             Run(10, "RightArrow@75");
             Assert.Equal("LMB", fire.KeyboardText.text);
