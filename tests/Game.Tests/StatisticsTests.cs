@@ -83,5 +83,28 @@ namespace Game.Tests
             Assert.Equal(new[] { "1 ", "1 ", "1 ", "120.00" }, values[1..5]);
             Assert.Equal("1 ", values[6]);
         }
+
+        [Fact]
+        public void TheDeathAndWinScreensShowTheRunJustEnded()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(14, 2)).GetComponent<EnemyInterface>();
+            Run(1);
+            Hit("BlasterBullet", player, drone, 100f);
+            player.PlayerEntity.ChangeHealth(-1000f);
+            Run(270);
+            UIPlayerStatisticsTable table = Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState).GetComponentInChildren<StatisticsDisplaySetup>().PlayerStatTable;
+            string[] values = System.Array.ConvertAll(table.Columns[0].GetComponentsInChildren<UIStatisticsItem>(), i => i.StatValueText.text);
+            Assert.Equal("Player 1", table.ColumnTitles[1].text);
+            Assert.Equal(new[] { "120.00", "1000.00", "1 " }, values[1..]);
+            Assert.Equal(new Color(1f, 0.8f, 0f, 1f), table.ColumnTitleSeparators[0].color);
+
+            Run(200, "Return@400");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            GameLogic.Instance.ChangeState<GameStateWin>();
+            Run(120);
+            table = Assert.IsType<GameStateWin>(GameLogic.Instance.CurrentState).GetComponentInChildren<StatisticsDisplaySetup>().PlayerStatTable;
+            Assert.Equal(new[] { "0.00", "0.00", "0 " }, System.Array.ConvertAll(table.Columns[0].GetComponentsInChildren<UIStatisticsItem>(), i => i.StatValueText.text)[1..]);
+        }
     }
 }
