@@ -19,6 +19,10 @@ namespace Game.Tests
             int keysAdded = 0, entered = 0;
             portal.Events.OnPortalKeyAdded.AddListener((p, count) => keysAdded = count);
             portal.Events.OnPortalEnter.AddListener(p => entered++);
+            // One socket around the portal per key it requires, locked until its key is slotted.
+            Belvaren.Systems.GalaxyPortalSocket socket = portal.GetComponentInChildren<Belvaren.Systems.GalaxyPortalSocketManager>().Sockets.Single();
+            Assert.True(socket.Locked && !socket.UnlockGO.activeSelf);
+            Assert.Equal(3f, (socket.transform.position - portal.transform.position).magnitude, 3);
 
             // A key picked up: the portal has its keys; interacting slots them in and it opens.
             Place("Pickups/Key", Player.Position);
@@ -28,6 +32,7 @@ namespace Game.Tests
             MoveShip(portal.transform.position);
             Run(70, "E@160");
             Assert.Equal(1, keysAdded);
+            Assert.True(!socket.Locked && socket.UnlockGO.activeSelf);
             Assert.Equal(0, PlayerReferenceManager.Instance.SharedPlayerKeyManager.CurrentGalaxyPortalKeyCount);
             Assert.True(portal.GetStateData(PortalBehaviour.PortalState.Active).ActiveObjects.Single().activeSelf);
 
