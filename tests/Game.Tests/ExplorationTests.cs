@@ -60,6 +60,15 @@ namespace Game.Tests
             Assert.Equal(new[] { other.Id }, firstVisits);
             Assert.False(asteroid.activeSelf);
             Assert.Single(registry.GetRegisteredEntities(sector.ID, "Asteroid"));
+
+            // The camera and the ship off the map: the ship is brought back to the last cell's edge, towards where it went.
+            Vector3 away = start.WorldPosition + new Vector3(-300, -300);
+            MoveShip(away);
+            CameraManager.Instance.HardPositionOverrideVector = away;
+            Run(40);
+            float edge = GalaxyHexDataManager.Instance.HexCellDecoratorOuterRadius - GalaxyHexDataManager.Instance.SafeCastRadius;
+            Vector3 awayCell = CellUtilities.GetPositionForCell(CellUtilities.GetCellIDForPosition(away));
+            Assert.True((start.WorldPosition + (awayCell - start.WorldPosition).normalized * edge - Player.Position).magnitude < 0.01f);
         }
     }
 }
