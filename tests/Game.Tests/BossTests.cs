@@ -25,6 +25,9 @@ namespace Game.Tests
             Assert.Equal(area.ArrivalPositionGroup.transform.position, Player.Position);
             Assert.True(area.InactiveBossInstance.activeSelf);
             Assert.IsType<NormalPlayingSubstate>(Substate);
+            // The awake boss draws the camera back to its own distance.
+            Assert.Equal(-30f, CameraManager.Instance.BaseZDistance);
+            Assert.Equal(-30f, CameraManager.Instance.CameraTransform.position.z, 2);
 
             // Hit: the first phase fires, the boss fight substate shows the bar bound to the boss.
             EnemyEntity boss = (EnemyEntity)area.BossEnemyEntity;
