@@ -61,14 +61,21 @@ namespace Game.Tests
         {
             PlayerInterface player = StartRun();
             ComponentWeaponSystem weapon = (ComponentWeaponSystem)player.WeaponSystemManager.ActiveWeaponSystem;
+            // The blaster's muzzle: its sound and particles per shot, its aiming line hidden while reloading.
+            LineRenderer line = weapon.GetComponentInChildren<ComponentWeaponSystemMuzzleLine>().Line;
+            ParticleSystem particles = weapon.GetComponentInChildren<ComponentWeaponSystemMuzzleParticle>().ParticleSystem;
+            Assert.Equal(Vector3.zero, line.GetPosition(1));
             var states = new System.Collections.Generic.List<ComponentWeaponSystem.WeaponSystemState>();
-            weapon.OnStateChanged.AddListener((from, to) => states.Add(to));
+            weapon.OnStateChanged.AddListener((from, to) => { states.Add(to); Assert.Equal(to != ComponentWeaponSystem.WeaponSystemState.Reloading, line.gameObject.activeSelf); });
             int shots = 0;
             weapon.OnShotFiredEvent.AddListener(() => shots++);
 
             Run(30, "Mouse0@121-150");
             Assert.True(weapon.IsShooting);
             Assert.InRange(shots, 2, 4);
+            Assert.Equal(shots, particles.particleCount);
+            Assert.Contains("BlasterShot", AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource.OneShotsPlayed.Select(c => c.name));
+            Assert.Equal(weapon.Pool.Prefab.ProjectedBulletTravelDistance, line.GetPosition(1).x, 3);
             AbstractBullet[] flying = BulletFactory.Instance.GetComponentsInChildren<AbstractBullet>();
             Assert.NotEmpty(flying);
             Assert.All(flying, b => Assert.Same(weapon.Pool, b.MyPool));
@@ -78,6 +85,7 @@ namespace Game.Tests
 
             Run(60, "Mouse0@121-150");
             Assert.False(weapon.IsShooting);
+            Assert.False(line.gameObject.activeSelf);
             Assert.Empty(BulletFactory.Instance.GetComponentsInChildren<AbstractBullet>());
         }
 
