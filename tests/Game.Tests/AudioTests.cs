@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>AudioRuntimeManager with the shipped play data: one-shots, shared loops, music, UI sounds, focus muting.</summary>
-    public class AudioTests : World
+    public class AudioTests : CombatWorld
     {
         private static AudioClipPlayData Data(string name) { return Resources.Load<AudioClipPlayData>("Audio/PlayData/" + name); }
 
@@ -35,6 +35,30 @@ namespace Game.Tests
             Assert.True(loop.isPlaying);
             engine.StopShared();
             Assert.False(loop.isPlaying);
+        }
+
+        [Fact]
+        public void ThePlayersShipSoundsItsSpawnDriveCollisionBoostAndDamage()
+        {
+            PlayerInterface player = StartRun(0, ("Props/Obstacle", new Vector2(6.5f, 2)));
+            AudioSource drive = player.GetComponentInChildren<EntityMovementAudioManager>().AudioSource_MOV_L_drive;
+            Assert.Contains("PlayerSpawn", Sfx.OneShotsPlayed.Select(c => c.name));
+            Assert.False(drive.isPlaying);
+
+            Run(20, "D@121-160");
+            Assert.True(drive.isPlaying && drive.loop);
+            Assert.Equal("Engine", drive.clip.name);
+            Assert.True(drive.volume > 0.2f);
+            Run(20, "D@121-160");
+            Assert.Contains("ShipCollision", Sfx.OneShotsPlayed.Select(c => c.name));
+            Run(40, "Space@161");
+            Assert.Contains("Nitro", Sfx.OneShotsPlayed.Select(c => c.name));
+
+            player.PlayerEntity.ChangeHealth(-30);
+            Assert.Contains("ShieldDamage", Sfx.OneShotsPlayed.Select(c => c.name));
+            player.PlayerEntity.ChangeHealth(-60);
+            Assert.Contains("ShieldBreak", Sfx.OneShotsPlayed.Select(c => c.name));
+            Assert.Contains("PlayerHurt", Sfx.OneShotsPlayed.Select(c => c.name));
         }
 
         [Fact]
