@@ -62,6 +62,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BeamsAndLightningSoundTheirHitsWhileTheyTouchTheShip()
+        {
+            PlayerInterface player = StartRun();
+            Place("Enemies/BeamTurret", player.Position + new Vector3(5, 0));
+            Place("Enemies/LightningTurret", player.Position + new Vector3(-5, 0));
+            Run(100);
+            Assert.Contains("BeamHit", Sfx.OneShotsPlayed.Select(c => c.name));
+            Assert.Contains("LightningHit", Sfx.OneShotsPlayed.Select(c => c.name));
+            Assert.DoesNotContain("BeamHitSurface", Sfx.OneShotsPlayed.Select(c => c.name));
+        }
+
+        [Fact]
         public void MusicCrossfadesFromOneSourceToTheOther()
         {
             Start();
