@@ -14,6 +14,8 @@ namespace Game.Tests
             // A wall from y -2 to 6 stands between the player at (4, 2) and the drone at (13, 2).
             PlayerInterface player = StartRun(0, ("Props/Obstacle", new Vector2(8.5f, 2)));
             EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
+            AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
+            int sounds = sfx.OneShotsPlayed.Count;
             float shield = player.PlayerEntity.Shield, lowest = float.MaxValue;
             for (int i = 0; i < 200 && drone.Position.x > 7.5f; i++)
             {
@@ -31,6 +33,12 @@ namespace Game.Tests
             Assert.True(drone.WeaponSystemManager.IsShooting);
             Assert.True(Vector2.Angle(drone.WeaponSystemManager.AimDirection, player.Position - drone.Position) < 30f);
             Assert.True(player.PlayerEntity.Shield < shield);
+
+            // Its audio: the engine loop while it drives; the cues on finding its target, on brushing the wall's corner, on being hurt.
+            AudioSource engine = drone.transform.Find("Ship/EngineAudio").GetComponent<AudioSource>();
+            Assert.True(engine.isPlaying && engine.clip.name == "Engine" && engine.volume > 0);
+            drone.DestroyableStatEntity.ChangeHealth(-20);
+            Assert.Equal(new[] { "Notification", "InfoPanel", "UICancel" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name));
 
             drone.DestroyableStatEntity.Kill();
             Run(1);
