@@ -16,6 +16,8 @@ namespace Game.Tests
             EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
             AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
             int sounds = sfx.OneShotsPlayed.Count;
+            ParticleSystem exhaust = drone.transform.Find("Ship/Engine").GetComponent<ParticleSystem>();
+            Assert.True(exhaust.emission.enabled);
             float shield = player.PlayerEntity.Shield, lowest = float.MaxValue;
             for (int i = 0; i < 200 && drone.Position.x > 7.5f; i++)
             {
@@ -29,6 +31,7 @@ namespace Game.Tests
             Assert.Same(player, drone.BehaviorTree.GetVariable("Target").GetValue());
             Assert.Equal(drone.DefaultEntityData.ThreatLevel, AggroManager.EngagedThreatLevel);
             Assert.True(drone.Position.x < 7.5f && lowest < -2f);
+            Assert.False(exhaust.emission.enabled);
             Run(60);
             Assert.True(drone.WeaponSystemManager.IsShooting);
             Assert.True(Vector2.Angle(drone.WeaponSystemManager.AimDirection, player.Position - drone.Position) < 30f);
