@@ -60,7 +60,9 @@ namespace Game.Tests
             phasedEntity.ChangeHealth(-40);
             Run(40);
             Assert.Equal(0, manager.ActiveStateIndex);
-            phasedEntity.ChangeHealth(-20);
+            // Its receiver stops a shot at the step of the next phase: far more damage than its health leaves it at half.
+            Hit("BlasterBullet", Player, phased.GetComponent<EnemyInterface>(), 100f);
+            Assert.Equal(50f, phasedEntity.Health);
             Run(40);
             Assert.Equal(1, manager.ActiveStateIndex);
             Assert.True(phased.transform.Find("Core").gameObject.activeSelf);
