@@ -57,9 +57,14 @@ namespace Game.Tests
             BossStateManager manager = phased.GetComponent<BossStateManager>();
             Assert.IsType<BossFightPlayingSubstate>(Substate);
             EnemyEntity phasedEntity = phased.GetComponentInChildren<EnemyEntity>();
+            // Its music: the intro on arrival, then the loop, faded out once it is defeated.
+            AudioSource intro = phased.transform.Find("Music/Intro").GetComponent<AudioSource>(), loop = phased.transform.Find("Music/Loop").GetComponent<AudioSource>();
+            Assert.Equal(new[] { "DialogAppear" }, intro.OneShotsPlayed.Select(c => c.name));
+            Assert.False(loop.isPlaying);
             phasedEntity.ChangeHealth(-40);
             Run(40);
             Assert.Equal(0, manager.ActiveStateIndex);
+            Assert.True(loop.isPlaying && loop.loop && loop.clip.name == "MusicB");
             // Its receiver stops a shot at the step of the next phase: far more damage than its health leaves it at half.
             Hit("BlasterBullet", Player, phased.GetComponent<EnemyInterface>(), 100f);
             Assert.Equal(50f, phasedEntity.Health);
@@ -71,6 +76,9 @@ namespace Game.Tests
             Run(40);
             Assert.Equal(2, manager.ActiveStateIndex);
             Assert.Equal(2, Object.FindObjectsOfType<PortalBehaviour>().Count(p => p.name.StartsWith("BossPortal")));
+            Assert.True(loop.volume < 1f);
+            Run(30);
+            Assert.False(loop.isPlaying);
         }
     }
 }
