@@ -60,6 +60,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADroneSpawnedInsideARockStaysATriggerUntilItHasLeftIt()
+        {
+            // The rock's left side at x 13.3 overlaps the drone's body, which reaches to x 13.5.
+            StartRun(0, ("Props/Obstacle", new Vector2(13.8f, 2)));
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
+            Collider2D body = drone.DamageReciever.GetComponentsInChildren<Collider2D>().Single(c => c.name.StartsWith("DroneCollider"));
+            Assert.True(body.isTrigger);
+            Run(90);
+            Assert.True(drone.Position.x < 12f);
+            Assert.False(body.isTrigger);
+        }
+
+        [Fact]
         public void TheSpawnerPlacesUpToMaxSpawnedByItsPositionerAndReportsWhenAllHaveDied()
         {
             StartRun();
