@@ -73,6 +73,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHunterNestSendsItsHuntersToThePlayerAfterItsTime()
+        {
+            PlayerInterface player = StartRun();
+            Place("Enemies/HunterNest", new Vector2(60, 2));
+            Run(280);
+            Assert.Empty(Object.FindObjectsOfType<EnemyInterface>());
+
+            Run(20);
+            EnemyInterface[] hunters = Object.FindObjectsOfType<EnemyInterface>();
+            Assert.Equal(2, hunters.Length);
+            // On the circle around the player, on the side of the nest.
+            Assert.All(hunters, h => Assert.InRange(Vector2.Distance(h.Position, player.Position), 8.9f, 9.1f));
+            Assert.All(hunters, h => Assert.True(h.Position.x > player.Position.x + 8f));
+        }
+
+        [Fact]
         public void TheSpawnerPlacesUpToMaxSpawnedByItsPositionerAndReportsWhenAllHaveDied()
         {
             StartRun();
