@@ -89,6 +89,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABulletShieldEndsThePlayersShotsFromOutsideAndLetsThemThroughOnceThePlayerIsInside()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface turret = Place("Enemies/BeamTurret", player.Position + new Vector3(14, 0)).GetComponent<EnemyInterface>();
+            Place("Enemies/BulletShield", turret.Position);
+            StandIn.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
+            Run(30, "Mouse0@121-150");
+            Assert.Equal(60f, turret.DestroyableStatEntity.Health);
+
+            player.ObjectTransform.position = turret.Position - new Vector3(2.5f, 0);
+            Run(30, "Mouse0@151-180");
+            Assert.True(turret.DestroyableStatEntity.Health < 60f);
+        }
+
+        [Fact]
         public void TheSpawnerPlacesUpToMaxSpawnedByItsPositionerAndReportsWhenAllHaveDied()
         {
             StartRun();
