@@ -14,6 +14,10 @@ namespace Game.Tests
             // A wall from y -2 to 6 stands between the player at (4, 2) and the drone at (13, 2).
             PlayerInterface player = StartRun(0, ("Props/Obstacle", new Vector2(8.5f, 2)));
             EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
+            AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
+            int sounds = sfx.OneShotsPlayed.Count;
+            ParticleSystem exhaust = drone.transform.Find("Ship/Engine").GetComponent<ParticleSystem>();
+            Assert.True(exhaust.emission.enabled);
             float shield = player.PlayerEntity.Shield, lowest = float.MaxValue;
             for (int i = 0; i < 200 && drone.Position.x > 7.5f; i++)
             {
@@ -27,10 +31,17 @@ namespace Game.Tests
             Assert.Same(player, drone.BehaviorTree.GetVariable("Target").GetValue());
             Assert.Equal(drone.DefaultEntityData.ThreatLevel, AggroManager.EngagedThreatLevel);
             Assert.True(drone.Position.x < 7.5f && lowest < -2f);
+            Assert.False(exhaust.emission.enabled);
             Run(60);
             Assert.True(drone.WeaponSystemManager.IsShooting);
             Assert.True(Vector2.Angle(drone.WeaponSystemManager.AimDirection, player.Position - drone.Position) < 30f);
             Assert.True(player.PlayerEntity.Shield < shield);
+
+            // Its audio: the engine loop while it drives; the cues on finding its target, on brushing the wall's corner, on being hurt.
+            AudioSource engine = drone.transform.Find("Ship/EngineAudio").GetComponent<AudioSource>();
+            Assert.True(engine.isPlaying && engine.clip.name == "Engine" && engine.volume > 0);
+            drone.DestroyableStatEntity.ChangeHealth(-20);
+            Assert.Equal(new[] { "Notification", "InfoPanel", "UICancel" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name));
 
             drone.DestroyableStatEntity.Kill();
             Run(1);
@@ -46,6 +57,50 @@ namespace Game.Tests
 
             Assert.All(drones, d => Assert.Equal(new TargetInterface[] { player }, d.ScannerManager.Scan(0)));
             Assert.All(drones, d => Assert.Same(player, d.EntityAggroManager.LastTarget));
+        }
+
+        [Fact]
+        public void ADroneSpawnedInsideARockStaysATriggerUntilItHasLeftIt()
+        {
+            // The rock's left side at x 13.3 overlaps the drone's body, which reaches to x 13.5.
+            StartRun(0, ("Props/Obstacle", new Vector2(13.8f, 2)));
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(13, 2)).GetComponent<EnemyInterface>();
+            Collider2D body = drone.DamageReciever.GetComponentsInChildren<Collider2D>().Single(c => c.name.StartsWith("DroneCollider"));
+            Assert.True(body.isTrigger);
+            Run(90);
+            Assert.True(drone.Position.x < 12f);
+            Assert.False(body.isTrigger);
+        }
+
+        [Fact]
+        public void AHunterNestSendsItsHuntersToThePlayerAfterItsTime()
+        {
+            PlayerInterface player = StartRun();
+            Place("Enemies/HunterNest", new Vector2(60, 2));
+            Run(280);
+            Assert.Empty(Object.FindObjectsOfType<EnemyInterface>());
+
+            Run(20);
+            EnemyInterface[] hunters = Object.FindObjectsOfType<EnemyInterface>();
+            Assert.Equal(2, hunters.Length);
+            // On the circle around the player, on the side of the nest.
+            Assert.All(hunters, h => Assert.InRange(Vector2.Distance(h.Position, player.Position), 8.9f, 9.1f));
+            Assert.All(hunters, h => Assert.True(h.Position.x > player.Position.x + 8f));
+        }
+
+        [Fact]
+        public void ABulletShieldEndsThePlayersShotsFromOutsideAndLetsThemThroughOnceThePlayerIsInside()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface turret = Place("Enemies/BeamTurret", player.Position + new Vector3(14, 0)).GetComponent<EnemyInterface>();
+            Place("Enemies/BulletShield", turret.Position);
+            StandIn.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
+            Run(30, "Mouse0@121-150");
+            Assert.Equal(60f, turret.DestroyableStatEntity.Health);
+
+            player.ObjectTransform.position = turret.Position - new Vector3(2.5f, 0);
+            Run(30, "Mouse0@151-180");
+            Assert.True(turret.DestroyableStatEntity.Health < 60f);
         }
 
         [Fact]
