@@ -62,12 +62,12 @@ namespace Game.Tests
             EnemyEntity phasedEntity = phased.GetComponentInChildren<EnemyEntity>();
             // Its music: the intro on arrival, then the loop, faded out once it is defeated.
             AudioSource intro = phased.transform.Find("Music/Intro").GetComponent<AudioSource>(), loop = phased.transform.Find("Music/Loop").GetComponent<AudioSource>();
-            Assert.Equal(new[] { "DialogAppear" }, intro.OneShotsPlayed.Select(c => c.name));
+            Assert.Equal(new[] { "BossIntro" }, intro.OneShotsPlayed.Select(c => c.name));
             Assert.False(loop.isPlaying);
             phasedEntity.ChangeHealth(-40);
             Run(40);
             Assert.Equal(0, manager.ActiveStateIndex);
-            Assert.True(loop.isPlaying && loop.loop && loop.clip.name == "MusicB");
+            Assert.True(loop.isPlaying && loop.loop && loop.clip.name == "BossLoop");
             // Its receiver stops a shot at the step of the next phase: far more damage than its health leaves it at half.
             Hit("BlasterBullet", Player, phased.GetComponent<EnemyInterface>(), 100f);
             Assert.Equal(50f, phasedEntity.Health);

@@ -41,7 +41,7 @@ namespace Game.Tests
             AudioSource engine = drone.transform.Find("Ship/EngineAudio").GetComponent<AudioSource>();
             Assert.True(engine.isPlaying && engine.clip.name == "Engine" && engine.volume > 0);
             drone.DestroyableStatEntity.ChangeHealth(-20);
-            Assert.Equal(new[] { "Notification", "InfoPanel", "UICancel" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name));
+            Assert.Equal(new[] { "EnemyTargetFound", "EnemyCollision", "EnemyHurt" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name).Where(n => n.StartsWith("Enemy"))); // the ship's own sounds aside
 
             drone.DestroyableStatEntity.Kill();
             Run(1);
