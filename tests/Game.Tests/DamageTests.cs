@@ -89,6 +89,16 @@ namespace Game.Tests
             // A beam tick is counted down in fixed steps, so its 0.25 s take 15 or 16 of them.
             Assert.All(beam.Skip(1).Zip(beam, (b, a) => b.frame - a.frame), gap => Assert.InRange(gap, 15, 16));
             Assert.All(lightning.Skip(1).Zip(lightning, (b, a) => b.frame - a.frame), gap => Assert.Equal(30, gap));
+
+            // The ship's hit effect plays for the shield hits; its sprite blinks only when the health falls.
+            Assert.True(player.GetComponentInChildren<PlayerHealthDisplayManager>().HealthReducedEffect.isPlaying);
+            SpriteRenderer sprite = player.GetComponentInChildren<HurtSpriteBlink>().SpriteToBlink;
+            Assert.Equal(1f, sprite.color.a);
+            player.PlayerEntity.ChangeHealth(-100);
+            Run(3);
+            Assert.True(sprite.color.a < 0.5f);
+            Run(60);
+            Assert.Equal(1f, sprite.color.a);
         }
     }
 }
