@@ -18,6 +18,8 @@ namespace Game.Tests
             Run(1);
             Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
             Assert.True(downed.RevivalInteractable.gameObject.activeInHierarchy);
+            PlayerUIReviveManager reviveUI = downed.RevivalInteractable.GetComponent<PlayerUIReviveManager>();
+            Assert.False(reviveUI.RevivingGameObject.activeSelf);
 
             // The second pad flies over to the wreck, then holds A (interact) on it.
             const string keys = "Pad2.LeftStickX=-1@122-146,Pad2.A@152-221";
@@ -26,6 +28,9 @@ namespace Game.Tests
             Run(30, keys);
             Assert.Equal(PlayerData.PlayerState.Down, a.SessionData.State);
             Assert.True(downed.RevivalInteractable.CurrentTimeToRevive > 0.3f);
+            // The wreck's ring shows the revive's progress while it is held.
+            Assert.True(reviveUI.RevivingGameObject.activeSelf);
+            Assert.InRange(reviveUI.RadialFillImage.fillAmount, 0.3f, 0.99f);
             Run(40, keys);
             Assert.Equal(PlayerData.PlayerState.Alive, a.SessionData.State);
             Assert.Equal(reviver.PlayerEntity.Health, downed.PlayerEntity.Health);
