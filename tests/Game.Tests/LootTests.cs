@@ -58,11 +58,16 @@ namespace Game.Tests
             Assert.Empty(Object.FindObjectsOfType<PlayerPickupPuller>());
             Assert.True(item.activeInHierarchy);
             Assert.Equal(health, player.PlayerEntity.HealthMax);
+            // The item in the ship's reach shows its name and the pickup hint above it.
+            UIInteractInfoDisplay info = item.GetComponentInChildren<UIInteractInfoDisplay>();
+            Assert.True(info.gameObject.activeInHierarchy);
+            Assert.Equal("Reinforced Hull" + UIInteractInfoDisplay.DefaultPickupHint, info.ContentText.text);
 
             // Interact takes the item; a second hull taken drops the first at the ship, where it stays.
             Run(10, "E@" + (Time.frameCount + 1));
             Assert.Equal("IT_ReinforcedHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
             Assert.Equal(health + 30, player.PlayerEntity.HealthMax);
+            Assert.False(info.gameObject.activeSelf);
             ItemDataManager.Instance.SpawnAnyItemTypePickup("IT_LightHull", player.Position + Vector3.up);
             Run(30, "E@" + (Time.frameCount + 1));
             Assert.Equal("IT_LightHull", player.ItemManager.ItemSlotDictionary[EquippableItemSlotType.Hull].Item.ID);
