@@ -97,6 +97,9 @@ namespace Game.Tests
             StandIn.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
             Run(30, "Mouse0@121-150");
             Assert.Equal(60f, turret.DestroyableStatEntity.Health);
+            // The turret's gun hums while it is its active weapon.
+            AudioSource hum = turret.GetComponent<AudioSource>();
+            Assert.True(hum.isPlaying && hum.loop && hum.clip.name == "EnemyWeaponLoop");
 
             player.ObjectTransform.position = turret.Position - new Vector3(2.5f, 0);
             Run(30, "Mouse0@151-180");
