@@ -83,6 +83,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAudioTabsOptionAndSliderPlayTheirUISounds()
+        {
+            Start();
+            AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
+            Run(56, ToSettings + "E@50,RightArrow@55");
+            Assert.Equal(1, Page<AudioSettingsSubstate>().MuteInBackgroundSelector.CurrentState);
+            Assert.Equal("UICancel", sfx.OneShotsPlayed.Last().name);
+
+            // The slider moves in tenths; the first step down leaves the step last sounded (on the
+            // way up to 75 % when the tab opened), so the second one sounds.
+            Run(40, "DownArrow@70,LeftArrow@80,LeftArrow@90");
+            Assert.Equal(0.55f, Page<AudioSettingsSubstate>().AudioSliders[0].Slider.value, 3);
+            Assert.Equal("UISelect", sfx.OneShotsPlayed.Last().name);
+        }
+
+        [Fact]
         public void GameplayAndPlayerOptionsAreSavedAndTheShakeOptionReachesTheCameraShake()
         {
             Start();
