@@ -1,10 +1,11 @@
 using System.Linq;
+using UnityEngine;
 using XInputDotNetPure;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class InputDeviceTests : World
+    public class InputDeviceTests : CombatWorld
     {
         [Fact]
         public void TheKeyboardIsDeviceZeroAndThePadsFollow()
@@ -38,6 +39,22 @@ namespace Game.Tests
             StandInPads.Connect(1);
             Run(2);
             Assert.IsType<GameStateLobby>(GameLogic.Instance.CurrentState);
+        }
+
+        [Fact]
+        public void InARunThePadsDisconnectAndReconnectPlayTheControllerSounds()
+        {
+            StartRun(1);
+            AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
+            StandInPads.Disconnect(0);
+            Run(2);
+            Assert.IsType<GameStateControllerDisconnected>(GameLogic.Instance.CurrentState);
+            Assert.Equal("UICancel", sfx.OneShotsPlayed.Last().name);
+
+            StandInPads.Connect(1);
+            Run(30);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal("UIClick", sfx.OneShotsPlayed.Last().name);
         }
     }
 }
