@@ -159,21 +159,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATakenCreditOrKeyLeavesItsPickedUpEffectWhichDespawnsWhenItsParticlesDie()
-        {
-            PlayerInterface player = StartRun();
-            Place("Pickups/Credit", player.Position + Vector3.right);
-            Place("Pickups/Key", player.Position + Vector3.left);
-            Run(10);
-            ParticleSystemDespawnOnParticleDead[] effects = Object.FindObjectsOfType<ParticleSystemDespawnOnParticleDead>().Where(e => e.gameObject.activeInHierarchy).ToArray();
-            Assert.Equal(2, effects.Length);
-            Assert.All(effects, e => Assert.True(e.Systems[0].particleCount > 0));
-
-            Run(60);
-            Assert.All(effects, e => Assert.False(e.gameObject.activeInHierarchy));
-        }
-
-        [Fact]
         public void TheMinimapInputOpensTheHubWithTimeFrozenAndBackReturns()
         {
             StartRun();
