@@ -29,8 +29,15 @@ namespace Game.Tests
             Run(20);
             Assert.IsType<GameStateSplashScreen>(GameLogic.Instance.CurrentState);
 
+            // CustomCursorGameStateLogic on the cursor's prefab: the splash hides the cursor, the menu shows the UI one.
+            Assert.Equal(CustomCursorEffectsManager.CursorMode.None, CustomCursorEffectsManager.Instance.TrueCursorMode);
+            Assert.False(Cursor.visible);
+
             Run(5, "Space@22");
 
+            Assert.Equal(CustomCursorEffectsManager.CursorMode.UI, CustomCursorEffectsManager.Instance.TrueCursorMode);
+            Assert.True(Cursor.visible);
+            Assert.True(CustomCursorEffectsManager.Instance.CursorEffectParentObject.gameObject.activeSelf);
             GameStateMenu menu = Assert.IsType<GameStateMenu>(GameLogic.Instance.CurrentState);
             Assert.Equal(StartingGlobalProgression.Instance.GameVersion, menu.VersionText.text);
             Assert.True(menu.ActiveObject.activeInHierarchy);
