@@ -80,6 +80,14 @@ namespace Game.Tests
             Assert.Equal(80f - 10f, ship.PlayerEntity.HealthMax); // the Striker's health with Ace's bonus
             Assert.False(Ship(0).IsOpen);
             Assert.Equal(LobbySpaceStationManager.LobbyPlayerState.InRoom, station.PlayerFlags[0]);
+
+            // The lobby lets the last player go down; the station's AutoReviveLevelManager revives it.
+            ship.PlayerEntity.ChangeHealth(-1000);
+            Run(1);
+            Assert.Equal(PlayerData.PlayerState.Down, Player(0).SessionData.State);
+            Run(70);
+            Assert.Equal(PlayerData.PlayerState.Alive, Player(0).SessionData.State);
+            Assert.False(station.GetComponent<AutoReviveLevelManager>().IsReviving);
         }
 
         [Fact]
