@@ -225,15 +225,29 @@ namespace Game.Tests
             Assert.True(pad.Position.x > padX + 2f);
             Assert.True(camera.position.x > cameraX + 1f);
 
-            // Fresh settings hold no derived shake scale until the settings set one.
-            RuntimeGameplaySettings.Instance.SetCameraShakeScaleNormalized(0.5f);
-            CameraShakeManager.Instance.StartShake("Explosion");
-            CameraShakeManager.Instance.StartShake("ExplosionBig");
+            // A drone shot down shakes the camera by the settings' scale, which fresh settings
+            // hold at 0 until the settings set one; setting 0 stops a running shake.
+            Transform shake = CameraShakeManager.Instance.transform;
+            void ShootDownADrone()
+            {
+                EnemyInterface drone = Place("Enemies/Drone", pad.Position + new Vector3(3, 0)).GetComponent<EnemyInterface>();
+                Run(1);
+                Hit("BlasterBullet", pad, drone, 100f);
+            }
+            ShootDownADrone();
             Run(6);
-            Vector3 offset = CameraShakeManager.Instance.transform.localPosition;
-            Assert.InRange(offset.magnitude, 0.001f, CameraShakeManager.Instance.StrengthCeiling);
+            Assert.Equal(Vector3.zero, shake.localPosition);
+            RuntimeGameplaySettings.Instance.SetCameraShakeScaleNormalized(0.5f);
+            ShootDownADrone();
+            Run(6);
+            Assert.InRange(shake.localPosition.magnitude, 0.001f, CameraShakeManager.Instance.StrengthCeiling * RuntimeGameplaySettings.Instance.CameraShakeScaleValue);
             Run(60);
-            Assert.Equal(Vector3.zero, CameraShakeManager.Instance.transform.localPosition);
+            Assert.Equal(Vector3.zero, shake.localPosition);
+            ShootDownADrone();
+            Run(3);
+            Assert.NotEqual(Vector3.zero, shake.localPosition);
+            RuntimeGameplaySettings.Instance.SetCameraShakeScaleNormalized(0f);
+            Assert.Equal(Vector3.zero, shake.localPosition);
 
             Hit("EnemyBullet", null, pad, 2f);
             Run(2);

@@ -109,12 +109,8 @@ namespace Game.Tests
             Assert.Equal(gameplay.CameraShakeScaleNormalized, saved.CameraShakeScaleNormalized);
             Assert.True(gameplay.CameraShakeScaleValue > 0f);
 
-            CameraShakeManager.Instance.StartShake("Explosion");
-            Run(5);
-            Assert.NotEqual(Vector3.zero, CameraShakeManager.Instance.transform.localPosition);
-            Run(150, "LeftArrow@110-240");
+            Run(155, "LeftArrow@110-240");
             Assert.Equal(0f, gameplay.CameraShakeScaleValue);
-            Assert.Equal(Vector3.zero, CameraShakeManager.Instance.transform.localPosition);
 
             Run(10, "E@260");
             Assert.True(SaveLoadManager.Load(SaveLoadDataManager.PLAYER_GAMEPLAY_SETTINGS_KEY, out DictionaryExtension.SerializableKeyValuePair<int, PlayerData.PlayerGameplaySettings>[] players, false));
