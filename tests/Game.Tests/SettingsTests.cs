@@ -99,7 +99,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameplayAndPlayerOptionsAreSavedAndTheShakeOptionReachesTheCameraShake()
+        public void GameplayAndPlayerOptionsAreSavedAndTheShakeSliderSetsTheShakeScale()
         {
             Start();
             // Gameplay tab: vibration off for player 1, then the camera shake slider one step left.
