@@ -230,8 +230,9 @@ namespace Game.Tests
             Transform shake = CameraShakeManager.Instance.transform;
             void ShootDownADrone()
             {
-                EnemyInterface drone = Place("Enemies/Drone", pad.Position + new Vector3(3, 0)).GetComponent<EnemyInterface>();
+                EnemyInterface drone = Place("Enemies/Drone", pad.Position + new Vector3(12, 0)).GetComponent<EnemyInterface>();
                 Run(1);
+                drone.ObjectTransform.position = pad.Position + new Vector3(3, 0);
                 Hit("BlasterBullet", pad, drone, 100f);
             }
             ShootDownADrone();
