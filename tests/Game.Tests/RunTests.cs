@@ -225,8 +225,9 @@ namespace Game.Tests
             Assert.True(pad.Position.x > padX + 2f);
             Assert.True(camera.position.x > cameraX + 1f);
 
-            // A drone shot down shakes the camera by the settings' scale, which fresh settings
-            // hold at 0 until the settings set one; setting 0 stops a running shake.
+            // A drone shot down shakes the camera from where it died (it has come from 12 units off to 3, past
+            // the shake's reach and back), by the settings' scale, which fresh settings hold at 0 until the
+            // settings set one; setting 0 stops a running shake.
             Transform shake = CameraShakeManager.Instance.transform;
             void ShootDownADrone()
             {
