@@ -51,7 +51,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
     protected List<SubsplitDefinition> _modifierSplits;
     private List<float> _lastModifierLifetimeSplits = new List<float>();
 
-    protected List<AbstractBulletAddon> _addons;
+    protected List<AbstractBulletAddon> _addons = new List<AbstractBulletAddon>();
 
     #region Playing state stuff
     [Header("Owner data - edit time"), PlayingState(PlayingStateAttributeType.Normal, PlayingStateAttributeType.Disabled)]
@@ -211,7 +211,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
         Parent = parent;
 
         _bulletSpeedModifier = 1f;
-        _bulletSpeedModifier = 1f;
+        _bulletDistanceModifier = 1f;
         _bulletKnockbackFactor = 1f;
 
         if (CanModifySpeed() && owner != null)
@@ -672,8 +672,9 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
 
         _insideOfAffector.Clear();
 
-        // This uses the speed left from the previous life, since OnStart does not recompute it
-        // before the reset.
+        // The speed left from the previous life is cleared first, so each life starts with a
+        // positive sign.
+        _currentSpeed = 0f;
         if (!Mathf.Approximately(_currentSpeed, 0f))
             _lastFrameSpeedSign = Mathf.Sign(_currentSpeed);
         else
@@ -791,6 +792,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
         List<IBulletAffector> invokerList = affector.BulletAffectorList;
 
         var invokerImproved = affector.BulletAffectorList;
+        bool wasInside = _insideOfAffector.Contains(hitObject);
         for (int i = 0; i < invokerImproved.Count; i++)
         {
             var invoker = invokerImproved[i];
@@ -799,7 +801,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
 
             // Each solid or trigger hit on a tracked object counts as stay; the first counts as
             // enter and marks the object inside.
-            if (_insideOfAffector.Contains(hitObject))
+            if (wasInside)
                 invoker.OnBulletStay(this);
             else
             {
