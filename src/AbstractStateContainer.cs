@@ -42,9 +42,9 @@ public abstract class AbstractStateContainer : MonoBehaviour
         }
         if (AutoFindStatesInChildren)
         {
-            // Collects states even when StatesParent is set elsewhere. Each one is initialized
+            // Collects states under StatesParent. Each one is initialized
             // with this container.
-            States = new List<AbstractMachineState>(GetComponentsInChildren<AbstractMachineState>());
+            States = new List<AbstractMachineState>(StatesParent.GetComponentsInChildren<AbstractMachineState>());
             for (int i = 0; i < States.Count; i++)
             {
                 States[i].Initialize(this);
