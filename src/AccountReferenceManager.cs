@@ -45,6 +45,11 @@ public class AccountReferenceManager : MonoBehaviour
         {
             Destroy(this);
         }
+        else if (_instance == null)
+        {
+            _instance = this;
+            Initialize();
+        }
     }
 
     /// <summary>
@@ -55,7 +60,6 @@ public class AccountReferenceManager : MonoBehaviour
         if (RawInstance == null)
         {
             _instance = new GameObject("AccountReferenceManager").AddComponent<AccountReferenceManager>();
-            _instance.Initialize();
         }
     }
     #endregion
