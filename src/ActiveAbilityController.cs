@@ -101,8 +101,9 @@ public class ActiveAbilityController : MonoBehaviour, IInterfaceInitializable
 
     public void OnReset()
     {
-        // Unsubscribes. Later access does not resubscribe because m_aaStat stays cached.
+        // Unsubscribes. Later access resolves the stat again and resubscribes.
         _activeAbilityStat.OnCurrentValueChanged.RemoveListener(OnCooldownStatChange);
+        m_aaStat = null;
     }
 
 
