@@ -44,6 +44,8 @@ namespace Advance.Unity.GoTweenExtension
         /// </summary>
         private Color _graphicColor;
 
+        private Action<GoTweenBaseBehaviour> _onTweenCompleted;
+
         private void SetRendererColor(Color color)
         {
             MyGraphic.color = color;
@@ -107,6 +109,10 @@ namespace Advance.Unity.GoTweenExtension
             }
             // Forces the exact end colour, since the last sampled frame usually stops short of 1.
             SetToEnd();
+            if (_onTweenCompleted != null)
+            {
+                _onTweenCompleted(this);
+            }
         }
 
         public override void StopTween()
@@ -118,6 +124,7 @@ namespace Advance.Unity.GoTweenExtension
         {
             // Stops any running pass first, so two coroutines never write the colour at once.
             StopTween();
+            _onTweenCompleted = onTweenCompleted;
 
             ColorData.Initialize(); //Caches From and To
 
@@ -130,7 +137,7 @@ namespace Advance.Unity.GoTweenExtension
             else if (ColorData.IsTo)
             {
                 //From is current graphic color
-                ColorData.CachedFrom = GraphicColor;
+                ColorData.CachedFrom = GetRendererColor();
                 ColorData.CachedTo = ColorData.To;
             }
             else
