@@ -41,6 +41,8 @@ namespace Advance.Unity.GoTweenExtension
         /// </summary>
         private float _fillAmount;
 
+        private Action<GoTweenBaseBehaviour> _onTweenCompleted;
+
         private void SetFillAmount(float fill)
         {
             MyImage.fillAmount = fill;
@@ -98,6 +100,7 @@ namespace Advance.Unity.GoTweenExtension
             }
             // Ensures the final fill is exactly the end value.
             SetToEnd();
+            if (_onTweenCompleted != null) _onTweenCompleted(this);
         }
 
         public override void StopTween()
@@ -114,12 +117,13 @@ namespace Advance.Unity.GoTweenExtension
             // Stops a running pass first so only one coroutine writes the fill.
             StopTween();
 
+            _onTweenCompleted = onTweenCompleted;
             FillData.Initialize(); //Caches From and To
 
             if (FillData.IsTo)
             {
-                // A "to" tween runs from the last fill set through FillAmount up to To.
-                FillData.CachedFrom = FillAmount;
+                // A "to" tween runs from the Image's current fill up to To.
+                FillData.CachedFrom = GetRendererColor();
                 FillData.CachedTo = FillData.To;
             }
             else
