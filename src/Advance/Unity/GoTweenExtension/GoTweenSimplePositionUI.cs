@@ -25,6 +25,8 @@ namespace Advance.Unity.GoTweenExtension
         private static WaitForFixedUpdate wffu = new WaitForFixedUpdate();
         private static WaitForEndOfFrame wfeof = new WaitForEndOfFrame();
 
+        private Action<GoTweenBaseBehaviour> onCompleted;
+
         protected void Awake()
         {
             RectTransform = GetComponent<RectTransform>();
@@ -99,9 +101,9 @@ namespace Advance.Unity.GoTweenExtension
                 {
                     if (t > PositionData.Delay)
                     {
-                        // Time is divided without removing the delay, so a nonzero delay shifts
-                        // where sampling begins.
-                        float sampleT = t/PositionData.Duration;
+                        // The delay is removed before dividing, so sampling begins at the start
+                        // of the pass.
+                        float sampleT = (t - PositionData.Delay)/PositionData.Duration;
                         if (!isForward)
                         {
                             sampleT = 1 - sampleT;
@@ -130,6 +132,10 @@ namespace Advance.Unity.GoTweenExtension
                 // Keeps the overshoot of a pass in the next pass's time.
                 t -= total;
                 currentIteration += 1;
+                if (total <= 0f && PositionData.Iterations < 0)
+                {
+                    yield return null;
+                }
             }
             // Snaps to the exact end only for a single iteration; looped runs stay wherever the
             // last frame left them.
@@ -143,6 +149,10 @@ namespace Advance.Unity.GoTweenExtension
                 {
                     SetToStart();
                 }
+            }
+            if (onCompleted != null)
+            {
+                onCompleted(this);
             }
         }
 
@@ -162,6 +172,7 @@ namespace Advance.Unity.GoTweenExtension
         public override void StartTween(Action<GoTweenBaseBehaviour> onTweenCompleted = null)
         {
             StopTween();
+            onCompleted = onTweenCompleted;
 
             // The Cached values set below depend on the current position, so StartTween must run
             // while the element sits at its rest pose.
