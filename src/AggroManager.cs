@@ -307,6 +307,7 @@ public class AggroManager : MonoBehaviour, IInterfaceInitializable
     public bool OverrideDoNotChangeThreatLevel;
 
     bool _isRunning;
+    bool _started;
     Coroutine _refreshRoutine;
     public float RefreshPeriod = 0.2f;
 
@@ -441,6 +442,8 @@ public class AggroManager : MonoBehaviour, IInterfaceInitializable
 
     public void OnStop()
     {
+        _started = false;
+
         if (_refreshRoutine != null)
         {
             StopCoroutine(_refreshRoutine);
@@ -463,6 +466,8 @@ public class AggroManager : MonoBehaviour, IInterfaceInitializable
 
             EngagedEntitiesCount = EngagedAggroManagers.Count;
         }
+
+        LastTarget = null;
     }
 
     /// <summary>
@@ -476,6 +481,8 @@ public class AggroManager : MonoBehaviour, IInterfaceInitializable
             AggroGroups[i].Init(_ownerInterface);
         }
 
+        _started = true;
+
         if (gameObject.activeInHierarchy)
         {
             _refreshRoutine = StartCoroutine(RefreshRoutine());
@@ -485,7 +492,7 @@ public class AggroManager : MonoBehaviour, IInterfaceInitializable
 
     private void Update()
     {
-        if (!_isRunning)
+        if (_started && !_isRunning)
         {
             _refreshRoutine = StartCoroutine(RefreshRoutine());
             _isRunning = true;
