@@ -181,6 +181,18 @@ public class AudioMusicController : MonoBehaviour
                     if (action.AudioSource.volume == targetVolume)
                     {
                         executeAction = false;
+                        if (isPreviouslyCoroutining)
+                        {
+                            if (_coroutiningAudioSourcesDict[action.AudioSource].Coroutine != null)
+                            {
+                                StopCoroutine(_coroutiningAudioSourcesDict[action.AudioSource].Coroutine);
+                            }
+
+                            AudioSourceActionCoroutineData doneData = new AudioSourceActionCoroutineData();
+                            doneData.Action = action;
+                            doneData.IsDone = true;
+                            _coroutiningAudioSourcesDict[action.AudioSource] = doneData;
+                        }
                     }
                 }
 
