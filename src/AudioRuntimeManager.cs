@@ -615,7 +615,7 @@ public class AudioRuntimeManager : MonoBehaviour
                // The source goes back to the free pool after the clip length, measured in real
                // time. Pitch is not taken into account, so a pitch below 1 can be reused before it
                // has finished.
-               data.TimeWhenDone = Time.realtimeSinceStartup + clip.length;
+               data.TimeWhenDone = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f);
                PlayingAudioSourcesQueue.Enqueue(data);
             }
             else
