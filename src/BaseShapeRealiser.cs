@@ -143,6 +143,7 @@ public abstract class BaseShapeRealiser : MonoBehaviour
     {
         if(_selfUpdate && OnUpdate(Time.deltaTime) == FiringStatus.Waiting)
         {
+            this._selfUpdate = false;
             this._onSelfDone.Invoke(this);
         }
     }
