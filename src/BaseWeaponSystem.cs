@@ -244,10 +244,18 @@ public abstract class BaseWeaponSystem : EquippableItem
             _myStatEntity = GetComponentInParent<DestroyableStatEntity>();
         }
 
-        // Only the fire rate and damage listeners are removed here; the accuracy listener is left
-        // as it is.
+        if (_myStatEntity == null)
+        {
+            return;
+        }
+
+        // The fire rate, damage and, when present, accuracy listeners are removed here.
         _myStatEntity.GetStatOfType(StatType.FireRateModifier).OnFinalValueChanged.RemoveListener(OnFireRateModifierChanged);
         _myStatEntity.GetStatOfType(StatType.WeaponDamageModifier).OnFinalValueChanged.RemoveListener(OnWeaponDamageModifierChanged);
+        if (_myStatEntity.HasStatType(StatType.Accuracy))
+        {
+            _myStatEntity.GetStatOfType(StatType.Accuracy).OnFinalValueChanged.RemoveListener(OnAccuracyModifierChanged);
+        }
     }
 
     #endregion
