@@ -380,7 +380,7 @@ public class BeamBehaviour : AbstractBullet
                 var raycast = Physics2D.Raycast(Position, direction, distance, Data.CollisionMask);
                 // With the visibility check on, a target counts only if the ray hits nothing or
                 // hits the target's own body.
-                bool noInBetweenThings = !Data.HomingData.CastCheckVisibility || raycast.rigidbody == null || raycast.rigidbody == collider2d.attachedRigidbody;
+                bool noInBetweenThings = !Data.HomingData.CastCheckVisibility || raycast.collider == null || raycast.collider == collider2d || (raycast.rigidbody != null && raycast.rigidbody == collider2d.attachedRigidbody);
                 if (noInBetweenThings)
                 {
                     if (stats.IgnoreInvulnerable)
