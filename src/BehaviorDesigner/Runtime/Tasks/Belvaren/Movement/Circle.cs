@@ -55,9 +55,9 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
                 }
             }
 
-            // target.Value is dereferenced here, so the targetCenter fallback below is never
-            // reached with a null target.
-            float businessDistance = Vector2.Distance(MyInterface.Value.Position, target.Value.Position);
+            // With a null target, targetCenter is used as the center of the orbit.
+            Vector2 center = target.Value != null ? (Vector2)target.Value.Position : targetCenter.Value;
+            float businessDistance = Vector2.Distance(MyInterface.Value.Position, center);
             // Outside the min/max band, the orbit radius snaps to the midpoint. For example, min 2
             // and max 6 give a radius of 4.
             if (businessDistance > distance.Value || businessDistance < minDistance.Value)
@@ -71,7 +71,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
             {
                 
 
-                _currentAngle = (MyInterface.Value.Position - target.Value.Position).ToAngleDegrees() + rotationSpeed.Value * rotationSign;
+                _currentAngle = ((Vector2)MyInterface.Value.Position - center).ToAngleDegrees() + rotationSpeed.Value * rotationSign;
                 _step++;
 
                 Vector2 position = (Quaternion.Euler(0f, 0f, _currentAngle) * Vector2.right) * businessDistance;
