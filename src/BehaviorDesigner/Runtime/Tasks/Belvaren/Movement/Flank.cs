@@ -76,9 +76,9 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
             }
 
             
-            // Vector2.Angle returns an unsigned 0 to 180 degrees, so the rotation below always
-            // turns counterclockwise from Facing.
-            var currentAngle = Vector2.Angle((Vector2) target.Value.Facing, toAgentVector);
+            // Vector2.SignedAngle returns -180 to 180 degrees, so the rotation below turns from
+            // Facing towards the side the agent is on.
+            var currentAngle = Vector2.SignedAngle((Vector2) target.Value.Facing, toAgentVector);
 
 
             if (needToFlank || needAngleFlank)
