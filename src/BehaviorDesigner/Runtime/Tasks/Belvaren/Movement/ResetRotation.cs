@@ -70,7 +70,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
         {
             // Atan2(x, y) measures each heading from the +Y axis; 57.29578 converts radians to
             // degrees.
-            return Mathf.Abs((Mathf.Atan2(rhs.x, rhs.y) - Mathf.Atan2(lhs.x, lhs.y)) * 57.29578f);
+            return Mathf.Abs(Mathf.DeltaAngle(Mathf.Atan2(lhs.x, lhs.y) * 57.29578f, Mathf.Atan2(rhs.x, rhs.y) * 57.29578f));
         }
     }
 }
