@@ -36,7 +36,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
         {
             base.OnAwake();
             // The restriction reference is taken once at awake, not at each start.
-            _startingForward = MyInterface.Value.Facing;
+            if (MyInterface.Value != null) _startingForward = MyInterface.Value.Facing;
         }
 
         public override void OnStart()
@@ -77,9 +77,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
                     // Out-of-range directions are clamped unless ReturnFailureOnBeyondAngle is
                     // set.
                     angle = Mathf.Clamp(angle, MinAngle,MaxAngle);
-                        // Builds a unit vector at the clamped angle from the world X axis. For
-                        // example, 90 gives (0, 1).
-                        delta = new Vector2(Mathf.Cos(angle*Mathf.Deg2Rad),Mathf.Sin(angle*Mathf.Deg2Rad));
+                        // Builds a unit vector at the clamped angle from the starting facing,
+                        // on the same side as the target direction.
+                        var side = Mathf.Sign(Vector2.SignedAngle(_startingForward, delta));
+                        delta = (Vector2)(Quaternion.Euler(0, 0, side * angle) * _startingForward.normalized);
                 }
             }
 
