@@ -82,7 +82,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren
             }
             else
             {
-                _weaponSystemManager.PressTrigger();
+                CheckShoot();
             }
         }
 
