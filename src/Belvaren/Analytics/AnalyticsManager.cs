@@ -170,12 +170,13 @@ namespace Belvaren.Analytics
 
             int exitCode = -1;
             // Process.Start throws if the uploader executable is missing.
-            using (var proc = Process.Start(myprocess))
+            var proc = Process.Start(myprocess);
             {
                 if (waitForExit)
                 {
                     proc.WaitForExit();
                     exitCode = proc.ExitCode;
+                    proc.Dispose();
                 }
                 else if(deleteAfterSuccess)
                 {
@@ -184,6 +185,7 @@ namespace Belvaren.Analytics
                     // Exited is raised only when EnableRaisingEvents is set; _lastProcess and
                     // _lastPath keep only the most recent upload.
                     proc.Exited += Proc_Exited;
+                    proc.EnableRaisingEvents = true;
                 }
             }
 
