@@ -35,7 +35,10 @@ namespace Belvaren.Data.SpriteTheme
                 }
                 for (int i = 0; i < SpriteIDPairList.Count; i++)
                 {
-                    _spriteIDPairDictionary.Add(SpriteIDPairList[i].ID, SpriteIDPairList[i]);
+                    if (!_spriteIDPairDictionary.ContainsKey(SpriteIDPairList[i].ID))
+                    {
+                        _spriteIDPairDictionary.Add(SpriteIDPairList[i].ID, SpriteIDPairList[i]);
+                    }
                 }
             }
         }
