@@ -97,8 +97,8 @@ namespace Belvaren.Systems
             if (data != null)
 			{
 				ContentTransform.anchoredPosition = data.TransformOffset + offset;
-				// Non-null data turns the canvas on even when the global setting just disabled it.
-				MainCanvas.enabled = true;
+				// Non-null data shows the canvas only when the global setting allows it.
+				MainCanvas.enabled = RuntimeGameplaySettings.Instance.ShowGameplayUI;
 
 				if(MappingPrefixText != null)
 				{
