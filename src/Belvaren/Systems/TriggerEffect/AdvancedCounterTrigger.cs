@@ -75,12 +75,11 @@ namespace Belvaren.Systems.TriggerEffect
         public IntCondition[] Conditions = new IntCondition[0];
 
         /// <summary>
-        /// This resets StartingAmount, not the current count, and StartingAmount is never read in
-        /// this class.
+        /// This resets the current count to StartingAmount.
         /// </summary>
         private void OnEnable()
         {
-            StartingAmount = 0;
+            CurrentAmount = StartingAmount;
         }
 
         /// <summary>
