@@ -17,6 +17,9 @@ namespace Belvaren.Systems.TriggerEffect
         public AbstractTrigger.TriggerEvent OnTrigger = new AbstractTrigger.TriggerEvent();
         public List<AbstractEffect> Effects = new List<AbstractEffect>();
 
+        // object passed to the delayed effects; read when the coroutine starts
+        private GameObject delayedTriggerTarget;
+
         public override void Trigger(GameObject gameObject)
         {
             if(OnTrigger != null)
@@ -42,6 +45,7 @@ namespace Belvaren.Systems.TriggerEffect
                 }
                 else
                 {
+                    delayedTriggerTarget = gameObject;
                     StartCoroutine(RandomDelayedTriggerAll(RandomDelay));
                 }
             }
@@ -53,11 +57,12 @@ namespace Belvaren.Systems.TriggerEffect
         /// </summary>
         private IEnumerator RandomDelayedTriggerAll(Vector2 randomDelay)
         {
+            GameObject target = delayedTriggerTarget;
             for (int i = 0; i < Effects.Count; i++)
             {
                 if (Effects[i] != null)
                 {
-                    Effects[i].Trigger(gameObject);
+                    Effects[i].Trigger(target);
                     // Each gap draws its own random delay between x and y.
                     yield return new WaitForSeconds(randomDelay.Random());
                 }
