@@ -36,20 +36,21 @@ namespace Belvaren.Systems.TriggerEffect
             Debug.Log("Triggered FiringPointControlEffect " + gameObject.name, gameObject);
             // With no fixed target, the firing point must sit on the triggering object itself.
             // Children are not searched.
+            FiringPointBase target = Target;
             if (!_constantTarget)
             {
-                Target = gameObject.GetComponent<FiringPointBase>();
+                target = gameObject.GetComponent<FiringPointBase>();
             }
             
-            if (Target)
+            if (target)
             {
                 if (Type == EffectType.StartShooting)
                 {
-                    Target.StartShooting();
+                    target.StartShooting();
                 }
                 else
                 {
-                    Target.StopShooting();
+                    target.StopShooting();
                 }
             }
         }
