@@ -136,13 +136,19 @@ namespace Belvaren.Systems.TriggerEffect
 		{
             IPhysicsAffected impactedTarget = null;
 
-            // When GlobalTargetMovement is set, neither CachedTarget nor impactedTarget is
-            // assigned here. CachedTarget keeps an earlier value, or stays null after a respawn.
+            // When GlobalTargetMovement is set, CachedTarget and impactedTarget are taken from it
+            // instead of the triggering object.
             if (GlobalTargetMovement == null)
             {
                 CachedTarget = otherGameObject.transform;
 
                 impactedTarget = otherGameObject.GetComponentInParent<IPhysicsAffected>();
+            }
+            else
+            {
+                CachedTarget = GlobalTargetMovement.transform;
+
+                impactedTarget = GlobalTargetMovement.GetComponentInParent<IPhysicsAffected>();
             }
 
             var force = GetForceAtPoint(CachedTarget.position);
