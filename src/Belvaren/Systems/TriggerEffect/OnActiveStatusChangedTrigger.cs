@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Belvaren.Systems.TriggerEffect
 {
 	/// <summary>
-	/// Fires its effect on the single enable, disable or pool lifecycle point chosen by Type.
+	/// Fires its effect on the enable, disable or pool lifecycle point chosen by Type.
 	/// </summary>
 	public class OnActiveStatusChangedTrigger : AbstractTrigger
 	{
@@ -47,7 +47,7 @@ namespace Belvaren.Systems.TriggerEffect
 		{
 			base.OnEachEnable();
 
-			if (Type == ChangeType.Enabled)
+			if (Type == ChangeType.Enabled || Type == ChangeType.Both)
 			{
 				Trigger(gameObject);
 			}
@@ -57,7 +57,7 @@ namespace Belvaren.Systems.TriggerEffect
 		{
 			base.OnEachDisable();
 
-			if (Type == ChangeType.Disabled)
+			if (Type == ChangeType.Disabled || Type == ChangeType.Both)
 			{
 				Trigger(gameObject);
 			}
