@@ -14,6 +14,8 @@ namespace Belvaren.Systems.TriggerEffect
         [Header("If null, will cache entity from this object")]
         public DestroyableStatEntity CachedTarget;
 
+        bool cachedFromParent;
+
 
 
         [ContextMenu("Slot all effects")]
@@ -29,7 +31,7 @@ namespace Belvaren.Systems.TriggerEffect
 	    /// </summary>
 	    void OnEnable()
         {
-            if (CachedTarget == null) CachedTarget = GetComponentInParent<DestroyableStatEntity>();
+            if (CachedTarget == null) { CachedTarget = GetComponentInParent<DestroyableStatEntity>(); cachedFromParent = true; }
             if (CachedTarget != null)
             {
                 CachedTarget.OnDied.AddListener(OnDiedListener);
@@ -41,9 +43,9 @@ namespace Belvaren.Systems.TriggerEffect
             if (CachedTarget != null)
             {
                 CachedTarget.OnDied.RemoveListener(OnDiedListener);
-                // Cleared so the next enable looks up the parent entity again instead of keeping a
-                // stale reference.
-                CachedTarget = null;
+                // Cleared when looked up from the parent, so the next enable looks up the parent
+                // entity again instead of keeping a stale reference.
+                if (cachedFromParent) { CachedTarget = null; cachedFromParent = false; }
             }
         }
 
