@@ -16,9 +16,12 @@ namespace Belvaren.Systems.TriggerEffect
 
         public bool OnlyOnLower = true;
 
+        private bool _lookedUpTarget;
+
         void OnEnable()
         {
-            if (CachedTarget == null) CachedTarget = GetComponentInParent<DestroyableStatEntity>();
+            _lookedUpTarget = CachedTarget == null;
+            if (_lookedUpTarget) CachedTarget = GetComponentInParent<DestroyableStatEntity>();
             if (CachedTarget != null)
             {
                 CachedTarget.SubscribeOnSpecificStatChange(TrackedStat, OnStatChanged);
@@ -30,8 +33,8 @@ namespace Belvaren.Systems.TriggerEffect
             if (CachedTarget != null)
             {
                 CachedTarget.UnsubscribeOnSpecificStatChange(TrackedStat, OnStatChanged);
-                // Cleared so the next enable looks up the parent entity again.
-                CachedTarget = null;
+                // A looked-up target is cleared so the next enable looks up the parent entity again.
+                if (_lookedUpTarget) CachedTarget = null;
             }
         }
 
