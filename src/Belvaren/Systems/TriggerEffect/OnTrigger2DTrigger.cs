@@ -202,7 +202,7 @@ namespace Belvaren.Systems.TriggerEffect
 
             // A leaving entity is dropped from the recheck list, so it cannot fire later after it
             // is outside.
-            if (UseEntityFiltering)
+            if (UseEntityFiltering && collision != null)
             {
                 var ei = collision.gameObject.GetComponentInParent<EntityInterface>(true);
 
