@@ -86,8 +86,8 @@ namespace Belvaren.Systems.TriggerEffect
                     }
                 }
 
-                // With IsLooping set, the index is never reset, so OnDone is invoked again every
-                // frame and the events do not repeat.
+                // With IsLooping set, the index and time are reset so the events repeat from the
+                // start on the next frame.
                 if (currentIndex >= _sorted.Count)
                 {
                     OnDone.Invoke();
@@ -95,6 +95,10 @@ namespace Belvaren.Systems.TriggerEffect
                     {
                         yield break;
                     }
+                    currentIndex = 0;
+                    time = 0f;
+                    yield return null;
+                    continue;
                 }
 
                 time += deltaTime;
