@@ -207,7 +207,10 @@ public class BossLaserManager : MonoBehaviour
         // The buffer lets the start animation and sound play before the laser object becomes
         // active.
         yield return new WaitForSeconds(ShootingAnimationBuffer);
-        gd.LaserFiringPoint.SetActive(true);
+        if(gd.GeneratorEntity != null && gd.GeneratorEntity.IsAlive)
+        {
+            gd.LaserFiringPoint.SetActive(true);
+        }
     }
 
     private IEnumerator StopShooting(GeneratorDefinition gd)
