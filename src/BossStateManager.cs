@@ -177,23 +177,22 @@ public class BossStateManager : PoolSpawnedMonoBehaviour
             gameStatePlaying.OnSubstateChanged.AddListener(SetupBossState);
         }
 
-        // Turns the states off from the last one down, so the active state is set last and its bar
-        // binding is the one that stays.
+        // Turns the other states off from the last one down, then the active state is set last so
+        // its bar binding is the one that stays.
         for (int a = States.Count - 1; a >= 0; a--)
         {
-            if (a == ActiveStateIndex)
-            {
-                States[a].SetActive(true);
-            }
-            else
+            if (a != ActiveStateIndex)
             {
                 States[a].SetActive(false);
             }
         }
+        States[ActiveStateIndex].SetActive(true);
     }
 
     private void SetupBossState(BaseGameSubstate arg1, BaseGameSubstate arg2)
     {
+        // A disabled boss keeps its listeners and waits for a change after it is enabled again.
+        if(!isActiveAndEnabled) return;
         // The substate event may fire while the playing state is not current, so this waits for
         // GameLogic to return to it.
         var gameStatePlaying = GameLogic.Instance.CurrentState as GameStatePlaying;
@@ -213,6 +212,7 @@ public class BossStateManager : PoolSpawnedMonoBehaviour
 
     private void SetupBossStatePlaying(AbstractMachineState arg1, AbstractMachineState arg2)
     {
+        if(!isActiveAndEnabled) return;
         var gameStatePlaying = GameLogic.Instance.CurrentState as GameStatePlaying;
         if(gameStatePlaying != null)
         {
