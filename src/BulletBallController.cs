@@ -19,6 +19,8 @@ public class BulletBallController : MonoBehaviour
 	EntityWeaponSystemManager _entityWeaponSystemManager;
 	float _radius;
 	float _angle;
+	bool _isVulnerableRunning;
+	float _originalSpeed;
 
 	public float VulnerableDuration = 2.0f;
 	public float SpeedUpSlowDownTime = 0.25f;
@@ -64,6 +66,11 @@ public class BulletBallController : MonoBehaviour
 	{
 		ShouldRotate = false;
 		_isVulnerable = false;
+		if (_isVulnerableRunning)
+		{
+			Speed = _originalSpeed;
+			_isVulnerableRunning = false;
+		}
 	}
 
 	public void Initalize()
@@ -85,6 +92,8 @@ public class BulletBallController : MonoBehaviour
 	IEnumerator Vulnerable()
 	{
 		float originalSpeed = Speed;
+		_originalSpeed = originalSpeed;
+		_isVulnerableRunning = true;
 		float stopwatch = 0f;
 
 		while (stopwatch < SpeedUpSlowDownTime)
@@ -125,12 +134,13 @@ public class BulletBallController : MonoBehaviour
 		}
 
 		Speed = originalSpeed;
+		_isVulnerableRunning = false;
 	}
 
 	public void Deactivate()
 	{
-		// Ignores requests while a window is already open, so windows never stack.
-		if (!_isVulnerable)
+		// Ignores requests while a sequence is already running, so windows never stack.
+		if (!_isVulnerable && !_isVulnerableRunning)
 			StartCoroutine(Vulnerable());
 	}
 }
