@@ -40,10 +40,10 @@ public class BulletShieldBehavior : PoolSpawnedMonoBehaviour
     private void OnTriggerExit2D(Collider2D collision)
     {
         var iface = collision.GetComponentInParent<TargetInterface>();
-        if (_interfacesInsideSet.Remove(iface))
+        if (_interfaceMap.Remove(collision))
         {
             _mapKeys.Remove(collision);
-            _interfaceMap.Remove(collision);
+            _interfacesInsideSet.Remove(iface);
         }
     }
 
