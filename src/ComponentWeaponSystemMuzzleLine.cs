@@ -25,6 +25,8 @@ public class ComponentWeaponSystemMuzzleLine : ComponentWeaponSystemMuzzleBase
         Line.SetPosition(0, Vector3.zero);
         Line.SetPosition(1, Vector3.zero);
         ws.OnStateChanged.AddListener(WeaponSystemStateChangeListener);
+        _isLineShown = true;
+        Line.gameObject.SetActive(true);
         // Passing Clipping as the old state applies the current state once, so a weapon set up
         // mid-reload starts hidden.
         WeaponSystemStateChangeListener(ComponentWeaponSystem.WeaponSystemState.Clipping, ws.CurrentSystemState);
