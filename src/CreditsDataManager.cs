@@ -86,7 +86,7 @@ public class CreditsDataManager : ScriptableObject
         {
             PrepoolData fx = PrepoolEffects[i];
             // One frame is yielded per prefab, spreading pool warm-up across frames.
-            Pool.Instance.SetFlushable(fx.Prefab, fx.IsUnflushable);
+            Pool.Instance.SetFlushable(fx.Prefab, !fx.IsUnflushable);
             Pool.Instance.SpawnToDespawned(fx.Prefab, fx.PrePoolCount);
             yield return null;
         }
