@@ -154,7 +154,7 @@ public class EdgeFillerCellSetupBehaviour : SituationCellSetupBehaviour, IDrawGi
             {
                 // Scale down the last object so it doesn't extend the edge
                 float newScale = (originalXMaxLoc - xLoc) / contentData.Width;
-                contentObject.transform.localScale = Vector3.one * newScale;
+                contentObject.transform.localScale *= newScale;
                 // Rerun so that Width and LeftDistance match the new scale before positioning.
                 contentData.SetupAsEdgeFiller();
                 shouldEnd = true;
