@@ -43,7 +43,7 @@ public class EdgeFillerContent : MonoBehaviour
         }
 
         // Cancels the reference's Z rotation, so the piece lines up with the row it is placed in.
-        MyTransform.rotation = Quaternion.Euler(0f, 0f, -ReferenceTransform.rotation.eulerAngles.z);
+        MyTransform.rotation = Quaternion.Euler(0f, 0f, MyTransform.rotation.eulerAngles.z - ReferenceTransform.rotation.eulerAngles.z);
 
         CalculateDistances();        
     }
