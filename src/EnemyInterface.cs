@@ -124,7 +124,7 @@ public class EnemyInterface : EntityInterface
         if (DoOverlapStuckCheck)
         {
             // Masks out this object's own layer, so the stuck check ignores same-layer bodies.
-            _collidingMask = Physics2D.GetLayerCollisionMask(ObjectTransform.gameObject.layer) ^ (1 << ObjectTransform.gameObject.layer);
+            _collidingMask = Physics2D.GetLayerCollisionMask(ObjectTransform.gameObject.layer) & ~(1 << ObjectTransform.gameObject.layer);
         }
 
         _enemyEntity = ObjectTransform.GetComponent<EnemyEntity>();
