@@ -79,6 +79,7 @@ public class EnemyMessageClient : MonoBehaviour
     public SafeEvent OnMessageRecieved = new SafeEvent();
 
     Dictionary<string, Queue<Message>> _inbox = new Dictionary<string, Queue<Message>>();
+    List<Action<NonConsumableStat, float, float>> _statChangeListeners = new List<Action<NonConsumableStat, float, float>>();
 
     void OnEnable()
     {
@@ -104,7 +105,8 @@ public class EnemyMessageClient : MonoBehaviour
             StatChangeBroadcasts[i] = broadcast;
             // Subscribes the TryBroadcast of the local copy. The copy is a boxed struct captured
             // at this point.
-            _enemyInterface.EnemyEntity.SubscribeOnSpecificStatChange(broadcast.StatToMonitor, broadcast.TryBroadcast);
+            _statChangeListeners.Add(broadcast.TryBroadcast);
+            _enemyInterface.EnemyEntity.SubscribeOnSpecificStatChange(broadcast.StatToMonitor, _statChangeListeners[i]);
         }
 
         #endregion Special subscribing
@@ -216,6 +218,15 @@ public class EnemyMessageClient : MonoBehaviour
         {
             _enemyInterface.EnemyEntity.OnDied.RemoveListener(OnDeathListener);
         }
+        if (BroadcastOnHit)
+        {
+            _enemyInterface.EnemyEntity.OnChangeHealthAttempt.RemoveListener(OnChangeHealthAttemptListener);
+        }
+        for (int i = 0; i < _statChangeListeners.Count; i++)
+        {
+            _enemyInterface.EnemyEntity.UnsubscribeOnSpecificStatChange(StatChangeBroadcasts[i].StatToMonitor, _statChangeListeners[i]);
+        }
+        _statChangeListeners.Clear();
 
         #endregion
     }
