@@ -149,6 +149,7 @@ public class EnemyMovement : EntityMovement
                     _currentPath = null;
                 }
 
+                _currentPathIndex = -1;
                 _lastRecalculateTime = Time.time;
                 _waitingForPath = true;
             }

@@ -37,11 +37,11 @@ namespace Game.Tests
             Assert.True(Vector2.Angle(drone.WeaponSystemManager.AimDirection, player.Position - drone.Position) < 30f);
             Assert.True(player.PlayerEntity.Shield < shield);
 
-            // Its audio: the engine loop while it drives; the cues on finding its target, on brushing the wall's corner, on being hurt.
+            // Its audio: the engine loop while it drives; the cues on finding its target and on being hurt (its path keeps it off the wall).
             AudioSource engine = drone.transform.Find("Ship/EngineAudio").GetComponent<AudioSource>();
             Assert.True(engine.isPlaying && engine.clip.name == "Engine" && engine.volume > 0);
             drone.DestroyableStatEntity.ChangeHealth(-20);
-            Assert.Equal(new[] { "EnemyTargetFound", "EnemyCollision", "EnemyHurt" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name).Where(n => n.StartsWith("Enemy"))); // the ship's own sounds aside
+            Assert.Equal(new[] { "EnemyTargetFound", "EnemyHurt" }, sfx.OneShotsPlayed.Skip(sounds).Select(c => c.name).Where(n => n.StartsWith("Enemy"))); // the ship's own sounds aside
 
             drone.DestroyableStatEntity.Kill();
             Run(1);
