@@ -218,7 +218,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 	private void SpawnAll()
 	{
 		// Each pass fills up to the cap, so this loop stops once the cap is reached, the prefab is
-		// missing or the positioner returns no points.
+		// missing, the positioner returns no points or a pass tracks nothing.
 		while(SpawnInFrame()) { continue; }
 	}
 
@@ -258,7 +258,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 				// The count is raised by the whole batch even though tracking happens per spawn,
 				// so it can run ahead of TrackedSpawnList until the next recount.
 				_currentSpawnedCount += maxSpawn;
-				return true;
+				return TrackedSpawnList.Count > _currentSpawnedCount - maxSpawn;
 			}
 			return false;
 		}
@@ -267,7 +267,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 
 	public void Spawn()
 	{
-		_currentSpawnedCount = TrackedSpawnList.Count;
+		_currentSpawnedCount = TrackedSpawnList.Count + _queuedEffects.Count;
 		if(MaxSpawned > _currentSpawnedCount) // we're not capped
 		{
 			var points = Positioner.GetPositions();
@@ -286,7 +286,7 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 			var prefab = GameObjectThemeDataManager.Instance.GetByID(ThemeDataID, ToSpawnID);
 			if(prefab == null) { return; }
 
-			_currentSpawnedCount = TrackedSpawnList.Count;
+			_currentSpawnedCount = TrackedSpawnList.Count + _queuedEffects.Count;
 			// If the spawner is already at or over the cap this goes to zero or below and the loop
 			// spawns nothing.
 			maxSpawn = Mathf.Min(MaxSpawned - _currentSpawnedCount, maxSpawn);
@@ -426,25 +426,26 @@ public class EntitySpawner : AbstractTrigger, IDamageCarrier
 			Debug.LogError("Spawner destroyed! Pool flush?");
 			return;
 		}
-		// Deaths while the spawner is inactive are ignored, so the counter and list are not
-		// updated for them.
-		if(_gameobject.activeInHierarchy)
+		// Triggers only fire while the spawner is active, but the counter and list are always
+		// updated.
+		bool isActive = _gameobject.activeInHierarchy;
+		if(isActive)
 		{
 			if(TriggerEventType == TriggerType.OnSpawnDied)
 			{
 				this.Trigger(entity.gameObject);
 			}
+		}
 
-			entity.OnEntityDied.RemoveListener(EntityDiedListener);
-			_currentSpawnedCount--;
+		entity.OnEntityDied.RemoveListener(EntityDiedListener);
+		_currentSpawnedCount--;
 
-			TrackedSpawnList.Remove(entity);
+		TrackedSpawnList.Remove(entity);
 
-			// Call trigger effect when all spawns died
-			if(_currentSpawnedCount <= 0 && TriggerEventType == TriggerType.OnAllSpawnsDied)
-			{
-				this.Trigger(entity.gameObject);
-			}
+		// Call trigger effect when all spawns died
+		if(isActive && _currentSpawnedCount <= 0 && TriggerEventType == TriggerType.OnAllSpawnsDied)
+		{
+			this.Trigger(entity.gameObject);
 		}
 	}
 
