@@ -23,7 +23,7 @@ public class EntityStatistics
         ValueMap = new float[StatisticTypeEnumMap.Length];
         for (int i = 0; i < StatisticTypeEnumMap.Length; i++)
         {
-            ValueMap.Add((int)StatisticTypeEnumMap[i], 0f);
+            ValueMap[(int)StatisticTypeEnumMap[i]] = 0f;
         }
     }
     
@@ -51,7 +51,9 @@ public class EntityStatistics
     
     public void Union(EntityStatistics other)
     {
-        // Loops over the other array's length; a longer other array would go out of range.
+        // Loops over the other array's length; this array grows first if it is shorter.
+        if (this.ValueMap.Length < other.ValueMap.Length)
+            System.Array.Resize(ref this.ValueMap, other.ValueMap.Length);
         for (int i = 0; i < other.ValueMap.Length; i++)
         {
             this.ValueMap[i] += other.ValueMap[i];
