@@ -449,15 +449,16 @@ public abstract class EntityWeaponSystemManager : MonoBehaviour, IInterfaceIniti
 			newWeaponSystem.Initialize(_entityInterface);
 		}
 		ReplaceExistingWeaponSystemReference(index, newWeaponSystem);
-		RefreshAmmo(index);
+		if (newWeaponSystem != null)
+			RefreshAmmo(index);
 		
 		if (_activeWeaponSystemIndex < 0)
 		{
 			ActiveWeaponSystemIndex = index;
 		}
 		OnWeaponEquippedEvent.Invoke(newWeaponSystem);
-		// Runs only when the slot already existed. Assumes newWeaponSystem is not null here.
-		if (!didAddOnEquip)
+		// Runs only when the slot already existed and a weapon was given.
+		if (!didAddOnEquip && newWeaponSystem != null)
 			newWeaponSystem.Activate();
 		return oldSys;
 	}
