@@ -14,6 +14,7 @@ public class FinalBoss_InactiveState : BossState
         base.StateEnter(bossStateController);
 
         _finalBoss_BossStateController = bossStateController as FinalBoss_BossStateController;
+        _stopwatch = 0f;
         // The boss cannot be damaged while this state runs.
         _BossStateController.BossEnemyEntity.IsInvulnerableOverride = true;
     }
@@ -23,7 +24,7 @@ public class FinalBoss_InactiveState : BossState
         base.StateUpdate();
         
         _stopwatch += Time.deltaTime;
-        // The stopwatch is not reset, so entering this state again leaves it at once.
+        // The stopwatch is reset on entry, so each visit lasts the full duration.
         if (_stopwatch >= StateDuration)
         {
             _BossStateController.ChangeState(NextState);
