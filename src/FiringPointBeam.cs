@@ -98,7 +98,7 @@ public class FiringPointBeam : FiringPointBase
             }
 
             // Implicit bool also treats a destroyed beam as missing.
-            if (!_beamInstanceTransform)
+            if (!_beamInstanceTransform && HasAmmo)
             {
                 SpawnBeam();
 
@@ -119,9 +119,9 @@ public class FiringPointBeam : FiringPointBase
             {
                 if (_beamInstanceTransform != null && _beamInstanceTransform.gameObject.activeSelf)
                 {
-                    // The handle is kept, so the next pass sees an inactive beam and shooting is
-                    // restarted once ammo returns.
+                    // The handle is cleared, so the beam is spawned again once ammo returns.
                     Utilities.Pool.Instance.Despawn(_beamInstanceTransform, true);
+                    _beamInstanceTransform = null;
 
                     if (_ammoSpendingCoroutine != null)
                     {
