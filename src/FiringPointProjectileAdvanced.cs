@@ -59,7 +59,7 @@ public class FiringPointProjectileAdvanced : FiringPointProjectile
                 localAngleOffset = (bulletNumber - totalDistanceRequiredHalfway) * BaseAngleOffsetPerBullet;
             }
             // fix local offset based on angle
-            localOffset += BaseRadiusOffset * new Vector3(Mathf.Cos(localAngleOffset * Mathf.Deg2Rad), Mathf.Sin(localAngleOffset * Mathf.Deg2Rad), 0);
+            localOffset += _myTransform.rotation * (BaseRadiusOffset * new Vector3(Mathf.Cos(localAngleOffset * Mathf.Deg2Rad), Mathf.Sin(localAngleOffset * Mathf.Deg2Rad), 0));
 
             //figure out this bullet's angle
             float angle = SpreadAngle.RandomSignedAmount();
@@ -69,8 +69,8 @@ public class FiringPointProjectileAdvanced : FiringPointProjectile
             }
             if (OffsetByHalf)
             {
-                // Shifts the fan back by half a step; with an even count, offsets -2..1 become
-                // -2.5..0.5.
+                // Shifts the fan back by half a step; bullets count from 1, so with an even count
+                // offsets -1..2 become -1.5..1.5.
                 angle -= BaseAngleOffsetPerBullet * 0.5f;
             }
 
