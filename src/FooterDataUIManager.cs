@@ -157,9 +157,9 @@ public class FooterDataUIManager : AbstractDataManager
         }
         else
         {
-            // Without a PC icon, one fewer slot is created, yet the loop below still indexes up to
-            // gamepadsCount.
-            CreateGamepadsObjects(gamepadsCount - 1);
+            // Without a PC icon, one fewer slot is created, and the loop below indexes only those slots.
+            gamepadsCount = gamepadsCount - 1;
+            CreateGamepadsObjects(gamepadsCount);
         }
         
 
