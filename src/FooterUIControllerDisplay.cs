@@ -40,8 +40,8 @@ public class FooterUIControllerDisplay : MonoBehaviour
                 // After that, only Parent is toggled.
                 if (!_isActiveAndInactiveParentSetted)
                 {
-                    InactiveParent.SetActive(false);
-                    ActiveParent.SetActive(true);
+                    if (InactiveParent) InactiveParent.SetActive(false);
+                    if (ActiveParent) ActiveParent.SetActive(true);
                     _isActiveAndInactiveParentSetted = true;
                 }
 
