@@ -52,6 +52,7 @@ public class ForceFieldSetup : PoolSpawnedMonoBehaviour
     {
         // Null entries get no listener, but they still count toward Generators.Count, so in All
         // mode a list with a null never reaches the total.
+        _deathCount = 0;
         for (int i = 0; i < Generators.Count; i++)
         {
             if (Generators[i] != null)
@@ -63,6 +64,11 @@ public class ForceFieldSetup : PoolSpawnedMonoBehaviour
     {
         if (Type == DeathRequirementType.Any)
         {
+            for (int i = 0; i < Generators.Count; i++)
+            {
+                if (Generators[i] != null)
+                    Generators[i].OnDied.RemoveListener(GeneratorDeathListener);
+            }
             Die();
         }
         else
