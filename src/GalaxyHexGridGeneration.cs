@@ -1048,6 +1048,10 @@ public class GalaxyHexGridGeneration : MonoBehaviour, IDrawGizmoControl
 						bool gridIndexTaken = GridCells.HasCell(origin);
 						if (gridIndexTaken == true)
 						{
+							if (gridPoints.Count == 0)
+							{
+								break;
+							}
 						}
 						else
 						{
