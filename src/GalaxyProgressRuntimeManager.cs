@@ -70,7 +70,7 @@ public class GalaxyProgressRuntimeManager : MonoBehaviour {
             if(RandomBackupRunSeed<0) {
                 // Picked once and kept until CustomReset, so repeated calls within a run return
                 // the same seed.
-                RandomBackupRunSeed = Random.Range(int.MinValue, int.MaxValue);
+                RandomBackupRunSeed = Random.Range(0, int.MaxValue);
             }
             return RandomBackupRunSeed;
         }
