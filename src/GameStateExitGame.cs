@@ -10,6 +10,7 @@ public class GameStateExitGame : BackableGameState
     public Button ButtonReturn, ButtonExit;
 
     private AbstractMachineState _lastState;
+    private AbstractMachineState _interruptedBy;
 
     private void Awake()
     {
@@ -37,13 +38,15 @@ public class GameStateExitGame : BackableGameState
     public override void OnStateStart(AbstractMachineState lastState)
     {
         base.OnStateStart(lastState);
-        _lastState = lastState;
+        if (lastState != _interruptedBy)
+            _lastState = lastState;
         ActiveObject.SetActive(true);
     }
 
     public override void OnStateEnd(AbstractMachineState nextState)
     {
         base.OnStateEnd(nextState);
+        _interruptedBy = nextState;
         ActiveObject.SetActive(false);
     }
 }
