@@ -32,8 +32,8 @@ public class GameStateMultiplayerRegister : BackableGameState
 
 	private void Continue()
 	{
-		// Players are added in list order and the loop stops at the first slot not registered, so
-		// a registered slot after a gap is never added.
+		// Players are added in list order and any slot not registered is skipped, so a registered
+		// slot after a gap is still added.
 		for(int i = 0; i < PlayerRegisterUIGroups.Count; i++)
 		{
 			if(PlayerRegisterUIGroups[i].CurrentState == PlayerRegisterUIGroup.State.Registered)
@@ -44,7 +44,7 @@ public class GameStateMultiplayerRegister : BackableGameState
 			}
 			else
 			{
-				break;
+				continue;
 			}
 		}
 
