@@ -39,6 +39,7 @@ public class GameplaySettingsSubstate : BaseSettingsSubstate
 		// Each entry selects player 0, applying and saving the earlier player's settings if some
 		// were loaded.
 		PlayerSelectionListener(0);
+		PlayerSelection.RawCurrentState = 0;
 
 		// Listeners are added only once; slider values are set before the shake listener exists,
 		// so that first assignment does not write settings.
