@@ -32,7 +32,7 @@ public static class GeometryUtilities
 		else
 		{
 			//vertical line
-			ray.origin += Vector2.up * Mathf.Sign( ray.direction.y) * rect.height / 2f;
+			ray.origin = new Vector2( ray.origin.x, ray.direction.y < 0f ? rect.yMin : rect.yMax);
 			return ray.origin;
 		}
 	}
