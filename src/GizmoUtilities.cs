@@ -9,14 +9,15 @@ public static class GizmoUtilities {
    public static void DrawRoute(List<Transform> waypoints, float screenSpaceSize, Color color) {
       Color originalColor = Gizmos.color;
       Gizmos.color = color;
-      // Needs at least one waypoint, because the closing line below reads the last and first
-      // entries; a single waypoint draws a zero-length line.
+      // An empty list draws nothing; a single waypoint draws a zero-length closing line.
       for (int i = 1; i < waypoints.Count; i++) {
          Gizmos.DrawLine(waypoints[i - 1].position, waypoints[i].position);
       }
       // Closes the loop from the last waypoint back to the first, so the route is always drawn as
       // a ring.
-      Gizmos.DrawLine(waypoints[waypoints.Count - 1].position, waypoints[0].position);
+      if (waypoints.Count > 0) {
+         Gizmos.DrawLine(waypoints[waypoints.Count - 1].position, waypoints[0].position);
+      }
       Gizmos.color = originalColor;
    }
 
@@ -50,9 +51,8 @@ public static class GizmoUtilities {
 
    public static void DrawCircleSlice(Transform transform, float radius, Vector2 minMaxAngle, float maxAnglePerSegment = 15f) {
       Vector3 circleCenter = transform.position;
-      // If the span is smaller than maxAnglePerSegment, segments is 0 and the i / segments
-      // division below yields NaN or infinity.
-      int segments = Mathf.FloorToInt((minMaxAngle.y - minMaxAngle.x) / maxAnglePerSegment);
+      // At least one segment is used, so a span smaller than maxAnglePerSegment still draws.
+      int segments = Mathf.Max(1, Mathf.FloorToInt((minMaxAngle.y - minMaxAngle.x) / maxAnglePerSegment));
 
       Vector3 newPoint1 = transform.position;
       Vector3 newPoint2 = transform.position;
@@ -60,16 +60,17 @@ public static class GizmoUtilities {
       // Both edge polylines start at the centre, so the first line of each is the radius line out
       // to the arc.
       for (int i = segments; i >= 0; --i) {
-         // This scales the max angle by i / segments from 0, not from min, so each arc spans 0 to
-         // y and 0 to x rather than x to y.
-         Vector3 offset = transform.right * radius * Mathf.Cos(minMaxAngle.y * i / segments * Mathf.Deg2Rad);
-         Vector3 offset2 = transform.up * radius * Mathf.Sin(minMaxAngle.y * i / segments * Mathf.Deg2Rad);
+         // Each arc runs from its bound to the middle of the span, so together they cover x to y.
+         float angle1 = Mathf.Lerp(minMaxAngle.x, minMaxAngle.y, 0.5f + 0.5f * i / segments) * Mathf.Deg2Rad;
+         float angle2 = Mathf.Lerp(minMaxAngle.x, minMaxAngle.y, 0.5f - 0.5f * i / segments) * Mathf.Deg2Rad;
+         Vector3 offset = transform.right * radius * Mathf.Cos(angle1);
+         Vector3 offset2 = transform.up * radius * Mathf.Sin(angle1);
          Vector3 outerPoint = circleCenter + offset + offset2;
          Gizmos.DrawLine(newPoint1, outerPoint);
          newPoint1 = outerPoint;
 
-         offset = transform.right * radius * Mathf.Cos(minMaxAngle.x * i / segments * Mathf.Deg2Rad);
-         offset2 = transform.up * radius * Mathf.Sin(minMaxAngle.x * i / segments * Mathf.Deg2Rad);
+         offset = transform.right * radius * Mathf.Cos(angle2);
+         offset2 = transform.up * radius * Mathf.Sin(angle2);
          outerPoint = circleCenter + offset + offset2;
          Gizmos.DrawLine(newPoint2, outerPoint);
          newPoint2 = outerPoint;
@@ -82,20 +83,22 @@ public static class GizmoUtilities {
    /// </summary>
    public static void DrawCircleSlice(Vector3 position, Quaternion rotation, float radius, Vector2 minMaxAngle, float maxAnglePerSegment = 15) {
       Vector3 circleCenter = position;
-      int   segments   = Mathf.FloorToInt((minMaxAngle.y - minMaxAngle.x) / maxAnglePerSegment);
+      int   segments   = Mathf.Max(1, Mathf.FloorToInt((minMaxAngle.y - minMaxAngle.x) / maxAnglePerSegment));
 
       Vector3 newPoint1 = position;
       Vector3 newPoint2 = position;
 
       for (int i = segments; i >= 0; --i) {
-         Vector3 offset  = rotation * Vector3.right * radius * Mathf.Cos(        minMaxAngle.y * i / segments * Mathf.Deg2Rad);
-         Vector3 offset2 = rotation * Vector3.up    * radius * Mathf.Sin(        minMaxAngle.y * i / segments * Mathf.Deg2Rad);
+         float   angle1  = Mathf.Lerp(minMaxAngle.x, minMaxAngle.y, 0.5f + 0.5f * i / segments) * Mathf.Deg2Rad;
+         float   angle2  = Mathf.Lerp(minMaxAngle.x, minMaxAngle.y, 0.5f - 0.5f * i / segments) * Mathf.Deg2Rad;
+         Vector3 offset  = rotation * Vector3.right * radius * Mathf.Cos(        angle1);
+         Vector3 offset2 = rotation * Vector3.up    * radius * Mathf.Sin(        angle1);
          Vector3 outerPoint = circleCenter + offset + offset2;
          Gizmos.DrawLine(newPoint1, outerPoint);
          newPoint1 = outerPoint;
 
-         offset = rotation * Vector3.right * radius * Mathf.Cos(        minMaxAngle.x * i / segments * Mathf.Deg2Rad);
-         offset2 = rotation * Vector3.up    * radius * Mathf.Sin(        minMaxAngle.x * i / segments * Mathf.Deg2Rad);
+         offset = rotation * Vector3.right * radius * Mathf.Cos(        angle2);
+         offset2 = rotation * Vector3.up    * radius * Mathf.Sin(        angle2);
          outerPoint = circleCenter + offset + offset2;
          Gizmos.DrawLine(newPoint2, outerPoint);
          newPoint2 = outerPoint;
