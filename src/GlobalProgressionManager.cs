@@ -393,12 +393,17 @@ public class GlobalProgressionManager
             HashSet<string> defaultWeaponIDs = new HashSet<string>();
             for (int i = 0; i < UnlockedShipIDs.Count; i++) {
                 PlayerEntityData ship = ShipDataManager.Instance.GetShipByID(UnlockedShipIDs[i]);
-                // Assumes every unlocked ship ID still resolves; the indexer below also requires
-                // the default weapon to have an entry.
+                // Assumes every unlocked ship ID still resolves; a default weapon with no entry
+                // gets one below.
                 defaultWeaponIDs.Add(ship.DefaultWeaponDefinitionID);
             }
             foreach (string weaponID in defaultWeaponIDs) {
-                WeaponProgressionData[weaponID].IsResearchedOverride = true;
+                WeaponPartProgressData defaultProgress;
+                if (!WeaponProgressionData.TryGetValue(weaponID, out defaultProgress)) {
+                    defaultProgress = new WeaponPartProgressData() { WeaponID = weaponID };
+                    WeaponProgressionData.Add(weaponID, defaultProgress);
+                }
+                defaultProgress.IsResearchedOverride = true;
             }
 
             foreach (string partID in WeaponComponentManager.Instance.GetIDs()) {
