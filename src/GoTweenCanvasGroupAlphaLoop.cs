@@ -130,6 +130,11 @@ public class GoTweenCanvasGroupAlphaLoop : MonoBehaviour
             t -= Duration;
 			
 			++iteration;
+
+			if (Duration <= 0f)
+			{
+				yield return null;
+			}
 		}
 	}
 
@@ -140,7 +145,7 @@ public class GoTweenCanvasGroupAlphaLoop : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-        if (ResetOnDisable)
+        if (ResetOnDisable && _didCache)
         {
             if (ResetToStartingPosition)
             {
