@@ -21,7 +21,7 @@ public class GoTweenExtendedDataScale : GoTweenExtendedData
         if (UseCustomCurve)
         {
             float evalValue = Curve.Evaluate(current / total);
-            return CachedTo + CachedFrom * evalValue;
+            return CachedFrom + (CachedTo - CachedFrom) * evalValue;
         }
         else
         {
