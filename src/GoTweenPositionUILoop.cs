@@ -75,6 +75,7 @@ public class GoTweenPositionUILoop : MonoBehaviour
 
         // Started by name so it can be stopped by name; a string-started coroutine cannot be
         // stopped by passing the IEnumerator.
+        StopCoroutine("Tween");
         StartCoroutine("Tween");
     }
 
@@ -148,6 +149,7 @@ public class GoTweenPositionUILoop : MonoBehaviour
             }
             // Carries the overshoot into the next pass instead of zeroing it, so passes stay in
             // step with elapsed time.
+            if (Duration <= 0f) yield return null;
             t -= Duration;
             iteration++;
         }
@@ -157,7 +159,7 @@ public class GoTweenPositionUILoop : MonoBehaviour
     {
         // Disabling also stops the coroutine, so the reset leaves the element at a fixed end
         // instead of mid-tween.
-        if (ResetOnDisable)
+        if (ResetOnDisable && _didCache)
         {
             if (ResetToStartingPosition)
             {
