@@ -63,7 +63,7 @@ public class GoTweenSimpleScale : GoTweenBaseBehaviour
             // No sampling happens inside the delay.
             if (t > ScaleData.Delay)
             {
-                Scale = ScaleData.GetValue(t/ScaleData.Duration, 1f);
+                Scale = ScaleData.GetValue((t - ScaleData.Delay)/ScaleData.Duration, 1f);
             }
             t += ScaleData.GetDeltaTime();
             yield return null;
