@@ -80,6 +80,7 @@ public class GoTweenSpriteRendererColorLoop : MonoBehaviour
         Cache();
 
         // Started by name so it can be stopped by name.
+        StopCoroutine("Tween");
         StartCoroutine("Tween");
     }
 
@@ -147,6 +148,7 @@ public class GoTweenSpriteRendererColorLoop : MonoBehaviour
                 yield return null;
             }
             // Keeps the overshoot in the next pass's time.
+            if (Duration <= 0f) yield return null;
             t -= Duration;
             iteration++;
         }
@@ -156,7 +158,7 @@ public class GoTweenSpriteRendererColorLoop : MonoBehaviour
     {
         // The Position in the flag name means colour here: true restores From and false restores
         // To.
-        if (ResetOnDisable)
+        if (ResetOnDisable && _didCache)
         {
             if (ResetToStartingPosition)
             {
