@@ -358,6 +358,7 @@ public class InfoDisplayManager : MonoBehaviour
 		if (_infoExitCoroutine != null)
 		{
 			StopCoroutine(_infoExitCoroutine);
+			_infoExitCoroutine = null;
 			// An interrupted exit would leave the panel half-hidden, so it is snapped back to its
 			// hidden position.
 			_infoRectTransform.anchoredPosition = Vector2.zero;
@@ -439,6 +440,7 @@ public class InfoDisplayManager : MonoBehaviour
 		if (_isInfoMessageDisplayed)
 		{
 			yield return ExitRoutine(_infoRectTransform, InfoRectHeightOffset, InfoAnimationTimeType);
+			_isInfoMessageDisplayed = true;
 		}
 		else
 		{
