@@ -618,8 +618,8 @@ public class InputManager : MonoBehaviour
             int joystickNumber = _instance._playerDeviceMap[playerNumber].DeviceNumber;
             _instance._playerDeviceMap.Remove(playerNumber);
             _instance._playerDeviceMapKeys.Remove(playerNumber);
-            // Only devices that are still connected go back into the unmapped pool.
-            if (_instance._connectedGamepads.ContainsKey(joystickNumber))
+            // Only devices that are still connected, or the keyboard, go back into the unmapped pool.
+            if (_instance._connectedGamepads.ContainsKey(joystickNumber) || joystickNumber == 0)
             {
                 _instance._unmappedDevices.Add(joystickNumber);
             }
@@ -778,10 +778,10 @@ public class InputManager : MonoBehaviour
             foreach (int kvp in _instance._playerDeviceMapKeys)
             {
                 result = GetPlayerAxis(action, kvp);
-                // For the any-player query, the first strictly positive value is returned.
-                // Negative and zero values are passed over, and the result is 0 when none is
-                // positive.
-                if (result > 0f)
+                // For the any-player query, the first non-zero value is returned.
+                // Zero values are passed over, and the result is 0 when none is
+                // non-zero.
+                if (result != 0f)
                 {
                     return result;
                 }
