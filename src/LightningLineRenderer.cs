@@ -415,12 +415,12 @@ public class LightningLineRenderer : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the material this object owns is destroyed; when CreateMaterialInstance is off this is
-    /// the shared asset.
+    /// Only the material this object owns is destroyed; when CreateMaterialInstance is off the
+    /// shared asset is left alone.
     /// </summary>
     private void OnDestroy()
     {
-        if (MaterialInstance != null)
+        if (MaterialInstance != null && MaterialInstance != Material)
         {
             Destroy(MaterialInstance);
             MaterialInstance = null;
