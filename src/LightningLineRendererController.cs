@@ -304,17 +304,19 @@ public class LightningLineRendererController : DamageCarrier
             yield return _wfs;
         }
 
+        var damagedThisTick = new HashSet<EntityInterface>();
         while (true)
         {
             //Search for enemies that are damageable and in the beam
+            damagedThisTick.Clear();
             var overlapCount = Physics2D.CircleCastNonAlloc(_myTransform.position, CircleCastRadius, _myRight, _preAllocatedColliderArray, _allowedMagnitude + CircleCastOffset, CastLayerMask);
             bool didDamageAnyone = false;
             for (int i = 0; i < overlapCount; i++)
             {
                 EntityInterface targetInterface = _preAllocatedColliderArray[i].collider.GetComponentInParent<EntityInterface>();
-                // One entity with several colliders in the buffer is damaged once per collider
+                // One entity with several colliders in the buffer is damaged only once
                 // each tick.
-                if (targetInterface != null && targetInterface != Owner)
+                if (targetInterface != null && targetInterface != Owner && damagedThisTick.Add(targetInterface))
                 {
                     IDamageReceiver receiver = targetInterface.DamageReciever;
                     if (receiver != null)
