@@ -45,11 +45,11 @@ public static class ListExtension {
    /// </summary>
    public static void RemoveDuplicates<T>(this List<T> list) {
       for (int i = 0; i < list.Count - 1; i++) {
-         // Removes only the last copy of each value per pass, so with three or more equal items
-         // some copies can remain.
+         // Removes every later copy of each value, so each value is kept once.
          int index = list.LastIndexOf(list[i]);
-         if (index != i) {
+         while (index != i) {
             list.RemoveAt(index);
+            index = list.LastIndexOf(list[i]);
          }
       }
    }
