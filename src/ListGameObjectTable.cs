@@ -15,8 +15,17 @@ public class ListGameObjectTable : AbstractGameObjectTable
 
 	public override GameObject GetGameObject ()
 	{
-		// The integer Random.Range excludes its upper bound, so all indices are equally likely; an
-		// empty list throws.
-		return GameObjectList[Random.Range(0, GameObjectList.Count)].GameObject;
+		// Each entry is picked in proportion to its RelativeProbability; an empty list throws.
+		float total = 0f;
+		foreach (GameObjectProbability entry in GameObjectList)
+			total += entry.RelativeProbability;
+		float roll = Random.Range(0f, total);
+		foreach (GameObjectProbability entry in GameObjectList)
+		{
+			roll -= entry.RelativeProbability;
+			if (roll < 0f)
+				return entry.GameObject;
+		}
+		return GameObjectList[GameObjectList.Count - 1].GameObject;
 	}
 }
