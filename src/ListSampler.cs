@@ -48,14 +48,18 @@ public class ListSampler<T>
     }
 
     /// <summary>
-    /// Removes only the first matching occurrence in each list. Emptying Clone this way can make
-    /// the next Random.Range pick fail on an empty list.
+    /// Removes only the first matching occurrence in each list. If Clone is emptied this way, it
+    /// is refilled from Original so the next pick has items to choose from.
     /// </summary>
     public void RemoveItem(T item)
     {
         this.Original.Remove(item);
         if (this.Clone != null)
+        {
             this.Clone.Remove(item);
+            if (this.Clone.Count == 0)
+                this.Clone.AddRange(this.Original);
+        }
     }
 }
 
