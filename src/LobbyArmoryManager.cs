@@ -213,7 +213,9 @@ public class LobbyArmoryManager : MonoBehaviour {
    }
 
    void OnDestroy() {
-      _instance = null;
+      if (_instance == this) {
+         _instance = null;
+      }
    }
    #endregion
 
