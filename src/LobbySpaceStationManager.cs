@@ -91,8 +91,8 @@ public class LobbySpaceStationManager : MonoBehaviour
 	{
 		get
 		{
-			// False until the game state machine enters GameStateLobby; the lock starts true and
-			// is set again whenever another state becomes current.
+			// False unless the game state machine is in GameStateLobby; the lock is taken from the
+			// current state in Start and set again whenever another state becomes current.
 			return !_isFirstPhaseLock && (State == LobbyState.AllPlayersInRooms || State == LobbyState.SomePlayersInHallway);
 		}
 	}
@@ -120,6 +120,7 @@ public class LobbySpaceStationManager : MonoBehaviour
 	public void Start()
 	{
 		Instance = this;
+		_isFirstPhaseLock = !(GameLogic.Instance.CurrentState is GameStateLobby);
 
 		for(int i = 0; i < MAX_NUMBER_OF_PLAYERS; ++i)
 		{
