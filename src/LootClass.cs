@@ -183,9 +183,9 @@ public class LootClass : ScriptableObject
             // entry was already rolled, the weights are left as computed.
             if (rolledIDCount > 0 && rolledIDCount != chancesCount)
             {
-                // The divisor is the total entry count minus the unrolled count, not the unrolled
-                // count itself.
-                float bonusPerNotRolled = rolledIDSumChanceOfCurrentLootClass / (chancesCount - rolledIDCount);
+                // The divisor is the unrolled count, so the rolled weight is shared among the
+                // unrolled entries.
+                float bonusPerNotRolled = rolledIDSumChanceOfCurrentLootClass / rolledIDCount;
                 for (int i = 0; i < chancesCount; i++)
                 {
                     if (isIDRolled[i])
