@@ -52,9 +52,10 @@ public static class MeshExtension
 				Vector2 toBack = backPos - currentPos;
 				Vector2 toForward = forwardPos - currentPos;
 				// At a mid point the offset runs along the bisector of the two neighbour
-				// directions. If the path folds straight back, the sum is zero and the normal
-				// becomes zero.
+				// directions. If the path continues straight on, the sum is zero, so the
+				// perpendicular of the incoming segment is used instead.
 				toNextPos = ( toBack.normalized + toForward.normalized ).normalized ; // normalized sum of normalized vectors is a normal vector
+				if( toNextPos == Vector2.zero ) toNextPos = new Vector2( -toBack.y, toBack.x ).normalized;
 
 				normal = toNextPos; // copy normal vectot of two normalized direction vectors
 				normal.Normalize();
@@ -103,6 +104,7 @@ public static class MeshExtension
 			Vector2 toBack = backPos - currentPos;
 			Vector2 toForward = forwardPos - currentPos;
 			Vector2 toNextPos = ( toBack.normalized + toForward.normalized ).normalized ; // normalized sum of normalized vectors is a normal vector
+			if( toNextPos == Vector2.zero ) toNextPos = new Vector2( toBack.y, -toBack.x ).normalized;
 
 			Vector2 normal = toNextPos; // copy normal vectot of two normalized direction vectors
 			normal.Normalize();
@@ -379,6 +381,7 @@ public static class MeshExtension
 				Vector2 toBack = backPos - currentPos;
 				Vector2 toForward = forwardPos - currentPos;
 				toNextPos = ( toBack.normalized + toForward.normalized ).normalized ; // normalized sum of normalized vectors is a normal vector
+				if( toNextPos == Vector2.zero ) toNextPos = new Vector2( -toBack.y, toBack.x ).normalized;
 
 				normal = toNextPos; // copy normal vectot of two normalized direction vectors
 				normal.Normalize();
