@@ -173,7 +173,7 @@ public class MovementBase : MonoBehaviour, IMovement, IPhysicsAffected
                 LayerMask mask = Physics2D.GetLayerCollisionMask(gameObject.layer);
                 // The object's own layer is removed from the mask so that bodies on the same layer
                 // do not block pushes.
-                mask = mask ^ (1 << gameObject.layer);
+                mask = mask & ~(1 << gameObject.layer);
 
                 Vector2 trueVelocity = _externalVelocity;
 
