@@ -107,7 +107,7 @@ public class MovementLightningBolt : Movement2DStraight
 			{
 				// Points the velocity at the mirror of the offset angle, aiming it back toward the
 				// cone's axis.
-				_lastFrameVelocity = _lastFrameVelocity.magnitude * (-relativeAngle2).AngleDegreesToNormalizedVector2();
+				_lastFrameVelocity = _lastFrameVelocity.magnitude * (_startRightAngleDegrees - relativeAngle2).AngleDegreesToNormalizedVector2();
 				_rigidbody.velocity = _lastFrameVelocity;
 			}
 		}
