@@ -33,8 +33,8 @@ public class NestedRigidbodyDetacher : MonoBehaviour
     void OnEnable()
     {
 
-        if (ConnectToBody == null)
-            ConnectToBody = GetComponentInParent<Rigidbody2D>();
+        if (ConnectToBody == null && transform.parent != null)
+            ConnectToBody = transform.parent.GetComponentInParent<Rigidbody2D>();
 
         if (Mode == RigidbodyConnectionMode.HingeJoint)
         {
