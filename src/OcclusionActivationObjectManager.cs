@@ -302,7 +302,7 @@ public class OcclusionActivationObjectManager : MonoBehaviour, IDrawGizmoControl
 		// Each of the two scans stops after its time budget in real seconds, so a large visible
 		// list is spread over several updates.
 		float allowedTime = Time.realtimeSinceStartup + AllowedFrameTimeForVisibleCheck;
-		if (CurrentVisibleIndex < 0)
+		if (CurrentVisibleIndex < 0 || CurrentVisibleIndex >= VisibleComponents.Count)
 		{
 			CurrentVisibleIndex = VisibleComponents.Count - 1;
 		}
@@ -352,6 +352,11 @@ public class OcclusionActivationObjectManager : MonoBehaviour, IDrawGizmoControl
 			}
 			
 			OcclusionCullingDataComponent check = VisibleDeactivationQueue.Peek();
+			if (check == null)
+			{
+				VisibleDeactivationQueue.Dequeue();
+				continue;
+			}
 			if (check.InvisibleEnqueueTime + TimeBeforeCheckInvisible < Time.realtimeSinceStartup)
 			{
 				VisibleDeactivationQueue.Dequeue();
