@@ -44,6 +44,7 @@ public class OcclusionCullingDataComponent : PoolSpawnedMonoBehaviour, IDrawGizm
 	public List<Component> OcclusionActivatableComponentsList = new List<Component>();
 	
 	public bool TranscribeListOnFirstEnable = true;
+	private bool _didTranscribeList;
 	
 	[ContextMenu("Get All Occlusion Activatable Components")]
 	public void GetAllOcclusionActivatableComponents()
@@ -126,8 +127,9 @@ public class OcclusionCullingDataComponent : PoolSpawnedMonoBehaviour, IDrawGizm
 		
 		// Serialized Component references are converted to the interface list here because
 		// interfaces cannot be serialized by Unity.
-		if (TranscribeListOnFirstEnable)
+		if (TranscribeListOnFirstEnable && !_didTranscribeList)
 		{
+			_didTranscribeList = true;
 			for (int i = 0; i < OcclusionActivatableComponentsList.Count; i++)
 			{
 				Component comp = OcclusionActivatableComponentsList[i];
