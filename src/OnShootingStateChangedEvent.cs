@@ -25,8 +25,8 @@ public class OnShootingStateChangedEvent : PoolSpawnedMonoBehaviour {
 
         //Initialize for other case
         _weaponSystem = TargetWeaponSystemManager.ActiveWeaponSystem as ComponentWeaponSystem;
-        // Passing null as the old weapon only hooks the current weapon. Enabling while already
-        // hooked adds its listener again, because disable does not unhook it.
+        // Passing null as the old weapon only hooks the current weapon. Disable unhooks it, so
+        // enabling again does not add its listener twice.
         ActiveWeaponChangeListener(null, TargetWeaponSystemManager.ActiveWeaponSystem);
     }
 
@@ -34,6 +34,11 @@ public class OnShootingStateChangedEvent : PoolSpawnedMonoBehaviour {
         base.OnEachDisable();
 
         TargetWeaponSystemManager.OnActiveWeaponChangedEvent.RemoveListener(ActiveWeaponChangeListener);
+
+        if (_weaponSystem != null) {
+            _weaponSystem.OnStateChanged.RemoveListener(WeaponStateChangeListener);
+            _weaponSystem = null;
+        }
     }
 
     private void ActiveWeaponChangeListener(BaseWeaponSystem oldw, BaseWeaponSystem neww) {
