@@ -18,9 +18,9 @@ public class ParticleSystemMatchTime : MonoBehaviour {
       if (StaticSyncTime < 0f) {
          StaticSyncTime = Time.realtimeSinceStartup;
       } else {
-         // This repeats the first instance's start time, not the elapsed time, so every later
-         // instance starts at the same phase.
-         float syncDuration = Mathf.Repeat(StaticSyncTime, System.main.duration);
+         // This repeats the time elapsed since the first instance started, so every later
+         // instance joins at the running phase.
+         float syncDuration = Mathf.Repeat(Time.realtimeSinceStartup - StaticSyncTime, System.main.duration);
          System.Stop(withChildren: false);
          System.Simulate(syncDuration, withChildren: false, restart: true);
          System.time = syncDuration;
