@@ -138,8 +138,11 @@ public class BoostEntityActivationCondition : AbstractEntityActivationCondition
 		}
 		else
 		{
-            IsActive = false;
-			_deactivateCallback();
+            if (IsActive)
+            {
+                IsActive = false;
+			    _deactivateCallback();
+            }
 		}
 	}
 
