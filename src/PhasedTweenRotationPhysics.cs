@@ -97,8 +97,8 @@ public class PhasedTweenRotationPhysics : PhasedTweenRotation
     /// </summary>
     public float Angle(float time)
     {
-        // Before the initial delay has passed, time is negative and leaves no full pass counted.
-        time -= InitialDelayOnce;
+        // Before the initial delay has passed, time is held at zero and leaves no full pass counted.
+        time = Mathf.Max(0f, time - InitialDelayOnce);
 
         var phasesTime = 0f;
         var phasesFullAngle = 0f;
