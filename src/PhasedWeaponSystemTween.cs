@@ -90,7 +90,7 @@ public class PhasedWeaponSystemTween : MonoBehaviour
     public void ResetExecution()
     {
         StopExecution();
-        myWeaponSystem.PressTrigger();
+        myWeaponSystem.ReleaseTrigger();
     }
 
     IEnumerator ShootingPhasesCoroutine()
