@@ -253,6 +253,7 @@ public class PlayerActivityTrackingManager : MonoBehaviour {
 
         LastEncounterAnalyticsManager.StartSession(null);
 
+        AccountReferenceManager.Instance.GlobalProgressionManager.OnWeaponPartResearched.RemoveListener(WeaponPartResearchedListener);
         AccountReferenceManager.Instance.GlobalProgressionManager.OnWeaponPartResearched.AddListener(WeaponPartResearchedListener);
     }
 
