@@ -190,6 +190,11 @@ public class PlayerAudioManager : MonoBehaviour, IInterfaceInitializable
     {
         if (newValue < oldValue)
         {
+            if (UseShieldRechargeAudio && AudioSource_L_Shield_Recharge.isPlaying)
+            {
+                AudioSource_L_Shield_Recharge.Stop();
+            }
+
             if (UseShieldChangeWithTimeout)
             {
                 if (_lastTime + ChangeTimeout <= Time.realtimeSinceStartup)
