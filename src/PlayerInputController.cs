@@ -258,9 +258,9 @@ public class PlayerInputController : MonoBehaviour, IInterfaceInitializable
                     }
                 }
 
-                // ActiveWeaponSystem is used here without the null check above, so a missing
-                // weapon throws every frame.
-                if (_playerInterface.WeaponSystemManager.ActiveWeaponSystem.IsShooting)
+                // The trigger is released only when an active weapon system exists and is
+                // shooting.
+                if (_playerInterface.WeaponSystemManager.ActiveWeaponSystem != null && _playerInterface.WeaponSystemManager.ActiveWeaponSystem.IsShooting)
                 {
                     if ((!AutoShoot && !InputManager.GetPlayerButton(ContextAction.Fire, _playerInterface.PlayerID)) ||
                         (AutoShoot && !InputManager.GetPlayerButton(ContextAction.Aim, _playerInterface.PlayerID)))
@@ -368,7 +368,7 @@ public class PlayerInputController : MonoBehaviour, IInterfaceInitializable
 
         _playerInterface.EntityMovement.SetTargetMovementDirection(Vector2.zero);
 
-        if (_playerInterface.WeaponSystemManager.ActiveWeaponSystem.IsShooting)
+        if (_playerInterface.WeaponSystemManager.ActiveWeaponSystem != null && _playerInterface.WeaponSystemManager.ActiveWeaponSystem.IsShooting)
         {
             _playerInterface.WeaponSystemManager.ReleaseTrigger();
         }
