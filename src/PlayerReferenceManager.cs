@@ -410,6 +410,9 @@ public class PlayerReferenceManager : MonoBehaviour {
 		var data = _playerDataMap[_activePlayers[i]];
 		InputManager.UnbindPlayer(data.PlayerID);
 		DestroyPlayerEntity(data.PlayerID, DestroyPlayerEntityReasonType.KickPlayer);
+		data.SessionData.Timer.StopTimer(this);
+		_activePlayers.RemoveAt(i);
+		_playerDataMap.Remove(data.PlayerID);
 	}
 	
 	public bool IsJoystickCheckRequired {get {return _isJoystickCheckRequired;}}
@@ -639,9 +642,8 @@ public class PlayerReferenceManager : MonoBehaviour {
 	}
         
 	/// <summary>
-	/// Spawn order follows the index in the active list; SpawnPlayerEntity treats that index as a
-	/// player id. Moving to gameplay keeps weapon parts but drops ownership; anything else clears
-	/// them.
+	/// Spawn order follows the index in the active list. Moving to gameplay keeps weapon parts but
+	/// drops ownership; anything else clears them.
 	/// </summary>
 	public void SpawnPlayers(IPlayerPositionProvider positionProvider, bool isGameplaySceneNext) {
 		if (isGameplaySceneNext == false) {
@@ -649,7 +651,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 			int count = _activePlayers.Count;
 	        for (int i = 0; i < count; ++i) {
 	            Vector3 pos = positionProvider.GetInitialPositionForPlayer(i, count);
-	            SpawnPlayerEntity(i, pos, isGameplaySceneNext);
+	            SpawnPlayerEntity(_activePlayers[i], pos, isGameplaySceneNext);
 	        }
 	    }
 	    else {
@@ -657,7 +659,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 	    	int count = _activePlayers.Count;
 	        for (int i = 0; i < count; ++i) {
 	            Vector3 pos = positionProvider.GetInitialPositionForPlayer(i, count);
-	            SpawnPlayerEntity(i, pos, isGameplaySceneNext);
+	            SpawnPlayerEntity(_activePlayers[i], pos, isGameplaySceneNext);
 	        }
 	    }
     }
@@ -946,8 +948,8 @@ public class PlayerReferenceManager : MonoBehaviour {
 		for (int i = 0; i < players.Count; ++i) {
 			revivingPlayers.Add(_playerDataMap[players[i].PlayerID]);
 		}		
-		// p1 can be null, and HandlePlayerRevive reads its state without a check.
-		HandlePlayerRevive(p1 != null ? _playerDataMap[p1.PlayerID] : null, revivingPlayers);
+		// p1 can be null; then there is no player to revive.
+		if (p1 != null) HandlePlayerRevive(_playerDataMap[p1.PlayerID], revivingPlayers);
 	}
 	
 	/// <summary>
@@ -1068,7 +1070,7 @@ public class PlayerReferenceManager : MonoBehaviour {
 				
 				// If the revival timer runs out, this callback kills the player, and
 				// HandlePlayerDead refuses a second death.
-				playerData.SessionData.RevivalTimerUI = RevivalDataManager.Instance.ApplyRevivalChanges(playerData, () => HandlePlayerDead(playerData), revivalTime);
+				playerData.SessionData.RevivalTimerUI = RevivalDataManager.Instance.ApplyRevivalChanges(playerData, () => ForceKillPlayer(playerData.PlayerID), revivalTime);
 	
 				playerData.SessionData.UIManager.Unsetup(playerData, playerData.SessionData.Interface.PlayerEntity);
 				playerData.SessionData.WidgetUIManager.Unsetup(playerData, playerData.SessionData.Interface.PlayerEntity);
