@@ -147,7 +147,8 @@ public class PlayerStatistics
         }
 
         TargetInterface ti = carrier.Owner;
-        KilledByEntity = ti.AsEntityInterface.DefaultEntityData.ID;
+        EntityData ed = (ti.AsEntityInterface != null) ? ti.AsEntityInterface.DefaultEntityData : null;
+        KilledByEntity = (ti.AsEntityInterface == null) ? "MissingOwner" : (ed == null) ? "Environment" : ed.ID;
     }
 
     public void PlayerKillListener(IDamageReceiver reciever)
