@@ -333,10 +333,19 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
             else
             {
                 SharedWeaponComponentSlot loadSharedSlot = PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.GetComponentAtIndex(sharedIndex);
-                // This path takes the first free instance without checking for -1, unlike the
+                // If the pool entry has no free instance, a new instance is added, as on the
                 // definition path.
-                ownershipData = new PlayerOwnershipData(sharedIndex, loadSharedSlot.GetFirstFreeOwnershipDataIndex());
-                PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.SetWeaponComponentOwner(ownershipData, _myID, indexForNew);
+                int availableComponentIndex = loadSharedSlot.GetFirstFreeOwnershipDataIndex();
+                if (availableComponentIndex < 0)
+                {
+                    Debug.LogError("Player save doesn't have enough free components to be loaded!");
+                    ownershipData = PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.AddWeaponComponent(equippedComponent, _myID, indexForNew);
+                }
+                else
+                {
+                    ownershipData = new PlayerOwnershipData(sharedIndex, availableComponentIndex);
+                    PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.SetWeaponComponentOwner(ownershipData, _myID, indexForNew);
+                }
             }
 
             WeaponComponent replacedComponent = slot.WeaponComponentReference;
@@ -371,7 +380,8 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
     /// </summary>
     void OnDefinitionDurabilityChangedListener(SharedWeaponDefinitionSlot sharedSlot, int instance, int oldValue, int newValue)
     {
-        if (sharedSlot.OwnershipData.Contains(WeaponDefinitionSlot.WeaponDefinitionInstance.OwnershipData))
+        if (sharedSlot.OwnershipData.Contains(WeaponDefinitionSlot.WeaponDefinitionInstance.OwnershipData) &&
+            sharedSlot.OwnershipData[instance] == WeaponDefinitionSlot.WeaponDefinitionInstance.OwnershipData)
         {
             OnWeaponDefinitionDurabilityChanged.Invoke(oldValue, newValue);
         }
@@ -389,7 +399,8 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
             WeaponComponentInstance myInstance = WeaponComponentSlots[index].WeaponComponentInstance;
             if (myInstance != null)
             {
-                if (sharedSlot.OwnershipData.Contains(myInstance.OwnershipData))
+                if (sharedSlot.OwnershipData.Contains(myInstance.OwnershipData) &&
+                    sharedSlot.OwnershipData[instance] == myInstance.OwnershipData)
                 {
                     break;
                 }
@@ -433,6 +444,8 @@ public class PlayerWeaponComponentManager : MonoBehaviour, IInterfaceInitializab
             WeaponDefinition currDefinition = WeaponDefinitionSlot.WeaponDefinitionReference;
             if (currDefinition != null)
             {
+                PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.UnsubscribeOnDurabilityChanged(WeaponDefinitionSlot.OwnershipData, OnDefinitionDurabilityChangedListener);
+
                 PlayerReferenceManager.Instance.SharedPlayerWeaponComponentManager.SetWeaponDefinitionOwner(WeaponDefinitionSlot.OwnershipData, DefaultSharedListIndex);
 
                 Debug.Log("On definition removed  comp: " + currDefinition.ID);
