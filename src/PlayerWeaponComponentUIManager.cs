@@ -84,11 +84,12 @@ public class PlayerWeaponComponentUIManager : MonoBehaviour
                 numSlotsVisible++;
         }
 
-        // Despawns surplus slot UIs, always taking child 2 of the parent. This relies on the
-        // parent's child order and on despawning removing the child.
+        // Despawns surplus slot UIs from the end of ComponentSlotUIs and drops them from the
+        // list.
         for (Int32 i = (ComponentSlotUIs.Count - 1); i >= numSlotsVisible; i--)
         {
-            Utilities.Pool.Instance.Despawn(WeaponPartsTransformParent.GetChild(2), true);
+            Utilities.Pool.Instance.Despawn(ComponentSlotUIs[i].transform, true);
+            ComponentSlotUIs.RemoveAt(i);
 		}
 
         Int32 slotUIArrayIndex = 0;
