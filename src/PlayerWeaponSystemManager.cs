@@ -62,6 +62,15 @@ public class PlayerWeaponSystemManager : EntityWeaponSystemManager
     {
         base.OnReset();
         OnActiveWeaponChangedEvent.RemoveListener(OnActiveWeaponChangedListener);
+
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponComponentAdded.RemoveListener(OnWeaponComponentAdded);
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponComponentRemoved.RemoveListener(OnWeaponComponentRemoved);
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponComponentReplaced.RemoveListener(OnWeaponComponentReplaced);
+
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponDefinitionAdded.RemoveListener(OnWeaponDefinitionAdded);
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponDefinitionRemoved.RemoveListener(OnWeaponDefinitionRemoved);
+        _playerInterface.PlayerWeaponComponentManager.OnWeaponDefinitionReplaced.RemoveListener(
+            OnWeaponDefinitionReplaced);
     }
 
     public void NextWeapon()
