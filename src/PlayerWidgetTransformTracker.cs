@@ -57,7 +57,7 @@ public class PlayerWidgetTransformTracker : MonoBehaviour
             {
                 ActivateGraphics(false);
             }
-            else if(ActiveOnlyIfNotInFrustrum)
+            else if(ActiveOnlyIfNotInFrustrum && !outsideMaxRadius)
             {
                 bool isInFrustrum = CameraManager.Instance.Frustrum.Contains(TargetTransform.position);
 
