@@ -486,6 +486,7 @@ public class PortalBehaviour : PoolSpawnedMonoBehaviour, IInteractable
 	    _focusedPlayers.Remove(playerInterface);
         if (_focusedPlayers.Count == 0)
         {
+            _interactableUI.SetInteractableUIPartDisplayActive(false);
             InfoDisplayManager.Instance.HideInfoHeader();
         }
     }
