@@ -417,8 +417,8 @@ public class PortalTransitionManager : MonoBehaviour
             int rattempts = GalaxyHexDataManager.Instance.RandomCastAttempts;
             for (int j = 0; j < rattempts; j++)
             {
-                // These points are around the world origin, not around okPosition.
-                Vector2 castPos = UnityEngine.Random.insideUnitCircle * checkMaxDir;
+                // These points are around okPosition.
+                Vector2 castPos = (Vector2)okPosition + UnityEngine.Random.insideUnitCircle * checkMaxDir;
                 DebugUtilities.DrawCircle(castPos, checkSize, Color.red, 2f);
 
                 bool collided = Physics2D.OverlapCircle(castPos, checkSize, (int)mask);
