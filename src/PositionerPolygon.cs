@@ -149,10 +149,14 @@ public class PositionerPolygon : PositionerAbstract, IDrawGizmoControl
 
             for (int i = 0; i < numPoints; i++)
             {
-                // Transform points are world positions, so a mode other than None shifts them a
-                // second time by the positioner's transform.
+                // Transform points are world positions, so they are first brought into the space
+                // that the transform mode below maps back to world.
+                Vector3 worldPoint = PolygonPointTransforms[i].position;
                 _cachedSourcePositionArray[i] =
-                    PolygonPointTransforms[i].position;
+                    ApplyTransformMode == ApplyTransformModeType.None ? worldPoint :
+                    ApplyTransformMode == ApplyTransformModeType.Position ?
+                        worldPoint - MyTransform.position :
+                        MyTransform.InverseTransformPoint(worldPoint);
             }
         }
 
