@@ -95,8 +95,7 @@ public class PositionerRectangleGrid : PositionerAbstract, IDrawGizmoControl
                 if( ShouldUseCastCheck)
                 {
                     // Each attempt moves the cast to a new random point within
-                    // CastCheckExtraCircleRadius, but the object is still spawned at castOrigin,
-                    // not at the offset point.
+                    // CastCheckExtraCircleRadius, and the object is spawned at the offset point.
                     offsetCastOrigin = castOrigin + Vector2Extension.InsideUnitCircle2D( CastCheckExtraCircleRadius);
                     castCheckSuccess = ! CastForOtherObjects( offsetCastOrigin, currentCastRadius);
                     if( castCheckSuccess)
@@ -125,11 +124,11 @@ public class PositionerRectangleGrid : PositionerAbstract, IDrawGizmoControl
                 if( RotateTowardsSpawnDirection)
                 {
                     // Points from the spawn point back toward the generator's centre.
-                    Vector3 direction = masterPosition - castOrigin;
+                    Vector3 direction = masterPosition - offsetCastOrigin;
                     finalRotation += direction.ToAngleDegrees();
                 }
                 var finalRotationQuaternion = Quaternion.Euler( 0f, 0f, finalRotation);
-                result.Add( new PoolSpawnObjectData( prefab, castOrigin, finalRotationQuaternion, prefabScale, false));
+                result.Add( new PoolSpawnObjectData( prefab, offsetCastOrigin, finalRotationQuaternion, prefabScale, false));
             }
         }
         // Accepted circles only matter within one call and are cleared here so the next call
