@@ -51,7 +51,7 @@ public class PrewarmTexturesManager : MonoBehaviour
 
             // Only the first shared material's main texture is collected, and renderers whose
             // material has no main texture are skipped.
-            Texture tex = rendItem.sharedMaterial.mainTexture;
+            Texture tex = rendItem.sharedMaterial != null ? rendItem.sharedMaterial.mainTexture : null;
 
             if (tex != null)
             {
