@@ -84,6 +84,10 @@ public class PrismController : EntityDamageReceiver
 
             OnReflectionStarted.Invoke();
         }
+        else if (_isShooting && (carrier.Owner == null || carrier.Owner.GetComponent<PrismController>() == null))
+        {
+            _notDamagedStopwatch = 0f;
+        }
 
         // Beam damage is always absorbed, whether or not reflection started.
         return 0f;
