@@ -220,6 +220,7 @@ public class PurchaseableInteractionBehaviour : InteractionDisplayGroup
         for (int i = 0; i < _cache.Count; i++)
         {
             base.OnLoseFocus(_cache[i]);
+            _notEnoughCurrencyPlayers.Add(_cache[i]);
         }
 
         // This loops backwards so RemoveAt does not skip any entries.
