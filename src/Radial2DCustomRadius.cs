@@ -34,16 +34,16 @@ public class Radial2DCustomRadius : MonoBehaviour, IDrawGizmoControl
             _parentTransform = this.transform.parent;
             // The parent and start position are captured only on the first enable. A parent is
             // required, since Update reads its position every frame.
-            InitialPosition = _myTransform.position;
+            InitialPosition = _myTransform.position - _parentTransform.position;
         }
     }
 
     void Update()
     {
-        // With resampling on, the target's position replaces InitialPosition every frame.
+        // With resampling on, the target's position, relative to the parent, replaces InitialPosition every frame.
         if (ResampleInitialPosition && TargetTransformForInitialPosition)
         {
-            InitialPosition = TargetTransformForInitialPosition.position;
+            InitialPosition = TargetTransformForInitialPosition.position - _parentTransform.position;
         }
 
         // Follows scaled Time.time, so it slows and pauses with the time scale.
