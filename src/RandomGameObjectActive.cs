@@ -19,6 +19,11 @@ public class RandomGameObjectActive : MonoBehaviour
 		StartCoroutine("ToggleCRT");
 	}
 
+	void OnDisable()
+	{
+		StopCoroutine("ToggleCRT");
+	}
+
 	System.Collections.IEnumerator ToggleCRT()
 	{
 		if(IsStartingActive != ObjectToActivate.activeSelf)
