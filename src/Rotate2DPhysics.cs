@@ -27,7 +27,7 @@ public class Rotate2DPhysics : MonoBehaviour
         // With UseOnBecameVisible set, turning waits until this object's renderer becomes visible.
         if (!UseOnBecameVisible || _shouldUpdate)
         {
-            float target = 0.0f;
+            float target = MyRigidbody.rotation;
             if (IsUsingScaledDeltaTime)
             {
                 if (Time.timeScale > 0.01f)
