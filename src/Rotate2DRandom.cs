@@ -106,6 +106,7 @@ public class Rotate2DRandom : MonoBehaviour
     void StartTimedSample()
     {
         // Started by name, so it can be stopped with StopCoroutine("TimedSample").
+        this.StopCoroutine("TimedSample");
         this.StartCoroutine("TimedSample");
     }
 
