@@ -73,7 +73,6 @@ public class RuntimeGameplaySettings
 
         // Only the computed value is clamped: the stored normalized value may lie outside 0..1,
         // but the lerp input is clamped. With range (0, 6), 0.5 gives 3 and 1.5 gives 6.
-        CameraAimFocusScaleValue = Mathf.Lerp(GameplaySettings.Instance.CameraAimFocusMinMax.x, GameplaySettings.Instance.CameraAimFocusMinMax.y, Mathf.Clamp01(CameraAimFocusScaleNormalized));
 
         SaveSettings();
     }
@@ -94,13 +93,14 @@ public class RuntimeGameplaySettings
     }
 
     /// <summary>
-    /// Copies only the normalized values from the defaults; the derived Value fields are not
-    /// recomputed here.
+    /// Copies the normalized values from the defaults and recomputes the derived shake value; the
+    /// aim focus value is not recomputed here.
     /// </summary>
     public void Reset()
     {
         CameraAimFocusScaleNormalized = GameplaySettings.Instance.CameraAimFocusScale;
         CameraShakeScaleNormalized = GameplaySettings.Instance.CameraShakeScale;
+        CameraShakeScaleValue = Mathf.Lerp(GameplaySettings.Instance.CameraShakeMinMax.x, GameplaySettings.Instance.CameraShakeMinMax.y, Mathf.Clamp01(CameraShakeScaleNormalized));
         _showPlayerWidgetNumberName = GameplaySettings.Instance.ShowPlayerWidgetNumberName;
         ShowPickupTextEffects = GameplaySettings.Instance.ShowPickupTextEffects;
         ShowGameplayUI = GameplaySettings.Instance.ShowGameplayUI;

@@ -226,8 +226,8 @@ namespace Game.Tests
             Assert.True(camera.position.x > cameraX + 1f);
 
             // A drone shot down shakes the camera from where it died (it has come from 12 units off to 3, past
-            // the shake's reach and back), by the settings' scale, which fresh settings hold at 0 until the
-            // settings set one; setting 0 stops a running shake.
+            // the shake's reach and back), by the settings' scale, which fresh settings take from the defaults;
+            // setting 0 stops a running shake.
             Transform shake = CameraShakeManager.Instance.transform;
             void ShootDownADrone()
             {
@@ -238,7 +238,8 @@ namespace Game.Tests
             }
             ShootDownADrone();
             Run(6);
-            Assert.Equal(Vector3.zero, shake.localPosition);
+            Assert.NotEqual(Vector3.zero, shake.localPosition);
+            Run(60);
             RuntimeGameplaySettings.Instance.SetCameraShakeScaleNormalized(0.5f);
             ShootDownADrone();
             Run(6);
