@@ -18,6 +18,7 @@ public class ScrollViewSelectionController : MonoBehaviour
 
 		//Only look for direct children of content
 		//nested items will be scrolled to whenever the parent is in view
+		_myChildren.Clear();
 		_myChildren.AddRange(ContentParent.GetComponentsInChildren<RectTransform>());
 		// Iterate backwards for proper index removal
 		int lastIndex = _myChildren.Count - 1;
