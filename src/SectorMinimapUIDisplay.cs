@@ -55,11 +55,12 @@ public class SectorMinimapUIDisplay : MonoBehaviour
     }
 
     /// <summary>
-    /// Tile i and outline i are looked up by the cell's index in the sector. That only lines up
-    /// while every cell is visible, because CreateFromSector skips hidden cells when adding tiles.
+    /// Tiles and outlines are looked up by a running index over visible cells only, matching
+    /// CreateFromSector, which skips hidden cells when adding tiles.
     /// </summary>
     public void UpdateFromSector(GalaxySector sector)
     {
+        int tileIndex = 0;
         for (int i = 0; i < sector.Cells.Count; i++)
         {
             var cell = sector.Cells[i];
@@ -67,18 +68,19 @@ public class SectorMinimapUIDisplay : MonoBehaviour
             {
                 continue;
             }
-            TileUIInstances[i].UpdateFromCell(cell, cell == sector.ArriveCell);
+            TileUIInstances[tileIndex].UpdateFromCell(cell, cell == sector.ArriveCell);
             // Outlines exist only after CreateOutline has run, so an empty list means there is
             // nothing to show or hide.
             if (OutlineInstances.Count > 0)
             {
-                var oi = OutlineInstances[i];
+                var oi = OutlineInstances[tileIndex];
                 var isActive = cell.DiscoverState != HexTileDiscoverStateType.Undiscovered;
                 // Calls SetActive only when the state actually changes, which avoids enable and
                 // disable callbacks on every update.
                 if(isActive != oi.activeSelf)
                     oi.SetActive(isActive);
             }
+            tileIndex++;
         }
 
         if (ShowSectorTypeIcon)
