@@ -18,6 +18,8 @@ public class SinglePhaseTweenAlphaGraphic : MonoBehaviour
     float _realStartAlpha;
     public float EndAlpha = .0f;
     float _realEndAlpha;
+    float _baseAlpha;
+    bool _baseAlphaCaptured;
     public bool RelativeValues;
     public int Iterations = 1;
     public bool ResetToStartOnDisable = true;
@@ -59,10 +61,15 @@ public class SinglePhaseTweenAlphaGraphic : MonoBehaviour
 
         if (RelativeValues)
         {
-            // Relative values scale the graphic's alpha at the moment of reset; e.g. current alpha
+            // Relative values scale the graphic's alpha as it was at the first reset; e.g. that alpha
             // 0.8 with StartAlpha 0.5 gives 0.4.
-            _realStartAlpha = MyGraphic.color.a * StartAlpha;
-            _realEndAlpha = MyGraphic.color.a * EndAlpha;
+            if (!_baseAlphaCaptured)
+            {
+                _baseAlpha = MyGraphic.color.a;
+                _baseAlphaCaptured = true;
+            }
+            _realStartAlpha = _baseAlpha * StartAlpha;
+            _realEndAlpha = _baseAlpha * EndAlpha;
         }
         else
         {
