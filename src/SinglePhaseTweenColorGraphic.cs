@@ -41,6 +41,10 @@ public class SinglePhaseTweenColorGraphic : MonoBehaviour
 
     void OnDisable()
     {
+        // Deactivating the object ends its coroutines, so the tween is no longer running.
+        if (!gameObject.activeInHierarchy)
+            _isRunning = false;
+
         if (ResetToStartOnDisable)
         {
             StopTween();
@@ -73,12 +77,11 @@ public class SinglePhaseTweenColorGraphic : MonoBehaviour
 
     public void StopTween()
     {
-        // The running flag is left unchanged when inactive, which can block later starts if
-        // AllowResetRunning is off.
+        // An inactive object has no running coroutines, so only the flag is cleared there.
+        _isRunning = false;
         if (!gameObject.activeInHierarchy) return;
 
         StopCoroutine("Tween");
-        _isRunning = false;
     }
 
     public void ResetInstant(bool resetToStart)
