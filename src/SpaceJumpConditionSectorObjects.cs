@@ -81,7 +81,10 @@ public class SpaceJumpConditionSectorObjects : SpaceJumpConditionAbstract
             Debug.LogError("GalaxyHexCellDiscoveryTracker.Instance is null, probably turned off for faster playtesting.");   
             return;    
         }
-        if (sectorID == GalaxyHexCellDiscoveryTracker.Instance.GetCurrentPlayerCell().MySector.ID)
+        var cell = GalaxyHexCellDiscoveryTracker.Instance.GetCurrentPlayerCell();
+        if (cell == null)
+            return;
+        if (sectorID == cell.MySector.ID)
         {
             if (SectorRegistrationRuntimeManager.Instance.SharedTagDictionaryReverse.ContainsKey(tagID))
             {
