@@ -50,6 +50,12 @@ namespace StatSystem
 
         private void OnCollided(Collision2D collision)
         {
+            if ((LayerMask.value & (1 << collision.gameObject.layer)) == 0)
+                return;
+
+            if (!AllowTriggers && collision.collider != null && collision.collider.isTrigger)
+                return;
+
             Apply();
         }
 
