@@ -433,12 +433,16 @@ namespace StatSystem
 		}
 
 		/// <summary>
-		/// Only the field is cleared. Unity stops coroutines itself when the object is disabled, so
-		/// the next enable starts a fresh coroutine.
+		/// The coroutine is stopped and the field cleared, so the next enable starts a fresh
+		/// coroutine.
 		/// </summary>
 		protected override void OnEachDisable()
 		{
 			base.OnEachDisable();
+			if (_regenerationCoroutine != null)
+			{
+				StopCoroutine(_regenerationCoroutine);
+			}
 			_regenerationCoroutine = null;
 		}
 
@@ -683,7 +687,10 @@ namespace StatSystem
 			}
 			else
 			{
-				ResetShieldRechargeTime(true);
+				if (ShieldRegenerationDelayStat != null)
+				{
+					ResetShieldRechargeTime(true);
+				}
 				change = change > Health ? Health : change;
 				change = -change;
 				NewHealthChange = change;
