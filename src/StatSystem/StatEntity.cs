@@ -283,7 +283,7 @@ namespace StatSystem
             {
                 // Instant healing is scaled by HealthGainBonus; a final bonus of 1.5 turns 10
                 // health into 15.
-                if(buff.StatType == StatType.Health && HasStatType(StatType.HealthGainBonus))
+                if(buff.StatType == StatType.Health && amount > 0 && HasStatType(StatType.HealthGainBonus))
                 {
                     amount *= GetStatOfType(StatType.HealthGainBonus).FinalValue;
                 }
