@@ -22,13 +22,14 @@ public class StateCanvasManagerBase : MonoBehaviour {
     IEnumerator FocusOnSelectable() {
         // Waits one frame so selection happens after other OnEnable calls and layout have run.
         yield return null;
-        if(OnStartSelectElement != null) {
+        Selectable target = (KeepSelectionOnReenable && _lastSelected != null) ? _lastSelected : OnStartSelectElement;
+        if(target != null) {
             // Clearing first forces a fresh select event, even if the target was already selected.
             EventSystem.current.SetSelectedGameObject(null);
-            EventSystem.current.SetSelectedGameObject(OnStartSelectElement.gameObject, null);
-            OnStartSelectElement.OnSelect(null);
+            EventSystem.current.SetSelectedGameObject(target.gameObject, null);
+            target.OnSelect(null);
 
-            if(OnStartSelectElement is Toggle) {
+            if(target == OnStartSelectElement && OnStartSelectElement is Toggle) {
                 (OnStartSelectElement as Toggle).isOn = true;
             }
         }
