@@ -205,7 +205,7 @@ public class StatisticsTrackingManager : MonoBehaviour
 			if (RunCount != 0) {
 				AverageStatistics.Union(SumStatistics);
 				// Calculate average statistics data: apply average
-				var keys = AverageStatistics.EntitySeenCount.Keys;
+				var keys = System.Linq.Enumerable.ToList(AverageStatistics.EntitySeenCount.Keys);
 				foreach (var key in keys) {
 					AverageStatistics.EntitySeenCount[key] /= RunCount;
 				}
