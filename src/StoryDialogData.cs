@@ -38,7 +38,7 @@ public class StoryDialogLine
         return sb.ToString();
     }
     /// <summary>
-    /// Fields are read by position after empty segments are removed. int.Parse and bool.Parse throw
+    /// Fields are read by position, empty segments included. int.Parse and bool.Parse throw
     /// on malformed text.
     /// </summary>
     public static StoryDialogLine FromString(string s, string separator)
@@ -47,7 +47,7 @@ public class StoryDialogLine
         List<string> realSplit = new List<string>();
         for (int i = 0; i < split.Length; i++)
         {
-            if (!string.IsNullOrEmpty(split[i]))
+            if (split[i] != null)
             {
                 realSplit.Add(split[i]);
             }
