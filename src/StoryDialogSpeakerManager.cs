@@ -94,6 +94,9 @@ public class StoryDialogSpeakerManager : MonoBehaviour
 
   public void ClearSpeakersTimed(Action callback = null)
   {
+    SUITodoHide.Clear();
+    SUITodoShow.Clear();
+    SUITodoSwap.Clear();
     for (int i = 0; i < SpeakerPortraitUIList.Count; i++)
     {
       SpeakerPortraitUIList[i].Hide(StoryDialogDataManager.Instance.SpeakerImageAppearTime);
@@ -102,6 +105,7 @@ public class StoryDialogSpeakerManager : MonoBehaviour
     if (callback != null)
     {
       _callback = callback;
+      StopCoroutine("WaitForShowCRT");
       StartCoroutine("WaitForShowCRT");
     }
   }
@@ -183,7 +187,10 @@ public class StoryDialogSpeakerManager : MonoBehaviour
       yield return new WaitForSecondsRealtime(speakerAppearTime);
     }
 
-    SpeakerNameText.text = CharacterDataManager.Instance.GetByID(GetFinalSpeakerID(LastLine.SpeakerID)).DisplayName;
+    if (LastLine != null)
+    {
+      SpeakerNameText.text = CharacterDataManager.Instance.GetByID(GetFinalSpeakerID(LastLine.SpeakerID)).DisplayName;
+    }
 
     float waitTime = 0.0f;
 
