@@ -73,12 +73,12 @@ public class SubtitlePlayer : MonoBehaviour
                 }
                 else if (state == 1)
                 {
-                    // After advancing, the new line's state is compared against 1, so an
-                    // already-active next line still shows up.
+                    // After advancing, the last state is reset, so an already-active or
+                    // already-finished next line is still handled.
                     CurrentLineIndex++;
                     this.SubtitleCanvas.enabled = false;
                 }
-                lastState = state;
+                lastState = state == 1 ? -1 : state;
             }
             
             // Time runs from the moment Play is called, not from the movie's clock.
