@@ -48,7 +48,7 @@ public class TargetInterface : PoolSpawnedMonoBehaviour, IOcclusionActivatable
 	}
 	public virtual Vector3 Facing {
 		get {
-			return ObjectTransform.right;
+			return ObjectTransform ? ObjectTransform.right : _interfaceTransform.right;
 		}
 	}
 	[SerializeField] protected MovementBase _movementBase;
@@ -242,7 +242,7 @@ public class TargetInterface : PoolSpawnedMonoBehaviour, IOcclusionActivatable
 	{
 		// Records the object transform's starting local position once, so each respawn restores
 		// it.
-		if (!_objectTransformOffsetIsSet) {
+		if (!_objectTransformOffsetIsSet && ObjectTransform) {
 			_objectTransformOffsetIsSet = true;
 			_objectTransformOffset = ObjectTransform.localPosition;
 		}
@@ -250,7 +250,7 @@ public class TargetInterface : PoolSpawnedMonoBehaviour, IOcclusionActivatable
 
 	protected void ResetPosition()
 	{
-		if (ObjectTransform != transform) {
+		if (ObjectTransform && ObjectTransform != transform) {
 			ObjectTransform.localPosition = _objectTransformOffset;
 		}
 	}
