@@ -35,7 +35,7 @@ public class TargetScanner : TriggerConeScanner<TargetInterface>
             for (int i = 0; i < c; i++)
             {
                 var ph = _itemsInTrigger[i];
-                angle = Vector2.Angle(r, ph.Position - p) - ConeOffset;
+                angle = Mathf.DeltaAngle(ConeOffset, Vector2.SignedAngle(r, ph.Position - p));
 
                 if (angle > -ConeAngle / 2f && angle < ConeAngle / 2f)
                 {
