@@ -55,7 +55,10 @@ public class TemporarySessionTimer : MonoBehaviour
 
     void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     /// <summary>
