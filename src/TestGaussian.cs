@@ -77,8 +77,11 @@ public class TestGaussian : MonoBehaviour
             {
                 Max = value;
             }
-            // Min and Max are still growing at this point, so early values are bucketed against a
-            // partial range. When Min equals Max, InverseLerp gives 0.
+        }
+        for (int i = 0; i < Values.Count; i++)
+        {
+            float value = Values[i];
+            // Min and Max cover every sampled value at this point. When Min equals Max, InverseLerp gives 0.
             int key = Mathf.RoundToInt(Mathf.InverseLerp(Min, Max, value) * CountSteps);
             if (dict.ContainsKey(key))
             {
