@@ -15,9 +15,14 @@ public class Test_LoadSceneDuplicateAdditively : MonoBehaviour
 
     private void Start()
     {
-        // Subscribed in Start and never removed, so the handler keeps firing for every scene
+        // Subscribed in Start and removed in OnDestroy, so the handler fires for every scene
         // loaded later while this object lives.
         SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
