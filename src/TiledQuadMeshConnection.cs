@@ -98,6 +98,11 @@ public class TiledQuadMeshConnection : MonoBehaviour
 			CreateMesh();
 		}
 
+		if(UpdateMeshInUpdate && (UpdateMeshInUpdatePlayMode || !Application.isPlaying) && MyMesh != null && TransformStart != null && TransformEnd != null)
+		{
+			UpdateMesh();
+		}
+
 		// Panning runs only while some camera sees the renderer, so the offset stands still while
 		// off screen.
 		if(IsVisible)
@@ -162,14 +167,18 @@ public class TiledQuadMeshConnection : MonoBehaviour
 			}
 		}
 
-		// Turning the option off removes the collider at once. DestroyImmediate is used because
-		// this also runs in edit mode.
+		// Turning the option off removes the collider right after validation. DestroyImmediate is
+		// used because this also runs in edit mode.
 		if(!UseBoxCollider)
 		{
 			BoxCollider2D bc2 = GetComponent<BoxCollider2D>();
 			if(bc2 != null)
 			{
-				DestroyImmediate(bc2);
+#if UNITY_EDITOR
+				UnityEditor.EditorApplication.delayCall += () => { if(bc2 != null) DestroyImmediate(bc2); };
+#else
+				Destroy(bc2);
+#endif
 			}
 		}
 	}
