@@ -14,8 +14,8 @@ public class TrackedByIndicator : MonoBehaviour
     {
         if (_indicatorInstance == null)
         {
-            // The instance is not parented to this object, so it outlives it; only its active
-            // state is tied to this object.
+            // The instance is not parented to this object; its active state and lifetime are
+            // tied to this object by the handlers below.
             _indicatorInstance = Instantiate(IndicatorPrefab);
             _indicatorInstance.SetColor(IndicatorColor);
             _indicatorInstance.Target = transform;
@@ -33,6 +33,14 @@ public class TrackedByIndicator : MonoBehaviour
         if (_indicatorInstance != null)
         {
             _indicatorInstance.gameObject.SetActive(false);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (_indicatorInstance != null)
+        {
+            Destroy(_indicatorInstance.gameObject);
         }
     }
 }
