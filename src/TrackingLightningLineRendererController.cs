@@ -37,9 +37,9 @@ public class TrackingLightningLineRendererController : DamageCarrier {
     /// colliders.
     /// </summary>
     public List<IDamageReceiver> CachedEntities = new List<IDamageReceiver>();
+    Dictionary<IDamageReceiver, int> _colliderCounts = new Dictionary<IDamageReceiver, int>();
     /// <summary>
-    /// Subset of CachedEntities with a clear cast path this cycle; rebuilt only when CachedEntities
-    /// is non-empty.
+    /// Subset of CachedEntities with a clear cast path this cycle; rebuilt every cycle.
     /// </summary>
     public List<IDamageReceiver> RaycastedEntities = new List<IDamageReceiver>();
 
@@ -110,6 +110,9 @@ public class TrackingLightningLineRendererController : DamageCarrier {
         IDamageReceiver receiver = collider.GetComponentInParent<IDamageReceiver>();
         if (receiver != null)
         {
+            int count;
+            _colliderCounts.TryGetValue(receiver, out count);
+            _colliderCounts[receiver] = count + 1;
             if (!CachedEntities.Contains(receiver))
             {
                 CachedEntities.Add(receiver);
@@ -122,9 +125,19 @@ public class TrackingLightningLineRendererController : DamageCarrier {
         IDamageReceiver receiver = collider.GetComponentInParent<IDamageReceiver>();
         if (receiver != null)
         {
-            if (CachedEntities.Contains(receiver))
+            int count;
+            _colliderCounts.TryGetValue(receiver, out count);
+            if (count > 1)
             {
-                CachedEntities.Remove(receiver);
+                _colliderCounts[receiver] = count - 1;
+            }
+            else
+            {
+                _colliderCounts.Remove(receiver);
+                if (CachedEntities.Contains(receiver))
+                {
+                    CachedEntities.Remove(receiver);
+                }
             }
         }
     }
@@ -134,6 +147,7 @@ public class TrackingLightningLineRendererController : DamageCarrier {
         // Pooled instances keep fields, so lists are emptied to avoid stale targets on the next
         // spawn.
         CachedEntities.Clear();
+        _colliderCounts.Clear();
         RaycastedEntities.Clear();
     }
 
@@ -284,14 +298,13 @@ public class TrackingLightningLineRendererController : DamageCarrier {
                 if (!e.Owner.ObjectTransform.gameObject.activeInHierarchy)
                 {
                     CachedEntities.Remove(e);
+                    _colliderCounts.Remove(e);
                 }
             }
 
+            RaycastedEntities.Clear();
             if (CachedEntities.Count > 0)
             {
-                // When the trigger set is empty the previous RaycastedEntities are kept, and
-                // DamageTick keeps hitting them.
-                RaycastedEntities.Clear();
                 for (int i = 0; i < CachedEntities.Count; i++)
                 {
                     IDamageReceiver d = CachedEntities[i];
