@@ -57,7 +57,7 @@ public class TriggerConeScanner<T> : TriggerScanner<T>, IDrawGizmoControl where 
         {
             foreach (var ph in _itemsInTrigger)
             {
-                angle = Vector2.Angle(MyTransform.right, ph.transform.position - MyTransform.position) - ConeOffset;
+                angle = Mathf.DeltaAngle(ConeOffset, Vector2.SignedAngle(MyTransform.right, ph.transform.position - MyTransform.position));
 
                 // The cone is centred on the right vector turned by ConeOffset, and the edges are
                 // exclusive.
