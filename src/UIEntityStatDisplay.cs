@@ -98,11 +98,12 @@ public class UIEntityStatDisplay : MonoBehaviour //destroyable entity stat displ
             shieldStat.OnCurrentValueChanged.AddListener(OnCurrentValueChangedListener);
             ShieldSliderText.UpdateValue(shieldStat.CurrentValue, shieldStat.FinalValue);
             ShieldSliderText.gameObject.SetActive(true);
+            ShieldParentObject.SetActive(true);
         }
         else
         {
-            // Only the parent is hidden here, while the shown branch activates ShieldSliderText
-            // and not the parent.
+            // Only the parent is hidden here, while the shown branch activates both ShieldSliderText
+            // and the parent.
             ShieldParentObject.SetActive(false);
             
             if (shieldStat != null) //there is a shield but its value is 0
