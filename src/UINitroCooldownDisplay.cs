@@ -58,9 +58,9 @@ public class UINitroCooldownDisplay : MonoBehaviour
             IconGraphic.color = ActiveIconColor;
             AlphaTweenFull.StartTween();
 
-            if (_oldPercentage > -1)
+            if (_oldPercentage > -1 && _oldPercentage < 1)
             {
-                // Fires on every update at full, not only on the transition into full.
+                // Fires only on the transition into full.
                 OnFullEvent.Invoke();//first one is junk. probably start
             }
         }
