@@ -39,6 +39,7 @@ public class UITMProLinkedOverflow : MonoBehaviour
     public void SetText(string s)
     {
         _myText.SetText(s);
+        _myText.ForceMeshUpdate();
 
         int linkedIndex = _myText.firstOverflowCharacterIndex;
         if (linkedIndex >= 0 && linkedIndex < s.Length)

@@ -46,6 +46,7 @@ namespace TMPro
         public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
 
         public void SetText(string text) { this.text = text; }
+        public void ForceMeshUpdate() { Layout(); }
 
         public TMP_TextInfo textInfo { get { Layout(); return m_TextInfo; } }
         /// <summary>The characterInfo index of the first character below the rect's bottom, -1 when all fit.</summary>
