@@ -39,7 +39,10 @@ public class UIToggleStateDisplay : UIStateDisplayBase
             // IndexOf compares the structs by value, so two identical definitions would resolve to
             // the first of them.
             int idx = Toggles.IndexOf(td);
-            base.SetState(idx);
+            if (idx != _state)
+                SetState(idx);
+            else
+                base.SetState(idx);
             OnExternalStateChange.Invoke(idx);
         }
     }
