@@ -48,9 +48,8 @@ namespace Utilities
         {
             get
             {
-                // Found or created lazily; Initialize runs only on this path, so an instance
-                // registered in Awake but never reached through this getter has a null
-                // MyTransform.
+                // Found or created lazily; Initialize also runs in Awake, so an instance
+                // registered there already has its MyTransform.
                 if (_instance == null)
                 {
                     _instance = FindObjectOfType<Pool>();
@@ -112,6 +111,7 @@ namespace Utilities
 
         void Awake()
         {
+            Initialize();
             if (_instance == null)
                 _instance = this;
         }
