@@ -23,7 +23,7 @@ using UnityEngine;
         /// </summary>
         public T Get(int index)
         {
-            while (index < 0)
+            while (index < 0 && Points.Count > 0)
             {
                 index += Points.Count;
             }
