@@ -39,9 +39,9 @@ public struct WeaponPropertyRange
 		}
 		else if(Sample == SampleType.Range)
 		{
-			// The second argument is the scaled span, not the upper bound: Value 2, MaxValue 6,
-			// time 0.5 gives (2, 2).
-			return new FloatRange(Value, (MaxValue-Value)*time);
+			// The upper end interpolates from Value toward MaxValue: Value 2, MaxValue 6,
+			// time 0.5 gives (2, 4).
+			return new FloatRange(Value, Value + (MaxValue-Value)*time);
 		}
 
 		var result = Curve.Evaluate(time);
