@@ -54,9 +54,9 @@ public class WeaponSystemManagerMuzzleLine : MonoBehaviour
             {
                 ComponentWeaponSystem componentWeaponSystem = currentWeaponSystem as ComponentWeaponSystem;
                 componentWeaponSystem.OnStateChanged.AddListener(WeaponSystemStateChangeListener);
-                // Replays the current state as if it came from Clipping, so a weapon that is
-                // already reloading hides the line at once.
-                WeaponSystemStateChangeListener(ComponentWeaponSystem.WeaponSystemState.Clipping, componentWeaponSystem.CurrentSystemState);
+                // Replays the current state, so a weapon that is already reloading hides the
+                // line at once and any other state shows it.
+                WeaponSystemStateChangeListener(componentWeaponSystem.CurrentSystemState == ComponentWeaponSystem.WeaponSystemState.Reloading ? ComponentWeaponSystem.WeaponSystemState.Clipping : ComponentWeaponSystem.WeaponSystemState.Reloading, componentWeaponSystem.CurrentSystemState);
             }
         }
         else
@@ -117,7 +117,7 @@ public class WeaponSystemManagerMuzzleLine : MonoBehaviour
         {
             ComponentWeaponSystem newComponentWeaponSystem = newWS as ComponentWeaponSystem;
             newComponentWeaponSystem.OnStateChanged.AddListener(WeaponSystemStateChangeListener);
-            WeaponSystemStateChangeListener(ComponentWeaponSystem.WeaponSystemState.Clipping, newComponentWeaponSystem.CurrentSystemState);
+            WeaponSystemStateChangeListener(newComponentWeaponSystem.CurrentSystemState == ComponentWeaponSystem.WeaponSystemState.Reloading ? ComponentWeaponSystem.WeaponSystemState.Clipping : ComponentWeaponSystem.WeaponSystemState.Reloading, newComponentWeaponSystem.CurrentSystemState);
 
             
         }
@@ -151,6 +151,11 @@ public class WeaponSystemManagerMuzzleLine : MonoBehaviour
         {
             _isLineShown = false;
             Line.gameObject.SetActive(false);
+            ComponentWeaponSystem activeComponentWeaponSystem = _weaponSystemManager.ActiveWeaponSystem as ComponentWeaponSystem;
+            if(activeComponentWeaponSystem != null)
+            {
+                activeComponentWeaponSystem.OnStateChanged.RemoveListener(WeaponSystemStateChangeListener);
+            }
         }
 
         // Always removed, even when AlwaysShowLine never added it; removing a listener that was
