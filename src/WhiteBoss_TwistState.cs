@@ -64,6 +64,11 @@ public class WhiteBoss_TwistState : BossState
         base.StateExit();
 
         StopAllCoroutines();
+
+        foreach (var weaponsystem in _laserWeaponSystems)
+            weaponsystem.StopShooting();
+        foreach (var indicator in _laserIndicators)
+            indicator.SetActive(false);
     }
 
     private IEnumerator ShootLasers()
