@@ -60,6 +60,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADroneThatLosesItsAggroOnThePlayerEngagesAgainWithItsThreat()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface drone = Place("Enemies/Drone", new Vector2(12, 2)).GetComponent<EnemyInterface>();
+            Run(30);
+            Assert.Equal(drone.DefaultEntityData.ThreatLevel, AggroManager.EngagedThreatLevel);
+
+            new GameObject().AddComponent<Belvaren.Systems.TriggerEffect.LoseAggroEffect>().Trigger(player.gameObject);
+            Assert.Equal(0f, AggroManager.EngagedThreatLevel);
+            Run(30);
+            Assert.Same(player, drone.EntityAggroManager.LastTarget);
+            Assert.Contains(drone.EntityAggroManager, AggroManager.EngagedAggroManagers);
+            Assert.Equal(drone.DefaultEntityData.ThreatLevel, AggroManager.EngagedThreatLevel);
+        }
+
+        [Fact]
         public void ADroneSpawnedInsideARockStaysATriggerUntilItHasLeftIt()
         {
             // The rock's left side at x 13.3 overlaps the drone's body, which reaches to x 13.5.
