@@ -10,6 +10,19 @@ namespace Game.Tests
         private static BaseGameSubstate Substate { get { return GameLogic.Instance.GetState<GameStatePlaying>().CurrentState; } }
 
         [Fact]
+        public void ABossStartingAtALaterStateShowsThatStatesObjectsAndKeepsItsBarBound()
+        {
+            PlayerInterface player = StartRun();
+            GameObject phased = Place("Bosses/PhasedBoss", player.Position + new Vector3(0, 10));
+            phased.GetComponent<BossStateManager>().ActiveStateIndex = 1;
+            Run(2);
+            Assert.IsType<BossFightPlayingSubstate>(Substate);
+            Assert.Same(phased.GetComponentInChildren<EnemyEntity>(), CommonUIManager.Instance.Get<BossStatDisplayDataManager>().CurrentlyBound);
+            Assert.True(phased.transform.Find("Core").gameObject.activeSelf);
+            Assert.False(phased.transform.Find("Armor").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ABossWakesWhenHitRunsItsPhasesWithItsBarAndLeavesThePortalToTheNextBiome()
         {
             ScenePrefabs = new[] { "Galaxy/GalaxyHexGridGeneration", "Galaxy/GalaxyHexCellDiscoveryTracker" };
