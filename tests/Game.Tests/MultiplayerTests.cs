@@ -1,4 +1,5 @@
 using UnityEngine.SceneManagement;
+using XInputDotNetPure;
 using Xunit;
 
 namespace Game.Tests
@@ -30,6 +31,25 @@ namespace Game.Tests
             Assert.Equal(2, PlayerReferenceManager.Instance.ActivePlayerCount);
             Assert.Equal(1, InputManager.GetPlayerGamepadNumber(0));
             Assert.Equal(2, InputManager.GetPlayerGamepadNumber(1));
+            Run(60);
+            Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void WhenTheFirstSlotsPadDisconnectsContinueStillAddsThePlayersInTheLaterSlots()
+        {
+            Start(null, 3);
+            Run(95, ToMultiplayer + ",Pad1.RightTrigger=1@70,Pad2.RightTrigger=1@80,Pad3.RightTrigger=1@90");
+            GameStateMultiplayerRegister register = Assert.IsType<GameStateMultiplayerRegister>(GameLogic.Instance.CurrentState);
+            Assert.Equal(PlayerRegisterUIGroup.State.Registered, register.PlayerRegisterUIGroups[2].CurrentState);
+
+            StandInPads.Disconnect(0);
+            Run(5);
+            Assert.Equal(PlayerRegisterUIGroup.State.Unavailable, register.PlayerRegisterUIGroups[0].CurrentState);
+            Assert.True(register.ButtonContinue.interactable);
+
+            Run(10, "Pad2.A@105");
+            Assert.Equal(2, PlayerReferenceManager.Instance.ActivePlayerCount);
             Run(60);
             Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);
         }
