@@ -23,6 +23,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AKickedKeyboardPlayerFreesTheKeyboardToJoinAgain()
+        {
+            StartRun();
+            Assert.True(InputManager.IsDeviceTaken(0));
+            PlayerReferenceManager.Instance.KickPlayer(0); // as the pause menu's remove player does
+            Assert.False(InputManager.IsDeviceTaken(0));
+
+            int player = PlayerReferenceManager.Instance.AddPlayer(0);
+            Assert.Equal(player, InputManager.KeyboardPlayerNumber);
+        }
+
+        [Fact]
         public void ABoundPadDisconnectingOpensTheDisconnectedStateAndReconnectingReturns()
         {
             Start(null, 1);
