@@ -40,5 +40,27 @@ namespace Game.Tests
             AudioSource sfx = AudioRuntimeManager.Instance.GetAudioSourceRuntimeByID("SFX_Group_ToSlider").AudioSource;
             Assert.Equal(new[] { "Notification", "Notification", "InfoPanel" }, sfx.OneShotsPlayed.Select(c => c.name).Where(n => n != "UISelect"));
         }
+
+        [Fact]
+        public void AnInfoPanelHiddenWhileItSwapsInCanStillBeHidden()
+        {
+            Start();
+            Run(5);
+            InfoDisplayManager info = InfoDisplayManager.Instance;
+            info.DisplayInfoPanel("Press E to interact");
+            Run(17);
+            info.DisplayInfoPanel("Press Space to boost");
+            Run(5);
+            info.HideInfoPanel(); // while the first panel slides out
+            Run(40);
+            UINotification panel = info.DisplayTransform.GetComponentsInChildren<UINotification>(true).Where(n => n != info.InfoHeaderDisplay).Last();
+            RectTransform rect = (RectTransform)panel.transform;
+            Assert.Equal("Press Space to boost", panel.Text.text);
+            Assert.Equal(500f, rect.anchoredPosition.y, 2);
+
+            info.HideInfoPanel();
+            Run(17);
+            Assert.Equal(0f, rect.anchoredPosition.y, 2);
+        }
     }
 }
