@@ -55,5 +55,22 @@ namespace Game.Tests
             Assert.All(new[] { a, b, keyboard }, p => Assert.Equal(PlayerData.PlayerState.Dead, p.SessionData.State));
             Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);
         }
+
+        [Fact]
+        public void WithOnePlayerReviveALonePlayerDownPastItsTimeDiesAndTheDeathScreenShows()
+        {
+            PlayerInterface ship = StartRun();
+            Belvaren.Data.Revival.RevivalDataManager.Instance.OverrideLetOnePlayerRevive = true;
+            PlayerData player = PlayerReferenceManager.Instance.GetPlayer(0);
+            ship.PlayerEntity.ChangeHealth(-1000);
+            Run(1);
+            Assert.Equal(PlayerData.PlayerState.Down, player.SessionData.State);
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+
+            // The one-player revival time (50 s) runs out with nobody to revive it.
+            Run(3010);
+            Assert.Equal(PlayerData.PlayerState.Dead, player.SessionData.State);
+            Assert.IsType<GameStateAllPlayersDead>(GameLogic.Instance.CurrentState);
+        }
     }
 }
