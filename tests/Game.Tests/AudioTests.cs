@@ -62,6 +62,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShieldsRechargeLoopPlaysWhileItChargesAndStopsWhenAHitCutsTheChargeShort()
+        {
+            PlayerInterface player = StartRun();
+            AudioSource recharge = player.GetComponentInChildren<PlayerAudioManager>().AudioSource_L_Shield_Recharge;
+            player.PlayerEntity.ChangeHealth(-30);
+            Run(190);
+            Assert.True(recharge.isPlaying && recharge.loop);
+            Assert.True(player.PlayerEntity.Shield < player.PlayerEntity.ShieldMax);
+
+            // A hit before the shield is full restarts the recharge delay: the loop stops until charging starts again.
+            player.PlayerEntity.ChangeHealth(-5);
+            Run(1);
+            Assert.False(recharge.isPlaying);
+            Run(190);
+            Assert.True(recharge.isPlaying);
+        }
+
+        [Fact]
         public void BeamsAndLightningSoundTheirHitsWhileTheyTouchTheShip()
         {
             PlayerInterface player = StartRun();
