@@ -39,5 +39,25 @@ namespace Game.Tests
             if (item is GameplayShopBuffObject) Assert.Equal(1.5f, player.PlayerEntity.GetStatOfType(StatType.FireRateModifier).FinalValue);
             else Assert.Equal("WC_Rapid", player.PlayerWeaponComponentManager.WeaponComponentSlots[0].WeaponComponentReference.ID);
         }
+
+        [Fact]
+        public void AnItemInReachIsBoughtWhenTheSharedCreditsFallShortAndThenCoverItsPriceAgain()
+        {
+            PlayerInterface player = StartRun();
+            GameplayShopRuntimeManagerInstance shop = Place("Props/Shop", player.Position + new Vector3(4, 0)).GetComponent<GameplayShopRuntimeManagerInstance>();
+            GameplayShopObject item = shop.GameplayShopObjects[0];
+            int price = item.PurchaseableInteraction.Cost;
+            GameplayShopObject bought = null;
+            shop.OnItemPurchased.AddListener(o => bought = o);
+            Belvaren.Systems.SharedPlayerCreditsManager credits = PlayerReferenceManager.Instance.SharedPlayerCreditsManager;
+            credits.CurrentCredits = price;
+            Run(5);
+            credits.CurrentCredits = price - 1;
+            Run(5);
+            credits.CurrentCredits = price + 5;
+            Run(10, "E@135");
+            Assert.Same(item, bought);
+            Assert.Equal(5, credits.CurrentCredits);
+        }
     }
 }

@@ -90,5 +90,23 @@ namespace Game.Tests
             Assert.Equal(SceneDataManager.Instance.LobbySceneName, SceneManager.GetActiveScene().name);
             Assert.Contains("LobbyWelcome", Progression.SeenDialogIDs);
         }
+
+        [Fact]
+        public void ALineShorterThanAFrameIsPassedAndTheNextSubtitleShows()
+        {
+            Start();
+            SubtitlePlayer player = new GameObject("Subtitles", typeof(Canvas)).AddComponent<SubtitlePlayer>();
+            player.SubtitleCanvas = player.GetComponent<Canvas>();
+            player.SubtitleText = player.gameObject.AddComponent<Text>();
+            UnityEngine.Object.DontDestroyOnLoad(player.gameObject);
+            SubtitleData data = ScriptableObject.CreateInstance<SubtitleData>();
+            data.Lines.Add(new SubtitleLineData { StartTime = 0f, EndTime = 0.5f, Text = "One" });
+            data.Lines.Add(new SubtitleLineData { StartTime = 0.5f, EndTime = 0.51f, Text = "Two" });
+            data.Lines.Add(new SubtitleLineData { StartTime = 0.75f, EndTime = 2f, Text = "Three" });
+            player.Play(data);
+            Run(60);
+            Assert.Equal("Three", player.SubtitleText.text);
+            Assert.True(player.SubtitleCanvas.enabled);
+        }
     }
 }
