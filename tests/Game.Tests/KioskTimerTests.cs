@@ -42,5 +42,21 @@ namespace Game.Tests
             Assert.Equal(0f, timer.CurrentTime);
             Assert.IsType<GameStateMenu>(GameLogic.Instance.CurrentState);
         }
+
+        [Fact]
+        public void TheScenesCopiesLoadedAgainGiveWayToTheOneRunningTimer()
+        {
+            StartRun(0, ("TemporarySessionTimer", Vector2.zero));
+            TemporarySessionTimer timer = Object.FindObjectOfType<TemporarySessionTimer>();
+
+            // The scene holding the timer is loaded twice more, each time with its own copy.
+            for (int i = 0; i < 2; i++)
+            {
+                Place("TemporarySessionTimer", Vector2.zero);
+                Run(2);
+            }
+            Assert.Single(Object.FindObjectsOfType<TemporarySessionTimer>());
+            Assert.Same(timer, TemporarySessionTimer.RawInstance);
+        }
     }
 }
