@@ -25,10 +25,10 @@ public class EnemyScanner : TriggerConeScanner<EnemyInterface>
             for (int i = 0; i < c; i++)
             {
                 var ph = _itemsInTrigger[i];
-                angle = Vector2.Angle(r, ph.Position - p) - ConeOffset;
+                angle = Mathf.DeltaAngle(ConeOffset, Vector2.SignedAngle(r, ph.Position - p));
 
-                // Vector2.Angle is unsigned (0 to 180), so the lower bound only matters when
-                // ConeOffset is positive.
+                // The cone is centred on the right vector turned by ConeOffset, and the edges are
+                // exclusive.
                 if (angle > -ConeAngle / 2f && angle < ConeAngle / 2f)
                 {
                     sm.Add(ph);
