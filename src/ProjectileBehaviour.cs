@@ -139,7 +139,7 @@ public class ProjectileBehaviour : AbstractBullet
                 {
                     var direction = (Vector2)collider2d.transform.position - (Vector2)_myTransform.position;
                     var raycast = Physics2D.Raycast(_myTransform.position, direction, direction.magnitude, Data.CollisionMask);
-                    bool noInBetweenThings = !Data.HomingData.CastCheckVisibility || raycast.rigidbody == null || raycast.rigidbody == collider2d.attachedRigidbody;
+                    bool noInBetweenThings = !Data.HomingData.CastCheckVisibility || raycast.collider == null || raycast.collider == collider2d || (raycast.rigidbody != null && raycast.rigidbody == collider2d.attachedRigidbody);
                     if (noInBetweenThings)
                     {
                         if (stats.IgnoreInvulnerable)
