@@ -17,6 +17,8 @@ public class GoTweenSimpleScale : GoTweenBaseBehaviour
 
     private Transform _transform;
 
+    private Action<GoTweenBaseBehaviour> _onTweenCompleted;
+
     public Vector3 Scale
     {
         get { return _transform.localScale; }
@@ -70,6 +72,10 @@ public class GoTweenSimpleScale : GoTweenBaseBehaviour
         }
         // Snaps to the exact end scale after the last frame.
         SetToEnd();
+        if (_onTweenCompleted != null)
+        {
+            _onTweenCompleted(this);
+        }
     }
 
     public override void StopTween()
@@ -81,6 +87,7 @@ public class GoTweenSimpleScale : GoTweenBaseBehaviour
     {
         // Stops a running pass first so the scale read below is not mid-tween.
         StopTween();
+        _onTweenCompleted = onTweenCompleted;
 
         ScaleData.Initialize(); //Caches From and To
 
