@@ -90,6 +90,8 @@ public class PlayerStatistics
 
     public void Union(PlayerStatistics other)
     {
+        if (this.ValueMap.Length < other.ValueMap.Length)
+            System.Array.Resize(ref this.ValueMap, other.ValueMap.Length);
         for (int i = 0; i < other.ValueMap.Length; i++)
         {
             this.ValueMap[i] += other.ValueMap[i];
