@@ -435,8 +435,10 @@ public class Beam : Belvaren.Systems.TriggerEffect.AbstractTrigger, IDamageCarri
             newcomers = new HashSet<EntityInterface>();
         }
 
+        var damagedThisTick = new HashSet<EntityInterface>();
         while (true)
         {
+            damagedThisTick.Clear();
             if (!DoStayDamage)
             {
                 newcomers.Clear();
@@ -459,7 +461,7 @@ public class Beam : Belvaren.Systems.TriggerEffect.AbstractTrigger, IDamageCarri
 
                 var entity = _preAllocatedColliderArray[i].GetComponentInParent<EntityInterface>();
 
-                if (entity != null && entity != Owner)
+                if (entity != null && entity != Owner && damagedThisTick.Add(entity))
                 {
                     if (!DoStayDamage)
                     {
