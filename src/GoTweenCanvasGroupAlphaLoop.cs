@@ -59,8 +59,9 @@ public class GoTweenCanvasGroupAlphaLoop : MonoBehaviour
     public void StartTween()
 	{
         Cache();
-		// Started by name so it can be stopped by name; each call starts another copy, so starting
-		// while one runs leaves both writing Alpha.
+		// Started by name so it can be stopped by name; a running copy is stopped first, so only
+		// one writes Alpha.
+		StopCoroutine( "Tween" );
 		StartCoroutine( "Tween" );
 	}
 
