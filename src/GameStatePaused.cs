@@ -219,7 +219,10 @@ public class GameStatePaused : BackableGameState
 			NoOption = "No",
 			OnYes = () =>
 			{
-				PlayerReferenceManager.Instance.KickPlayer(pid);
+				// KickPlayer takes a position in the active list, not a player id.
+				int index = 0;
+				while (PlayerReferenceManager.Instance.GetActivePlayerDataAtIndex(index).PlayerID != pid) ++index;
+				PlayerReferenceManager.Instance.KickPlayer(index);
 				// Re-entering the pause state restarts it, so the remove-player button and
 				// navigation are rebuilt.
 				GameLogic.Instance.ChangeState(this);
