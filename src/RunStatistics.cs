@@ -74,6 +74,8 @@ public class RunStatistics
 
     public void Union(RunStatistics other)
     {
+        if (this.ValueMap.Length < other.ValueMap.Length)
+            System.Array.Resize(ref this.ValueMap, other.ValueMap.Length);
         for (int i = 0; i < other.ValueMap.Length; i++)
         {
             this.ValueMap[i] += other.ValueMap[i];
