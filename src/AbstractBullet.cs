@@ -789,8 +789,6 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
             affector.Cache();
         }
 
-        List<IBulletAffector> invokerList = affector.BulletAffectorList;
-
         var invokerImproved = affector.BulletAffectorList;
         bool wasInside = _insideOfAffector.Contains(hitObject);
         for (int i = 0; i < invokerImproved.Count; i++)

@@ -43,8 +43,6 @@ public class BossPhase2Manager : MonoBehaviour
             _ringParts[index] = parts[index].Part;
         }
 
-        Vector2 pos = transform.position;
-
         List<Coroutine> expansions = new List<Coroutine>();
         for (int a = 0; a < _ringParts.Length; a++)
         {

@@ -95,7 +95,6 @@ public class EdgeFillerCellSetupBehaviour : SituationCellSetupBehaviour, IDrawGi
         float markerDistance = MyFillerData.MarkerDistance;
 
         float xLoc = myTransform.position.x - markerDistance * 0.5f;
-        float originalXLoc = xLoc;
 
         float xMaxLoc = myTransform.position.x + markerDistance * 0.5f;
         float originalXMaxLoc = xMaxLoc;

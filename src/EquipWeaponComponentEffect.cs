@@ -154,7 +154,6 @@ public class EquipWeaponComponentEffect : AbstractEffect
         // Each part ID must have an entry here; the indexer has no fallback for a missing one.
         GlobalProgressionManager.WeaponPartProgressData progressData = AccountReferenceManager.Instance.GlobalProgressionManager.Data.WeaponProgressionData[this.WeaponPartID];
         int currentPoints = progressData.ResearchPoints;
-        int requiredPoints = progressData.ResearchPointsRequired;
         int status = 1; // Normal part
         // Researched wins over the point count, so a researched part is never shown as new even
         // with zero points.

@@ -134,9 +134,6 @@ public class PlayerWidgetUIManager : MonoBehaviour
 
     private void UpdateValues(ConsumableStat stat)
     {
-        float maxValue = stat.FinalValue;
-        float currentValue = stat.CurrentValue;
-
         switch (stat.StatType)
         {
             case StatType.Health:

@@ -250,7 +250,6 @@ public class PortalTransitionManager : MonoBehaviour
         {
             // For each system: clear any particles left from the last use, rewind to time zero,
             // then play, so a reused effect always starts fresh.
-            ParticleSystem.MainModule main = ps[i].main;
             ps[i].SetEmissionActive(true);
             ps[i].Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear);
             ps[i].Simulate(0, false, true);

@@ -80,7 +80,7 @@ public class SectorRegistrationRuntimeManager : MonoBehaviour
             var deathComponent = GetComponent<UndeadEntityFallbackManager>();
             if (deathComponent == null)
             {
-                deathComponent = gameObject.AddComponent<UndeadEntityFallbackManager>();
+                gameObject.AddComponent<UndeadEntityFallbackManager>();
             }
         }
     }

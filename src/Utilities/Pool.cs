@@ -650,8 +650,6 @@ namespace Utilities
         /// </summary>
         public static Transform SpawnGGenEditTime(Transform prefab, Vector3 position, Quaternion rotation, Vector3 scale, Transform newParent = null)
         {
-            var name = prefab.name;
-            
             Transform clone = GameObject.Instantiate(prefab);
 
             clone.SetParent(newParent);

@@ -53,7 +53,7 @@ namespace Belvaren.Data.GameObjectTheme
             if (go != null)
             {
                 // Spawns with identity rotation, whatever the rotation of the spawn point.
-                var tran = Utilities.Pool.Instance.Spawn(go.transform, SpawnPositionTransform ? SpawnPositionTransform.position : _myTransform.position, Quaternion.identity);
+                Utilities.Pool.Instance.Spawn(go.transform, SpawnPositionTransform ? SpawnPositionTransform.position : _myTransform.position, Quaternion.identity);
             }
         }
         public void Spawn(Action<Transform> onSpawnAction)
