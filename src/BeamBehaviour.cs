@@ -233,9 +233,7 @@ public class BeamBehaviour : AbstractBullet
             return;
         }
 
-        Vector2 forelastLastDrawnPosition;
-        forelastLastDrawnPosition = _lastDrawnPosition = _myTransform.position;
-        var forelastFlastDrawnPosition = forelastLastDrawnPosition;
+        Vector2 forelastFlastDrawnPosition = _lastDrawnPosition = _myTransform.position;
 
         _linePoints.Clear();
 

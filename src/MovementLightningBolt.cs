@@ -45,8 +45,7 @@ public class MovementLightningBolt : Movement2DStraight
 			// Adding to the leftover time instead of overwriting it keeps the average interval
 			// steady when a step overshoots zero.
 			_currentDirectionTime += Random.Range(MinMaxChangeDirectionTime.x, MinMaxChangeDirectionTime.y);
-			Vector2 lastFrameVelocity = _lastFrameVelocity;
-			float num = lastFrameVelocity.ToAngleDegrees();
+			float num = _lastFrameVelocity.ToAngleDegrees();
 			if (UseGlobalLimit)
 			{
 				float num2 = MinMaxAngleChange.RandomSignedAmount();
