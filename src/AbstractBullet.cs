@@ -782,18 +782,18 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
     {
         GameObject hitObject = hitInfo.collider.gameObject;
         #region Bullet affectors
-        var affector = hitObject.GetComponent<BulletAffectorContainer>();
-        if (affector == null)
+        var container = hitObject.GetComponent<BulletAffectorContainer>();
+        if (container == null)
         {
-            affector = hitObject.AddComponent<BulletAffectorContainer>();
-            affector.Cache();
+            container = hitObject.AddComponent<BulletAffectorContainer>();
+            container.Cache();
         }
 
-        var invokerImproved = affector.BulletAffectorList;
+        var invokerList = container.BulletAffectorList;
         bool wasInside = _insideOfAffector.Contains(hitObject);
-        for (int i = 0; i < invokerImproved.Count; i++)
+        for (int i = 0; i < invokerList.Count; i++)
         {
-            var invoker = invokerImproved[i];
+            var invoker = invokerList[i];
             if (!invoker.IsActive())
                 continue;
 

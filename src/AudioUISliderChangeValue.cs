@@ -104,7 +104,7 @@ public class AudioUISliderChangeValue : PoolSpawnedMonoBehaviour
     private void CheckByThresholds(float value)
     {
         float now = Time.unscaledTime;
-        bool flag = false;
+        bool crossedThreshold = false;
         int threshold = -1;
 
         if (value > _oldValue)
@@ -118,7 +118,7 @@ public class AudioUISliderChangeValue : PoolSpawnedMonoBehaviour
             if (newFlooredThres != oldFlooredThres && newFlooredThres != _oldThreshold)
             {
                 threshold = newFlooredThres;
-                flag = true;
+                crossedThreshold = true;
             }
         }
         else
@@ -130,7 +130,7 @@ public class AudioUISliderChangeValue : PoolSpawnedMonoBehaviour
             if (newFlooredThres != oldFlooredThres && oldFlooredThres != _oldThreshold)
             {
                 threshold = oldFlooredThres;
-                flag = true;
+                crossedThreshold = true;
             }
         }
 
@@ -139,10 +139,10 @@ public class AudioUISliderChangeValue : PoolSpawnedMonoBehaviour
         if (_oldValue > 0f && value == 0f)
         {
             threshold = 0;
-            flag = true;
+            crossedThreshold = true;
         }
 
-        if (flag && now - _lastTime > TimeThreshold)
+        if (crossedThreshold && now - _lastTime > TimeThreshold)
         {
             _playData.PlayClip();
             _lastTime = now;

@@ -233,7 +233,7 @@ public class BeamBehaviour : AbstractBullet
             return;
         }
 
-        Vector2 forelastFlastDrawnPosition = _lastDrawnPosition = _myTransform.position;
+        Vector2 forelastDrawnPosition = _lastDrawnPosition = _myTransform.position;
 
         _linePoints.Clear();
 
@@ -245,7 +245,7 @@ public class BeamBehaviour : AbstractBullet
         if (SINGLE_FRAME_SIMULATED)
         {
             UpdateState(Stats.GetLifetime() + 0.05f);
-            if (CheckResolution(Position, forelastFlastDrawnPosition))
+            if (CheckResolution(Position, forelastDrawnPosition))
             {
                 var direction = _lastDrawnPosition - Position;
                 // Roughly one point per world unit of path length. Paths shorter than 1.5 units
@@ -257,7 +257,7 @@ public class BeamBehaviour : AbstractBullet
                     // shrinks toward the end.
                     _lastDrawnPosition = Vector2.Lerp(_lastDrawnPosition, Position, i / calculatedSteps);
                     _linePoints.Add(_lastDrawnPosition);
-                    forelastFlastDrawnPosition = _lastDrawnPosition;
+                    forelastDrawnPosition = _lastDrawnPosition;
                 }
                 _linePoints.Add(Position);
                 _lastDrawnPosition = Position;
@@ -274,9 +274,9 @@ public class BeamBehaviour : AbstractBullet
             float currentLifetimeFactor = 0;
             while (currentLifetimeFactor < 1)
             {
-                if (CheckResolution(Position, forelastFlastDrawnPosition))
+                if (CheckResolution(Position, forelastDrawnPosition))
                 {
-                    forelastFlastDrawnPosition = _lastDrawnPosition;
+                    forelastDrawnPosition = _lastDrawnPosition;
                     _linePoints.Add(Position);
                     _lastDrawnPosition = Position;
                 }

@@ -59,8 +59,8 @@ public class FinalBoss_BossStateController : BossStateController
         LeaShip.CustomAwake();
         LeaShip.CustomStart();
         // The Lea ship is turned to face away from the boss along the line between them.
-        Vector3 vector3 = LeaShip.transform.position - BossEnemyEntity.transform.position;
-        var angle = Mathf.Atan2(vector3.y, vector3.x) * Mathf.Rad2Deg;
+        Vector3 toShip = LeaShip.transform.position - BossEnemyEntity.transform.position;
+        var angle = Mathf.Atan2(toShip.y, toShip.x) * Mathf.Rad2Deg;
         LeaShip.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 
         BulletShieldZone.SetActive(false);
@@ -111,8 +111,8 @@ public class FinalBoss_BossStateController : BossStateController
             randomPos += BossEnemyEntity.transform.position;
 
             var shieldPart = Utilities.Pool.Instance.Spawn(ShieldPartPrefab.transform, randomPos, Quaternion.identity, transform);
-            Vector3 vector3 = BossEnemyEntity.transform.position - shieldPart.position;
-            var rotation = Mathf.Atan2(vector3.y, vector3.x) * Mathf.Rad2Deg;
+            Vector3 fromShieldPart = BossEnemyEntity.transform.position - shieldPart.position;
+            var rotation = Mathf.Atan2(fromShieldPart.y, fromShieldPart.x) * Mathf.Rad2Deg;
             // Each part is turned to face the boss.
             shieldPart.rotation = Quaternion.AngleAxis(rotation, Vector3.forward);
             

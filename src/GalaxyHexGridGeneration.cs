@@ -1333,8 +1333,8 @@ public class GalaxyHexGridGeneration : MonoBehaviour, IDrawGizmoControl
 
 			// vertex stuff - each vertex is shared by exactly three cells
 			Point2Int[] cornerCellIds = HexLibrary.GetRingCellIndices(cell.Id, 1);
-			Point2Int morton = HexLibrary.CellToVertexPoint2Int(cell.Id);
-			Point2Int[] vertexIds = HexLibrary.GetRingCellIndices(morton, 1);
+			Point2Int cellVertexId = HexLibrary.CellToVertexPoint2Int(cell.Id);
+			Point2Int[] vertexIds = HexLibrary.GetRingCellIndices(cellVertexId, 1);
 
 			for (int j = 0; j < vertexIds.Length; j++)
 			{
@@ -2555,7 +2555,7 @@ public class GalaxyHexGridGeneration : MonoBehaviour, IDrawGizmoControl
 			float availableDecoratorDistance = (outerRadius - innerRadius) * 0.5f;
 
 			// decorators which fit between the central situation and the outer radius
-			List<int> samizdat = new List<int>();
+			List<int> fittingDecoratorIndices = new List<int>();
 			for (int j = 0; j < decoratorSituationIndices.Count; j++)
 			{
 				int indice = decoratorSituationIndices[j];
@@ -2563,13 +2563,13 @@ public class GalaxyHexGridGeneration : MonoBehaviour, IDrawGizmoControl
 				SituationData data = GalaxyProgressRuntimeManager.Instance.CurrentGalaxyBiomeData.SceneData.SituationDataList[indice];
 				if (data.Radius <= availableDecoratorDistance)
 				{
-					samizdat.Add(indice);
+					fittingDecoratorIndices.Add(indice);
 				}
 			}
 
-			List<int> decoratorSituationIndicesRandomHopper = new List<int>(samizdat);
+			List<int> decoratorSituationIndicesRandomHopper = new List<int>(fittingDecoratorIndices);
 
-			if (samizdat.Count == 0)
+			if (fittingDecoratorIndices.Count == 0)
 			{
 				if (LogCentralSituationSizeVsDecoratorSizeWarning == true)
 				{
@@ -2586,20 +2586,20 @@ public class GalaxyHexGridGeneration : MonoBehaviour, IDrawGizmoControl
 			{
 				CellDecoratorData data = new CellDecoratorData();
 
-				int rand2 = Random.Range(0, decoratorSituationIndicesRandomHopper.Count);
+				int hopperIndex = Random.Range(0, decoratorSituationIndicesRandomHopper.Count);
 
-				int decoratorRandIndex = decoratorSituationIndicesRandomHopper[rand2];
+				int decoratorRandIndex = decoratorSituationIndicesRandomHopper[hopperIndex];
 				data.DecoratorSituationIndex = decoratorRandIndex;
 
 				// only remove those found in the list
 				if (ForceCountedSituationDrafting == true)
 				{
-					if (samizdat.Count > 1)
+					if (fittingDecoratorIndices.Count > 1)
 					{
-						decoratorSituationIndicesRandomHopper.RemoveAt(rand2);
+						decoratorSituationIndicesRandomHopper.RemoveAt(hopperIndex);
 						if (decoratorSituationIndicesRandomHopper.Count == 0)
 						{
-							decoratorSituationIndicesRandomHopper.AddRange(samizdat);
+							decoratorSituationIndicesRandomHopper.AddRange(fittingDecoratorIndices);
 						}
 					}
 				}

@@ -266,13 +266,13 @@ public static class GizmoUtilities {
    public static void DrawRectAtAngle(Vector2 center, Vector2 halfSize, Color color, float angle = 0f) {
       // halfSize.x lies along the angle and halfSize.y along the perpendicular, so the four
       // corners are centre plus or minus each vector.
-      Vector2 vector  = halfSize.x * angle.AngleDegreesToNormalizedVector2();
-      Vector2 vector2 = halfSize.y * (angle + 90f).AngleDegreesToNormalizedVector2();
+      Vector2 alongAxis  = halfSize.x * angle.AngleDegreesToNormalizedVector2();
+      Vector2 acrossAxis = halfSize.y * (angle + 90f).AngleDegreesToNormalizedVector2();
       Gizmos.color = color;
-      Gizmos.DrawLine(center + vector + vector2, center - vector + vector2);
-      Gizmos.DrawLine(center - vector + vector2, center - vector - vector2);
-      Gizmos.DrawLine(center - vector - vector2, center + vector - vector2);
-      Gizmos.DrawLine(center + vector - vector2, center + vector + vector2);
+      Gizmos.DrawLine(center + alongAxis + acrossAxis, center - alongAxis + acrossAxis);
+      Gizmos.DrawLine(center - alongAxis + acrossAxis, center - alongAxis - acrossAxis);
+      Gizmos.DrawLine(center - alongAxis - acrossAxis, center + alongAxis - acrossAxis);
+      Gizmos.DrawLine(center + alongAxis - acrossAxis, center + alongAxis + acrossAxis);
    }
 
    public static void DrawRect(Vector2 min, Vector2 max, Color color) {
@@ -293,20 +293,20 @@ public static class GizmoUtilities {
       Gizmos.color = color;
       // Sets each diagonal half to length, matching DrawPlus's arm length: sqrt(2)/2 times length
       // per axis.
-      float num = Mathf.Sqrt(2f) * 0.5f * length;
-      Vector2 vector = num * new Vector2(-1f, 1f);
-      Vector2 vector2 = num * Vector2.one;
-      Gizmos.DrawLine(position - vector2, position + vector2);
-      Gizmos.DrawLine(position - vector, position + vector);
+      float perAxisLength = Mathf.Sqrt(2f) * 0.5f * length;
+      Vector2 diagonalUpLeft = perAxisLength * new Vector2(-1f, 1f);
+      Vector2 diagonalUpRight = perAxisLength * Vector2.one;
+      Gizmos.DrawLine(position - diagonalUpRight, position + diagonalUpRight);
+      Gizmos.DrawLine(position - diagonalUpLeft, position + diagonalUpLeft);
    }
 
    public static void DrawPlus(Vector2 position, float length, Color color, float angle) {
       // Unlike the other angles in this class, this angle is in radians.
-      Vector2 vector  = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
-      Vector2 vector2 = new Vector2(-vector.y, vector.x);
+      Vector2 axis = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
+      Vector2 perpendicular = new Vector2(-axis.y, axis.x);
       Gizmos.color = color;
-      Gizmos.DrawLine(position - vector2 * length, position + vector2 * length);
-      Gizmos.DrawLine(position - vector  * length, position + vector  * length);
+      Gizmos.DrawLine(position - perpendicular * length, position + perpendicular * length);
+      Gizmos.DrawLine(position - axis * length, position + axis * length);
    }
 
    public static void DrawPath(Vector2[] path, Color color, bool loop = true) {

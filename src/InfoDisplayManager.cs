@@ -471,11 +471,11 @@ public class InfoDisplayManager : MonoBehaviour
 		while (time < PanelEntranceTime)
 		{
 			yield return null;
-			float num = timeType.Time();
+			float now = timeType.Time();
 			// The elapsed time comes from differences in the chosen clock, so game time and real
 			// time both work and a pause freezes game-time slides.
-			time += num - lastTime;
-			lastTime = num;
+			time += now - lastTime;
+			lastTime = now;
 			target.anchoredPosition = Vector2.up * PopUpCurve.Evaluate(time / PanelEntranceTime) * height;
 		}
 		// Sets the exact end pose, since the last step can overshoot past time 1.
@@ -490,9 +490,9 @@ public class InfoDisplayManager : MonoBehaviour
 		while (time < PanelEntranceTime)
 		{
 			yield return null;
-			float num = timeType.Time();
-			time += num - lastTime;
-			lastTime = num;
+			float now = timeType.Time();
+			time += now - lastTime;
+			lastTime = now;
 			// Plays the same curve backwards, so the exit mirrors the entrance.
 			target.anchoredPosition = Vector2.up * (PopUpCurve.Evaluate(1f - time / PanelEntranceTime) * height);
 		}

@@ -84,12 +84,12 @@ public static class ListExtension {
       }
 
       for (int i = 0; i < circleList.Count; i++) {
-         Vector3 tag = circleList[i];
+         Vector3 circle = circleList[i];
          // Each Vector3 packs a circle as x, y and radius in z; the test checks the distance
          // against the sum of the radii, without a square root.
-         float num = tag.z + positionRadius.z;
+         float radiusSum = circle.z + positionRadius.z;
 
-         if (num * num >= new Vector2(tag.x - positionRadius.x, tag.y - positionRadius.y).sqrMagnitude) {
+         if (radiusSum * radiusSum >= new Vector2(circle.x - positionRadius.x, circle.y - positionRadius.y).sqrMagnitude) {
             return true;
          }
       }

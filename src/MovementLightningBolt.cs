@@ -45,51 +45,51 @@ public class MovementLightningBolt : Movement2DStraight
 			// Adding to the leftover time instead of overwriting it keeps the average interval
 			// steady when a step overshoots zero.
 			_currentDirectionTime += Random.Range(MinMaxChangeDirectionTime.x, MinMaxChangeDirectionTime.y);
-			float num = _lastFrameVelocity.ToAngleDegrees();
+			float headingDegrees = _lastFrameVelocity.ToAngleDegrees();
 			if (UseGlobalLimit)
 			{
-				float num2 = MinMaxAngleChange.RandomSignedAmount();
-				float num3 = num + num2 - _startRightAngleDegrees;
+				float angleChange = MinMaxAngleChange.RandomSignedAmount();
+				float offsetDegrees = headingDegrees + angleChange - _startRightAngleDegrees;
 				// Wraps the offset into -180..180 so the clamp works across the 0/360 seam, e.g.
 				// 350 - 10 = 340 becomes -20.
-				if (num3 > 180f)
+				if (offsetDegrees > 180f)
 				{
-					num3 -= 360f;
+					offsetDegrees -= 360f;
 				}
-				else if (num3 < -180f)
+				else if (offsetDegrees < -180f)
 				{
-					num3 += 360f;
+					offsetDegrees += 360f;
 				}
 				// With ConeLimitAngle at its default of -1 the clamp range is inverted, so this
 				// line assumes a positive limit whenever UseGlobalLimit is set.
-				num = Mathf.Clamp(num3, 0f - ConeLimitAngle, ConeLimitAngle) + _startRightAngleDegrees;
+				headingDegrees = Mathf.Clamp(offsetDegrees, 0f - ConeLimitAngle, ConeLimitAngle) + _startRightAngleDegrees;
 				// Only the direction is replaced, so the speed is kept.
-				_lastFrameVelocity = _lastFrameVelocity.magnitude * num.AngleDegreesToNormalizedVector2();
+				_lastFrameVelocity = _lastFrameVelocity.magnitude * headingDegrees.AngleDegreesToNormalizedVector2();
 			}
 			else
 			{
-				bool flag = false;
-				float num4 = 0f;
+				bool outsideCone = false;
+				float turnSign = 0f;
 				if (ConeLimitAngle > 0f)
 				{
 					float relativeAngle = GetRelativeAngle();
 					if (Mathf.Abs(relativeAngle) > ConeLimitAngle)
 					{
-						flag = true;
+						outsideCone = true;
 						// Steers back toward the axis: a positive (left) offset forces a negative
 						// turn, and a negative offset forces a positive one.
-						num4 = ((!(relativeAngle > 0f)) ? 1 : (-1));
+						turnSign = ((!(relativeAngle > 0f)) ? 1 : (-1));
 					}
 				}
-				float num5 = MinMaxAngleChange.RandomSignedAmount();
-				if (flag)
+				float turnAngle = MinMaxAngleChange.RandomSignedAmount();
+				if (outsideCone)
 				{
 					// Keeps the random size of the turn but forces its sign, so leaving the cone
 					// is never made worse.
-					num5 = Mathf.Abs(num5) * num4;
+					turnAngle = Mathf.Abs(turnAngle) * turnSign;
 				}
-				num += num5;
-				_lastFrameVelocity = _lastFrameVelocity.magnitude * num.AngleDegreesToNormalizedVector2();
+				headingDegrees += turnAngle;
+				_lastFrameVelocity = _lastFrameVelocity.magnitude * headingDegrees.AngleDegreesToNormalizedVector2();
 			}
 			_rigidbody.velocity = _lastFrameVelocity;
 		}

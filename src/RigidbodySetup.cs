@@ -31,18 +31,18 @@ public class RigidbodySetup : PoolSpawnedMonoBehaviour
 	protected override void OnSpawnEnable()
 	{
 		base.OnSpawnEnable();
-		float num = SpeedRange.Random();
+		float speed = SpeedRange.Random();
 		// Normalising gives a uniform direction; insideUnitCircle alone would also randomise the
 		// length.
-		Vector2 vector = Random.insideUnitCircle.normalized * num;
-		float num2 = AngularSpeedRange.RandomSignedAmount();
-		_rb.velocity = vector;
-		_rb.angularVelocity = num2;
+		Vector2 velocity = Random.insideUnitCircle.normalized * speed;
+		float angularSpeed = AngularSpeedRange.RandomSignedAmount();
+		_rb.velocity = velocity;
+		_rb.angularVelocity = angularSpeed;
 		if (KeepOriginalSpeedOnCollision)
 		{
 			// When this is off the field keeps its last value, which is zero until it has been set
 			// once.
-			_originalVelocityMagnitude = num;
+			_originalVelocityMagnitude = speed;
 		}
 		RBVel = _rb.velocity.magnitude;
 	}

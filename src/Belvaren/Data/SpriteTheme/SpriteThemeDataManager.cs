@@ -100,7 +100,7 @@ namespace Belvaren.Data.SpriteTheme
         {
             Dictionary<string, string> checkDict = new Dictionary<string, string>();
             Debug.Log("Started checking duplicate IDs...");
-            int num = 0;
+            int duplicateCount = 0;
             for (int i = 0; i < SpriteThemeDataList.Count; i++)
             {
                 string ThemeID = SpriteThemeDataList[i].ThemeID;
@@ -111,7 +111,7 @@ namespace Belvaren.Data.SpriteTheme
                     if (checkDict.ContainsKey(id))
                     {
                         Debug.LogWarning($"Duplicate ID [{id}] found first in ThemeID [{checkDict[id]}] and in ThemeID [{ThemeID}]");
-                        num += 1;
+                        duplicateCount += 1;
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace Belvaren.Data.SpriteTheme
                     }
                 }
             }
-            Debug.Log($"Finished checking duplicate IDs - {num} duplicates found.");
+            Debug.Log($"Finished checking duplicate IDs - {duplicateCount} duplicates found.");
         }
         public Object GetObjectByID(string id)
         {

@@ -89,31 +89,31 @@ namespace Belvaren.Systems.TriggerEffect
             {
                 // Gathered first and then removed, because OnTriggerExit2D changes _inside, which
                 // must not be modified while it is being enumerated.
-                List<Collider2D> connons = null;
+                List<Collider2D> notTouching = null;
 
-                foreach (var colliders in _inside)
+                foreach (var insideCollider in _inside)
                 {
                     // Colliders that are disabled or destroyed while inside never get an exit
                     // callback. This check sends that exit anyway.
-                    if (_myCollider.IsTouching(colliders) == false)
+                    if (_myCollider.IsTouching(insideCollider) == false)
                     {
-                        if (connons == null)
+                        if (notTouching == null)
                         {
-                            connons = new List<Collider2D>();
+                            notTouching = new List<Collider2D>();
                         }
 
-                        connons.Add(colliders);
+                        notTouching.Add(insideCollider);
                     }
                 }
 
-                if (connons != null)
+                if (notTouching != null)
                 {
-                    for (int i = 0; i < connons.Count; i++)
+                    for (int i = 0; i < notTouching.Count; i++)
                     {
-                        OnTriggerExit2D(connons[i]);
+                        OnTriggerExit2D(notTouching[i]);
                     }
 
-                    connons.Clear();
+                    notTouching.Clear();
                 }
             }
 

@@ -57,12 +57,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
 
             // With a null target, targetCenter is used as the center of the orbit.
             Vector2 center = target.Value != null ? (Vector2)target.Value.Position : targetCenter.Value;
-            float businessDistance = Vector2.Distance(MyInterface.Value.Position, center);
+            float orbitDistance = Vector2.Distance(MyInterface.Value.Position, center);
             // Outside the min/max band, the orbit radius snaps to the midpoint. For example, min 2
             // and max 6 give a radius of 4.
-            if (businessDistance > distance.Value || businessDistance < minDistance.Value)
+            if (orbitDistance > distance.Value || orbitDistance < minDistance.Value)
             {
-                businessDistance = (distance.Value + minDistance.Value)/2f;
+                orbitDistance = (distance.Value + minDistance.Value)/2f;
             }
 
             // A new waypoint is chosen only once the last one is reached. Each waypoint is
@@ -74,7 +74,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
                 _currentAngle = ((Vector2)MyInterface.Value.Position - center).ToAngleDegrees() + rotationSpeed.Value * rotationSign;
                 _step++;
 
-                Vector2 position = (Quaternion.Euler(0f, 0f, _currentAngle) * Vector2.right) * businessDistance;
+                Vector2 position = (Quaternion.Euler(0f, 0f, _currentAngle) * Vector2.right) * orbitDistance;
 
                 if (target.Value != null)
                 {

@@ -58,17 +58,17 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
 
             // ========= CHANGE OBJECTIVE (make it even so can run 'of list of decorators'
             Vector2 center = target.Value != null ? (Vector2)target.Value.Position : targetCenter.Value;
-            float businessDistance = Vector2.Distance(MyInterface.Value.Position, center);
-            if (businessDistance > distance.Value || businessDistance < minDistance.Value)
+            float orbitDistance = Vector2.Distance(MyInterface.Value.Position, center);
+            if (orbitDistance > distance.Value || orbitDistance < minDistance.Value)
             {
-                businessDistance = (distance.Value + minDistance.Value)/2f;
+                orbitDistance = (distance.Value + minDistance.Value)/2f;
             }
             // Unlike Circle, a waypoint is set every tick without waiting for arrival, so the
             // agent steers toward a point that keeps moving ahead of it.
             _currentAngle = ((Vector2)MyInterface.Value.Position - center).ToAngleDegrees() + rotationSpeed.Value * rotationSign;
             _step++;
 
-            Vector2 position = (Quaternion.Euler(0f, 0f, _currentAngle) * Vector2.right) * businessDistance;
+            Vector2 position = (Quaternion.Euler(0f, 0f, _currentAngle) * Vector2.right) * orbitDistance;
 
             if (target.Value != null)
             {

@@ -51,9 +51,9 @@ namespace BehaviorDesigner.Runtime.Tasks.Belvaren.Movement
         public override void OnDrawGizmos()
         {
             base.OnDrawGizmos();
-            var transform1 = Owner.transform;
+            var ownerTransform = Owner.transform;
             // Draws the allowed arc relative to the transform's current z rotation.
-            GizmoUtilities.DrawGizmoArc(transform1.position, transform1.rotation.eulerAngles.z+MinAngle, transform1.rotation.eulerAngles.z + MaxAngle, Color.red, 5, 5, 8);
+            GizmoUtilities.DrawGizmoArc(ownerTransform.position, ownerTransform.rotation.eulerAngles.z+MinAngle, ownerTransform.rotation.eulerAngles.z + MaxAngle, Color.red, 5, 5, 8);
         }
 
         // The task will execute until it returns success or failure instead of continuing to return Running
