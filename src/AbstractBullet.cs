@@ -511,7 +511,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
         }
     }
 
-    private List<UnityEngine.RaycastHit2D> _hitList = new List<RaycastHit2D>(10 + 1); // 11 since we need the edge case in
+    private List<UnityEngine.RaycastHit2D> _hitList = new List<RaycastHit2D>(PREALLOCATED_COUNT + 1); // 11 since we need the edge case in
     protected float _bulletSpeedModifier = 1f;
     protected float _bulletDistanceModifier = 1f;
     protected float _bulletKnockbackFactor = 1f;

@@ -75,9 +75,9 @@ public class InputRebindingManager : ScriptableObject
         // Cheap early exit; the per-key scan below runs only on frames where some key went down.
         if (!Input.anyKeyDown)
         {
-            // (KeyCode)0 is the "nothing pressed" result; callers must test for it, as it is never
+            // KeyCode.None is the "nothing pressed" result; callers must test for it, as it is never
             // a valid binding here.
-            return (KeyCode)0;
+            return KeyCode.None;
         }
         for (int i = 0; i < KeycodeInputUtility.AllowedKeycodes.Length; i++)
         {
@@ -86,7 +86,7 @@ public class InputRebindingManager : ScriptableObject
                 return KeycodeInputUtility.AllowedKeycodes[i];
             }
         }
-        return (KeyCode)0;
+        return KeyCode.None;
     }
 
     public static void RebindKeyboardAction(int playerIndex, ContextAction action, SubcontextAction subcontext, params KeyCode[] newBindings)
@@ -106,7 +106,7 @@ public class InputRebindingManager : ScriptableObject
     {
         if (subcontext == SubcontextAction.Joystick)
         {
-            // Every no-binding case returns a one-element array of (KeyCode)0 rather than null or
+            // Every no-binding case returns a one-element array of KeyCode.None rather than null or
             // empty, so callers can always read index 0.
             return new KeyCode[1];
         }

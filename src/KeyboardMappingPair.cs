@@ -23,7 +23,7 @@ public class KeyboardMappingPair : IDeviceMappingPair
 
     public KeyCode AnyDown()
     {
-        // Scans in AllowedKeycodes order and returns the first key down this frame, or (KeyCode)0
+        // Scans in AllowedKeycodes order and returns the first key down this frame, or KeyCode.None
         // if none.
         for (int i = 0; i < KeycodeInputUtility.AllowedKeycodes.Length; i++)
         {
@@ -32,7 +32,7 @@ public class KeyboardMappingPair : IDeviceMappingPair
                 return KeycodeInputUtility.AllowedKeycodes[i];
             }
         }
-        return (KeyCode)0;
+        return KeyCode.None;
     }
     public bool Down(ContextAction action)
     {

@@ -104,9 +104,9 @@ public class LobbySpaceStationManager : MonoBehaviour
 	public PerPlayerObjects[] PlayerObjects = new PerPlayerObjects[MAX_NUMBER_OF_PLAYERS];
 
 	[Header("Player registration")]
-	public Canvas[] RegisterCanvases = new Canvas[4];
+	public Canvas[] RegisterCanvases = new Canvas[MAX_NUMBER_OF_PLAYERS];
 	public ContextAction RegisterContextAction = ContextAction.Interact;
-	ControlInfoTextFill[] _controlTextFills = new ControlInfoTextFill[4];
+	ControlInfoTextFill[] _controlTextFills = new ControlInfoTextFill[MAX_NUMBER_OF_PLAYERS];
 
 	const int MAX_NUMBER_OF_PLAYERS = 4;
 
@@ -132,7 +132,7 @@ public class LobbySpaceStationManager : MonoBehaviour
 		InputManager.OnJoystickConnected.AddListener(UpdateDisplayConnected);
 		InputManager.OnJoystickDisconnected.AddListener(UpdateDisplayDisconnected);
 
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < MAX_NUMBER_OF_PLAYERS; ++i)
 		{
 			UIPilotPickingRuntimeManager.Instance.PerPlayerUIs[i].UI.OnOpen.AddListener(OnStartPickingListener);
 			UIShipPickingRuntimeManager.Instance.PerPlayerUIs[i].UI.OnOpen.AddListener(OnStartPickingListener);

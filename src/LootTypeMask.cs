@@ -36,6 +36,6 @@ public struct LootTypeMask
             if (flagBaseIndex == 0) return (LootType)(1 << i);
         }
 
-        return (LootType)0;
+        return LootType.None;
     }
 }
