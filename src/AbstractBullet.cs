@@ -659,7 +659,7 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
 
         #region Movement
         _currentVelocity = Stats.EvaluateSpeed(0) * _myTransform.right; // Non normalized movement
-        _currentRotation = ((Vector2)Velocity).ToAngleDegrees();
+        _currentRotation = Velocity.ToAngleDegrees();
         #endregion
 
         SetDamageModifier(_originalDamageModifier);

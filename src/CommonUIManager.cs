@@ -261,7 +261,7 @@ public class CommonUIManager : MonoBehaviour
             }
             else
             {
-                uiElement = (GameObject)GameObject.Instantiate(_prefabsDict[id].Prefab);
+                uiElement = GameObject.Instantiate(_prefabsDict[id].Prefab);
                 uiElement.transform.SetParent(_myTransform);
                 // Resets the scale after reparenting, since SetParent keeps the world scale by
                 // default.

@@ -128,7 +128,7 @@ public class DeveloperPanelMechanicsTest : DeveloperPanel
 
         for (int i = 0; i < _objects.Count; i++)
         {
-            var buttonClone = (Instantiate(OptionPrefabButton) as Button);
+            var buttonClone = Instantiate(OptionPrefabButton);
 
             RectTransform rectTransform = buttonClone.GetComponent<RectTransform>();
             // Scale is reset after reparenting because the parent's scale can change the clone's

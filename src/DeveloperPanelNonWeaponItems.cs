@@ -64,7 +64,7 @@ public class DeveloperPanelNonWeaponItems : DeveloperPanel
 
             for (int j = 0; j < data.ItemDataList.Count; j++)
             {
-                var clone = Instantiate(OptionPrefabButton) as Button;
+                var clone = Instantiate(OptionPrefabButton);
 
                 RectTransform rectTransform = clone.GetComponent<RectTransform>();
                 rectTransform.SetParent(ItemButtonParent);

@@ -65,7 +65,7 @@ public class DeveloperPanelPassiveAbilityItems : DeveloperPanel
 
         for (int i = 0; i < list.Count; i++)
         {
-            var clone = Instantiate(OptionPrefabButton) as Button;
+            var clone = Instantiate(OptionPrefabButton);
             // The clone is parented here and again below; both calls use the same parent.
             clone.GetComponent<RectTransform>().SetParent(ItemButtonParent);
 

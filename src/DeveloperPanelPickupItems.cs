@@ -63,7 +63,7 @@ public class DeveloperPanelPickupItems : DeveloperPanel
 
         for (int i = 0; i < buffPickupDataList.Count; i++)
         {
-            var clone = Instantiate(OptionPrefabButton) as Button;
+            var clone = Instantiate(OptionPrefabButton);
 
             RectTransform rectTransform = clone.GetComponent<RectTransform>();
             rectTransform.SetParent(ItemButtonParent);

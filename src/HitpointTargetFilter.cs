@@ -97,7 +97,7 @@ public class HitpointTargetFilter : TargetFilter
         {
             _lastTimeTargetLost = -1;
             // A new best target resets the grace timer and is the only path that returns success.
-            Target.Value = (TargetInterface)AvailableTargets.Value[bestIndex];
+            Target.Value = AvailableTargets.Value[bestIndex];
             return TaskStatus.Success;
         }
 

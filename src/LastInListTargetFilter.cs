@@ -36,7 +36,7 @@ public class LastInListTargetFilter : TargetFilter
         if (choice >= 0)
         {
             _lastTimeTargetLost = -1;
-            Target.Value = (TargetInterface)AvailableTargets.Value[choice];
+            Target.Value = AvailableTargets.Value[choice];
             return TaskStatus.Success;
         }
 

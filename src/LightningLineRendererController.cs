@@ -139,7 +139,7 @@ public class LightningLineRendererController : DamageCarrier
 
     private void AdjustTransform()
     {
-        _myTransform.position = Owner.Position + _positionOffset * (Vector3)Owner.Facing;
+        _myTransform.position = Owner.Position + _positionOffset * Owner.Facing;
         _myRight = _rotationOffset * Owner.Facing;
     }
 

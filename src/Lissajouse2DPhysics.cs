@@ -67,7 +67,7 @@ public class Lissajouse2DPhysics : MonoBehaviour, IDrawGizmoControl
         Gizmos.color = GizmoColor;
 
         // In play mode the preview stays at the captured start rather than following the body.
-        Vector3 position = Application.isPlaying == true ? (Vector3)_initialPosition : (Vector3)transform.position;
+        Vector3 position = Application.isPlaying == true ? _initialPosition : transform.position;
 
         for (int i = 1; i <= Points; i++)
         {

@@ -178,7 +178,7 @@ public class PassiveAbilityDataManager : ScriptableObject, IDataManager<Abstract
         {
             if (PassiveAbilityPrefabList[i].ID == id)
             {
-                GameObject go = (GameObject) Instantiate(PassiveAbilityPrefabList[i].gameObject);
+                GameObject go = Instantiate(PassiveAbilityPrefabList[i].gameObject);
 
                 return go.GetComponent<AbstractPassiveAbility>();
             }

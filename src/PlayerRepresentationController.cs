@@ -42,7 +42,7 @@ public class PlayerRepresentationController : EntityRepresentationController {
             if ( _engineIdleEffectInstance ) {
                 Destroy( _engineIdleEffectInstance );
             }
-            _engineIdleEffectInstance = Instantiate( prefab ) as GameObject;
+            _engineIdleEffectInstance = Instantiate( prefab );
             _engineIdleEffectInstance.transform.SetParent( EngineIdleEffectParent );
             _engineIdleEffectInstance.transform.localPosition = Vector3.zero;
             _engineIdleEffectInstance.GetComponentInChildren<PlayerEngineController>().Setup();

@@ -87,8 +87,7 @@ public class PlayerReticleManager : MonoBehaviour, IInterfaceInitializable
                     PlayerWidgetTransformTracker tracker = Instantiate(
                                                                   ShipDataManager.Instance.PlayerDownTransformTrackerPrefab,
                                                                   _transform.position,
-                                                                  _transform.rotation, _transform)
-                                                              as PlayerWidgetTransformTracker;
+                                                                  _transform.rotation, _transform);
                     PlayerWidgetTransformTracker component = tracker.GetComponent<PlayerWidgetTransformTracker>();
                     component.TargetTransform = data.SessionData.Interface.PlayerDownTransform;
                     var color = ShipDataManager.Instance.ShipTrailColors[data.PlayerID];

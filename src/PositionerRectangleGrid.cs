@@ -227,7 +227,7 @@ public class PositionerRectangleGrid : PositionerAbstract, IDrawGizmoControl
         // A value of 0 or less falls back to PositionCountRange. If that range stays negative,
         // every cell is filled.
         if( itemCount <= 0)
-            itemCount = (int)PositionCountRange.Random();
+            itemCount = PositionCountRange.Random();
         
         var result = new List<Vector3>();
 

@@ -96,8 +96,8 @@ public class Radial2DCustomRadius : MonoBehaviour, IDrawGizmoControl
         Gizmos.color = GizmoColor;
 
         Vector3 position = Application.isPlaying == true ?
-            (Vector3)_parentTransform.position + InitialPosition :
-            (Vector3)transform.position;
+            _parentTransform.position + InitialPosition :
+            transform.position;
 
         for (int i = 1; i <= Points; i++)
         {

@@ -88,8 +88,8 @@ public class Radial2DCustomRadiusPhysics : MonoBehaviour, IDrawGizmoControl
 
         // In play mode the preview is anchored at the parent plus the captured offset.
         Vector3 position = Application.isPlaying == true ?
-            (Vector3)_parentTransform.position + _initialPosition :
-            (Vector3)transform.position;
+            _parentTransform.position + _initialPosition :
+            transform.position;
 
         for (int i = 1; i <= Points; i++)
         {

@@ -96,7 +96,7 @@ public class StatTargetFilter : TargetFilter
         {
             _lastTimeTargetLost = -1;
             // Switching to a new best target resets the grace timer.
-            Target.Value = (TargetInterface)AvailableTargets.Value[bestIndex];
+            Target.Value = AvailableTargets.Value[bestIndex];
             return TaskStatus.Success;
         }
 

@@ -96,7 +96,7 @@ public class SteeringDefinition : ScriptableObject {
                 // own range, even though the query used the union.
                 if (Steerings[j].CastMask.Contains(targetObjects[i].gameObject.layer)) {
 
-                    Vector2 diff = (Vector2)targetObjects[i].attachedRigidbody.position - start;
+                    Vector2 diff = targetObjects[i].attachedRigidbody.position - start;
 
                     float sqrDist = diff.sqrMagnitude;
 

@@ -78,7 +78,7 @@ namespace Belvaren.Systems
 							* Quaternion.Euler(0,0,RotateSocketsAngleOffset);
 					}
 
-					var socket = Instantiate(SocketPrefab, pos, rotation, myTransform) as GameObject;
+					var socket = Instantiate(SocketPrefab, pos, rotation, myTransform);
 					Sockets[i] = socket.GetComponent<GalaxyPortalSocket>();
 				}
 			}
