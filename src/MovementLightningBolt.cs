@@ -118,15 +118,15 @@ public class MovementLightningBolt : Movement2DStraight
 	private float GetRelativeAngle()
 	{
 		Vector2 to = Transform.position;
-		float num = (to - _startPosition).ToAngleDegrees();
-		num -= _startRightAngleDegrees;
+		float relativeAngle = (to - _startPosition).ToAngleDegrees();
+		relativeAngle -= _startRightAngleDegrees;
 		// Repeat keeps the value in 0..360 even for large negative differences before it is folded
 		// to a signed range.
-		num = Mathf.Repeat(num + 360f, 360f);
-		if (num > 180f)
+		relativeAngle = Mathf.Repeat(relativeAngle + 360f, 360f);
+		if (relativeAngle > 180f)
 		{
-			num -= 360f;
+			relativeAngle -= 360f;
 		}
-		return num;
+		return relativeAngle;
 	}
 }

@@ -566,7 +566,6 @@ public class PortalTransitionManager : MonoBehaviour
         ParticleSystem[] ps = travelEffectInstance.GetComponentsInChildren<ParticleSystem>();
         for (int i = 0; i < ps.Length; i++)
         {
-            ParticleSystem.MainModule main = ps[i].main;
             ps[i].SetEmissionActive(true);
             ps[i].Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear);
             ps[i].Simulate(0, false, true);

@@ -61,13 +61,13 @@ public class RigidbodySetup : PoolSpawnedMonoBehaviour
 			_rb.velocity = Vector2.Reflect(collision.relativeVelocity, normal).normalized * _originalVelocityMagnitude;
 			return;
 		}
-		Vector2 vector = _rb.velocity;
+		Vector2 velocity = _rb.velocity;
 		// Reflects only while moving into the surface, so a second contact in the same push does
 		// not flip the velocity back outward.
-		if (Vector2.Dot(vector.normalized, normal) < 0f)
+		if (Vector2.Dot(velocity.normalized, normal) < 0f)
 		{
-			vector = Vector2.Reflect(vector, normal);
-			_rb.velocity = vector;
+			velocity = Vector2.Reflect(velocity, normal);
+			_rb.velocity = velocity;
 		}
 		if (KeepOriginalSpeedOnCollision)
 		{
