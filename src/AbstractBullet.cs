@@ -672,13 +672,10 @@ public abstract class AbstractBullet : PoolSpawnedMonoBehaviour, IDamageCarrier,
 
         _insideOfAffector.Clear();
 
-        // The speed left from the previous life is cleared first, so each life starts with a
-        // positive sign.
+        // The speed left from the previous life is cleared, so each life starts with a positive
+        // sign.
         _currentSpeed = 0f;
-        if (!Mathf.Approximately(_currentSpeed, 0f))
-            _lastFrameSpeedSign = Mathf.Sign(_currentSpeed);
-        else
-            _lastFrameSpeedSign = 1f;
+        _lastFrameSpeedSign = 1f;
 
         _hitCollider = false;
 

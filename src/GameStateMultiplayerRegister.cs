@@ -42,10 +42,6 @@ public class GameStateMultiplayerRegister : BackableGameState
 
 				PlayerReferenceManager.Instance.AddPlayer(_playerDeviceBinding[PlayerRegisterUIGroups[i].PlayerNumber], null, i);
 			}
-			else
-			{
-				continue;
-			}
 		}
 
 		SceneDataManager.Instance.GoToLobbyScene();

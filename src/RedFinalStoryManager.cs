@@ -63,7 +63,7 @@ public class RedFinalStoryManager : MonoBehaviour
             return;
 
         var centralSituation = GalaxyHexCellDiscoveryTracker.Instance.GetCurrentPlayerCell();
-        if (centralSituation.ContentType == SituationGameplayContentType.PortalAndArrival || centralSituation.ContentType != SituationGameplayContentType.Boss)
+        if (centralSituation.ContentType != SituationGameplayContentType.Boss)
             return;
         if (_triggeredBossCells.Contains(centralSituation))
             return;

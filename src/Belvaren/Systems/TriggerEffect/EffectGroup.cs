@@ -17,9 +17,6 @@ namespace Belvaren.Systems.TriggerEffect
         public AbstractTrigger.TriggerEvent OnTrigger = new AbstractTrigger.TriggerEvent();
         public List<AbstractEffect> Effects = new List<AbstractEffect>();
 
-        // object passed to the delayed effects; read when the coroutine starts
-        private GameObject delayedTriggerTarget;
-
         public override void Trigger(GameObject gameObject)
         {
             if(OnTrigger != null)
@@ -45,8 +42,7 @@ namespace Belvaren.Systems.TriggerEffect
                 }
                 else
                 {
-                    delayedTriggerTarget = gameObject;
-                    StartCoroutine(RandomDelayedTriggerAll(RandomDelay));
+                    StartCoroutine(RandomDelayedTriggerAll(RandomDelay, gameObject));
                 }
             }
         }
@@ -55,9 +51,8 @@ namespace Belvaren.Systems.TriggerEffect
         /// Waits only after effects that are not null, so a null entry adds no delay. The coroutine
         /// stops if this object is disabled.
         /// </summary>
-        private IEnumerator RandomDelayedTriggerAll(Vector2 randomDelay)
+        private IEnumerator RandomDelayedTriggerAll(Vector2 randomDelay, GameObject target)
         {
-            GameObject target = delayedTriggerTarget;
             for (int i = 0; i < Effects.Count; i++)
             {
                 if (Effects[i] != null)

@@ -14,7 +14,7 @@ namespace Belvaren.Systems.TriggerEffect
         [Header("If null, will cache entity from this object")]
         public DestroyableStatEntity CachedTarget;
 
-        bool cachedFromParent;
+        bool _lookedUpTarget;
 
 
 
@@ -31,7 +31,8 @@ namespace Belvaren.Systems.TriggerEffect
 	    /// </summary>
 	    void OnEnable()
         {
-            if (CachedTarget == null) { CachedTarget = GetComponentInParent<DestroyableStatEntity>(); cachedFromParent = true; }
+            _lookedUpTarget = CachedTarget == null;
+            if (_lookedUpTarget) CachedTarget = GetComponentInParent<DestroyableStatEntity>();
             if (CachedTarget != null)
             {
                 CachedTarget.OnDied.AddListener(OnDiedListener);
@@ -45,7 +46,7 @@ namespace Belvaren.Systems.TriggerEffect
                 CachedTarget.OnDied.RemoveListener(OnDiedListener);
                 // Cleared when looked up from the parent, so the next enable looks up the parent
                 // entity again instead of keeping a stale reference.
-                if (cachedFromParent) { CachedTarget = null; cachedFromParent = false; }
+                if (_lookedUpTarget) CachedTarget = null;
             }
         }
 
