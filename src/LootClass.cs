@@ -150,9 +150,9 @@ public class LootClass : ScriptableObject
 
         if (UseLootManagerMemory)
         {
-            // Despite its name, this counts drops not yet rolled in this galaxy. The other sum
-            // collects the weight of the drops that were rolled.
-            int rolledIDCount = 0;
+            // This counts drops not yet rolled in this galaxy. The sum collects the weight of the
+            // drops that were rolled.
+            int notRolledIDCount = 0;
             float rolledIDSumChanceOfCurrentLootClass = 0;
             List<bool> isIDRolled = new List<bool>();
             for (int i = 0; i < chancesCount; i++)
@@ -162,7 +162,7 @@ public class LootClass : ScriptableObject
                     bool isRolled = RuntimeLootManager.Instance.HasRolledIDInGalaxy(Drops[i].ID);
                     if (!isRolled)
                     {
-                        rolledIDCount++;
+                        notRolledIDCount++;
                     }
                     else
                     {
@@ -181,11 +181,11 @@ public class LootClass : ScriptableObject
 
             // Redistribution happens only when some, but not all, entries are unrolled. If every
             // entry was already rolled, the weights are left as computed.
-            if (rolledIDCount > 0 && rolledIDCount != chancesCount)
+            if (notRolledIDCount > 0 && notRolledIDCount != chancesCount)
             {
                 // The divisor is the unrolled count, so the rolled weight is shared among the
                 // unrolled entries.
-                float bonusPerNotRolled = rolledIDSumChanceOfCurrentLootClass / rolledIDCount;
+                float bonusPerNotRolled = rolledIDSumChanceOfCurrentLootClass / notRolledIDCount;
                 for (int i = 0; i < chancesCount; i++)
                 {
                     if (isIDRolled[i])
