@@ -33,5 +33,18 @@ namespace Game.Tests
             Assert.Contains("<SessionID>" + session.SessionID + "</SessionID>", xml);
             Assert.True(xml.IndexOf("<EventName>EnterLobby</EventName>") < xml.IndexOf("<EventName>SessionEnd</EventName>"));
         }
+
+        [Fact]
+        public void AfterARestartTheSessionCountGoesOnFromTheSavedOne()
+        {
+            Start();
+            Run(1);
+            int first = AnalyticsManager.CreateSession();
+            StandIn.Quit();
+
+            Start();
+            Assert.Equal(first + 1, AnalyticsManager.CreateSession());
+            Assert.EndsWith("_" + (first + 1), AnalyticsManager.CurrentSessionAnalytics.SessionID);
+        }
     }
 }

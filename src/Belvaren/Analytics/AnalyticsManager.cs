@@ -68,7 +68,7 @@ namespace Belvaren.Analytics
                 Debug.LogError("Starting a new session without ending the previous one!");
 
             // The prefix is chosen once, from the Steam ID when Steam is up and otherwise from the
-            // device ID. The first call after that starts the count at 0.
+            // device ID. The first call after that goes on from the count saved by the last launch.
             if (overrideSessionID == null)
             {
                 if (_sessionIDPrefix == null)
@@ -82,7 +82,7 @@ namespace Belvaren.Analytics
                         _sessionIDPrefix = SystemInfo.deviceUniqueIdentifier;
                     }
 
-                    m_nextSessionID = 0;
+                    SaveLoadManager.Load("NEXT_SESSION_ID", out m_nextSessionID);
                 }
             }
             else
