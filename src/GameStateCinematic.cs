@@ -257,14 +257,14 @@ public class GameStateCinematic : GameState
         if (interrupted)
         {
             ScreenFadeManager.Instance.FadeIn(OverrideTimeEndFadeInInterrupted, null);
-            // The wait mirrors the fade time, so it only lines up when the override is
-            // non-negative. A negative value makes the wait end immediately.
-            yield return new WaitForSecondsRealtime(OverrideTimeEndFadeInInterrupted);
+            // The wait mirrors the fade time; a negative override fades, and waits, for the
+            // fade manager's default time.
+            yield return new WaitForSecondsRealtime(OverrideTimeEndFadeInInterrupted < 0 ? ScreenFadeManager.Instance.DefaultFadeTime : OverrideTimeEndFadeInInterrupted);
         }
         else
         {
             ScreenFadeManager.Instance.FadeIn(OverrideTimeEndFadeIn, null);
-            yield return new WaitForSecondsRealtime(OverrideTimeEndFadeIn);
+            yield return new WaitForSecondsRealtime(OverrideTimeEndFadeIn < 0 ? ScreenFadeManager.Instance.DefaultFadeTime : OverrideTimeEndFadeIn);
         }
         // Media is stopped only once the screen is covered, so the cut is hidden.
         MoviePlayerManager.Stop();
@@ -278,7 +278,7 @@ public class GameStateCinematic : GameState
         }
         
         ScreenFadeManager.Instance.FadeOut(OverrideTimeEndFadeOut, null);
-        yield return new WaitForSecondsRealtime(OverrideTimeEndFadeOut);
+        yield return new WaitForSecondsRealtime(OverrideTimeEndFadeOut < 0 ? ScreenFadeManager.Instance.DefaultFadeTime : OverrideTimeEndFadeOut);
         
         // Set just before ExitState, so OnStateEnd skips the external-change cleanup.
         DidChangeStateComeFromInside = true;

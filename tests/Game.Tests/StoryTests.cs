@@ -77,6 +77,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithTheDefaultFadeTimesTheMovieStopsBehindACoveredScreenAndTheStateWaitsForTheFadeOut()
+        {
+            Start();
+            RunUntilState<GameStateCinematic>(120, ToLoading);
+            GameStateCinematic cinematic = GameLogic.Instance.GetState<GameStateCinematic>();
+            cinematic.OverrideTimeEndFadeIn = cinematic.OverrideTimeEndFadeOut = -1f;
+            RunUntil(() => cinematic.ActiveObject.activeSelf, 60);
+
+            RunUntil(() => !cinematic.ActiveObject.activeSelf, 300); // the media stopped
+            Assert.True(ScreenFadeManager.Instance.CanvasGroup.alpha > 0.9f);
+            int stopped = Time.frameCount;
+            RunUntilState<GameStateStoryDialog>(100);
+            Assert.InRange(Time.frameCount - stopped, 30, 40); // the default 0.5 s fade out
+        }
+
+        [Fact]
         public void HoldingAcceptSkipsTheCinematicAndCancelSkipsTheDialog()
         {
             Start();
