@@ -472,11 +472,10 @@ public class DeveloperPanelBasicStatEntityOptions : DeveloperPanel
                         Debug.LogError("No Entity Behaviour Tree on Enemy Entity " + enemy.name, enemy);
                     }
                 }
-
-                // Runs for every selected player on each pass of the outer loop, so with N
-                // selected players each one is shifted N times.
-                SelectedPlayerRestuckReposition();
             }
+
+            // Once, after every selected player's enemies have forgotten it.
+            SelectedPlayerRestuckReposition();
         }
     }
     

@@ -108,6 +108,14 @@ namespace Game.Tests
             Run(2, "Pad1.RightShoulder@" + (Time.frameCount + 1));
             Assert.Equal(PlayerData.PlayerState.Alive, first.SessionData.State);
 
+            // Forget Player with both selected moves each ship once, by the slider's distance along its facing.
+            players.TogglesPerPlayer[1].isOn = true;
+            PlayerInterface[] both = { pad, keyboard };
+            Vector2[] before = both.Select(p => p.EntityMovement.Rigidbody.position + (Vector2)p.EntityMovement.Rigidbody.transform.right * players.SliderRestuckRepositionDistance.value).ToArray();
+            players.ButtonForgetPlayer.onClick.Invoke();
+            Assert.All(both.Zip(before), p => Assert.True(Vector2.Distance(p.Second, p.First.EntityMovement.Rigidbody.position) < 0.001f));
+            players.TogglesPerPlayer[1].isOn = false;
+
             // The galaxies tab travels to the chosen biome's galaxy.
             Click(options.PanelList[1], "Go To Tutorial");
             Run(150);
