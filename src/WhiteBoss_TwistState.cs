@@ -85,8 +85,8 @@ public class WhiteBoss_TwistState : BossState
                 }
             }
 
-            // Marks within half of FusionAngle as seen from the boss merge into the later mark at
-            // their midpoint. For example, 45 merges marks up to 22.5 degrees apart.
+            // Active marks within half of FusionAngle as seen from the boss merge into the later
+            // mark at their midpoint. For example, 45 merges marks up to 22.5 degrees apart.
             for (int i = 0; i < _laserIndicators.Count - 1; i++)
             {
                 var direction = _laserIndicators[i].transform.position - transform.position;
@@ -96,12 +96,11 @@ public class WhiteBoss_TwistState : BossState
                     var nextDirection = _laserIndicators[t].transform.position - transform.position;
                     var angle = Vector3.Angle(direction, nextDirection);
 
-                    if (angle <= FusionAngle * 0.5f)
+                    // An inactive mark, left by a player not in game, takes no part in the merge.
+                    if (angle <= FusionAngle * 0.5f && _laserIndicators[i].activeSelf && _laserIndicators[t].activeSelf)
                     {
                         var avrPosition = (_laserIndicators[i].transform.position + _laserIndicators[t].transform.position) * 0.5f;
                         _laserIndicators[t].transform.position = avrPosition;
-                        // Inactive marks still take part in the comparisons, so a player not in
-                        // game keeps its last position in the merge.
                         _laserIndicators[i].SetActive(false);
                         break;
                     }
