@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StatSystem;
 using UnityEngine;
@@ -25,6 +26,25 @@ namespace Game.Tests
             Run(90);
             Assert.Equal(3, PlayerReferenceManager.Instance.SharedPlayerCreditsManager.CurrentCredits);
             Assert.Equal(1.5f, player.PlayerEntity.GetStatOfType(StatType.FireRateModifier).FinalValue);
+        }
+
+        [Fact]
+        public void LootDroppedOnAKillByDamageThatNoEntityOwnsKeepsItsCredits()
+        {
+            PlayerInterface player = StartRun();
+            EnemyInterface drone = Place("Enemies/Drone", player.Position + new Vector3(3, 0)).GetComponent<EnemyInterface>();
+            // The drone's loot also dropped once the kill is recorded, as an OnKilledTrigger holding it drops it.
+            var onKilled = drone.DamageReciever.gameObject.AddComponent<Belvaren.Systems.TriggerEffect.OnKilledTrigger>();
+            onKilled.Effects = new List<Belvaren.Systems.TriggerEffect.AbstractEffect> { drone.GetComponentInChildren<Belvaren.Systems.TriggerEffect.EntityLootDropEffect>() };
+            Run(1);
+            var hazard = new GameObject("Hazard").AddComponent<Belvaren.Systems.TriggerEffect.EntityDamageEffect>();
+            hazard.HealthChange = -1000;
+            hazard.CustomSetOwner(new GameObject("Rock").AddComponent<TargetInterface>());
+            hazard.Trigger(drone.gameObject);
+            Run(1);
+
+            Assert.Same(hazard, drone.MyKillDamageCarrier);
+            Assert.Equal(6, Object.FindObjectsOfType<PlayerPickupPuller>().Count(d => d.GetComponentInChildren<Belvaren.Systems.PickupCreditsEffect>() != null));
         }
 
         [Fact]

@@ -79,13 +79,13 @@ namespace Belvaren.Systems.TriggerEffect
 
         /// <summary>
         /// Scales a drop amount by the killer's ResourceDropAmountModifer stat and floors it. For
-        /// example, 7 coins at 1.5 gives 10. With no killer, stat entity or stat, the amount is
-        /// returned unchanged.
+        /// example, 7 coins at 1.5 gives 10. With no killer, killer entity, stat entity or stat, the
+        /// amount is returned unchanged.
         /// </summary>
         private int GetKillerDropStat(int amount)
         {
             IDamageCarrier carrier = _entityInterface.MyKillDamageCarrier;
-            if (carrier != null && carrier.Owner != null)
+            if (carrier != null && carrier.Owner != null && carrier.Owner.AsEntityInterface != null)
             {
                 DestroyableStatEntity destroyableStat = carrier.Owner.AsEntityInterface.DestroyableStatEntity;
                 if (destroyableStat != null)
