@@ -149,6 +149,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGameplayTriggerOnAnObjectDisabledWhilePausedFiresOncePlayResumes()
+        {
+            StartRun();
+            int fired = 0;
+            var trigger = Place<Belvaren.Systems.TriggerEffect.OnActiveStatusGameplayChangedTrigger>(t =>
+            {
+                t.Type = Belvaren.Systems.TriggerEffect.OnActiveStatusChangedTrigger.ChangeType.Disabled;
+                t.OnTrigger = new Belvaren.Systems.TriggerEffect.AbstractTrigger.TriggerEvent();
+                t.OnTrigger.AddListener(go => fired++);
+            });
+            Run(10, "Escape@121");
+            trigger.gameObject.SetActive(false);
+            Assert.Equal(0, fired);
+
+            Run(10, "Return@131");
+            Assert.IsType<GameStatePlaying>(GameLogic.Instance.CurrentState);
+            Assert.Equal(1, fired);
+        }
+
+        [Fact]
         public void PauseMainMenuAsksThenEndsTheRunToTheMenu()
         {
             StartRun();

@@ -83,13 +83,13 @@ namespace Belvaren.Systems.TriggerEffect
                 else
                 {
                     // The coroutine runs on this component, so disabling the object cancels any
-                    // pending effect.
-                    StartCoroutine(WaitForPlayingSubstate(go, gameState));
+                    // pending effect. Fired as the object turns inactive, it runs on GameLogic.
+                    (gameObject.activeInHierarchy ? (MonoBehaviour)this : GameLogic.Instance).StartCoroutine(WaitForPlayingSubstate(go, gameState));
                 }
             }
             else
             {
-                StartCoroutine(WaitForPlayingState(go));
+                (gameObject.activeInHierarchy ? (MonoBehaviour)this : GameLogic.Instance).StartCoroutine(WaitForPlayingState(go));
             }
         }
 
@@ -109,7 +109,7 @@ namespace Belvaren.Systems.TriggerEffect
             }
             else
             {
-                StartCoroutine(WaitForPlayingSubstate(go, playingState));
+                yield return WaitForPlayingSubstate(go, playingState);
             }
         }
 
