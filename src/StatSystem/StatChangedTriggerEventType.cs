@@ -19,7 +19,8 @@ namespace StatSystem
         public bool IsChangeFromMoreToLess;
         /// <summary>
         /// Compared against the absolute change with a strict greater-than, so a change equal to
-        /// Amount does not fire.
+        /// Amount does not fire. With IsPercentage it is a share of the stat's final value, 0.3
+        /// for 30%.
         /// </summary>
         public float Amount;
 
@@ -56,9 +57,9 @@ namespace StatSystem
 
         void OnStatChanged(NonConsumableStat stat, float oldValue, float newValue)
         {
-            // IsPercentage is not read here; Amount is always an absolute difference, e.g. 100 to
-            // 70 gives 30.
-            float delta = Mathf.Abs(oldValue - newValue);
+            // The absolute difference, e.g. 100 to 70 gives 30; with IsPercentage and a final
+            // value of 100, 0.3.
+            float delta = Mathf.Abs(oldValue - newValue) / (IsPercentage ? stat.FinalValue : 1f);
             if (IsChangeFromMoreToLess && oldValue > newValue || 
                 !IsChangeFromMoreToLess && oldValue < newValue)
             {

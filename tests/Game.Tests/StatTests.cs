@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using StatSystem;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,30 @@ namespace Game.Tests
             entity.ChangeHealth(-40);
             player.ItemManager.EquipItem(hull);
             Assert.Equal((150f, 110f), (entity.HealthMax, entity.Health));
+        }
+
+        [Fact]
+        public void AnItemsStatChangedTriggerFiresOnALossAboveItsShareOfTheStat()
+        {
+            PlayerInterface player = StartRun();
+            PlayerEntity entity = player.PlayerEntity;
+            StatChangedTriggerEventType trigger = ScriptableObject.CreateInstance<StatChangedTriggerEventType>();
+            trigger.value = StatType.Health;
+            trigger.IsChangeFromMoreToLess = true;
+            trigger.Amount = 0.2f;
+            TriggeredCooldownBuff repair = ScriptableObject.CreateInstance<TriggeredCooldownBuff>();
+            repair.BuffActivationEventAssetReference = trigger;
+            repair.Buffs = new List<Buff> { BuffDataManager.Instance.GetByID("B_Repair").Data };
+            repair.Objects = new List<GameObject>();
+            ItemData data = ScriptableObject.CreateInstance<ItemData>();
+            data.TriggeredCooldownBuffsList.Add(repair);
+            player.ItemManager.EquipItem(ItemDataManager.Instance.GetEquippableItemFromItemData(data));
+
+            // The shield takes 50, the health 11 of 120: under a tenth, no repair. Then 36, 30%: repaired by 20.
+            entity.ChangeHealth(-61);
+            Assert.Equal(109f, entity.Health);
+            entity.ChangeHealth(-36);
+            Assert.Equal(93f, entity.Health);
         }
 
         [Fact]
