@@ -5,7 +5,7 @@ using UnityEngine;
 public class GameObjectTableProbability
 {
 	public AbstractGameObjectTable Table;
-	public float RelativeProbability = 1.0f;
+	public float RelativeProbability;
 }
 
 [CreateAssetMenu(menuName = "Data/GameObjectTable/CompositeGame Object Table", fileName = "CompositeGameObjectTable")]
@@ -15,18 +15,8 @@ public class CompositeGameObjectTable : AbstractGameObjectTable
 
 	public override GameObject GetGameObject ()
 	{
-		// Each entry's table is picked in proportion to its RelativeProbability; an empty list
-		// throws.
-		float total = 0f;
-		foreach (GameObjectTableProbability entry in ProbabilityList)
-			total += entry.RelativeProbability;
-		float roll = Random.Range(0f, total);
-		foreach (GameObjectTableProbability entry in ProbabilityList)
-		{
-			roll -= entry.RelativeProbability;
-			if (roll < 0f)
-				return entry.Table.GetGameObject();
-		}
-		return ProbabilityList[ProbabilityList.Count - 1].Table.GetGameObject();
+		// Each entry's table is picked in proportion to its RelativeProbability, or evenly when
+		// every weight is 0; an empty list throws.
+		return ProbabilityList[ProbabilityList.ConvertAll(entry => entry.RelativeProbability).GetRelativeChanceRollIndex()].Table.GetGameObject();
 	}
 }

@@ -82,7 +82,7 @@ namespace Belvaren.Analytics
                         _sessionIDPrefix = SystemInfo.deviceUniqueIdentifier;
                     }
 
-                    SaveLoadManager.Load("NEXT_SESSION_ID", out m_nextSessionID);
+                    SaveLoadManager.Load(SaveLoadDataManager.SESSION_ID_KEY, out m_nextSessionID);
                 }
             }
             else
