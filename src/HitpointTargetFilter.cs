@@ -3,8 +3,9 @@ using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Picks the available target with the lowest or highest health, optionally counting shield, and
-/// keeps the current target while it still passes the filter and beats the best candidate.
+/// Picks the available target with the lowest or highest health, optionally counting shield. A
+/// current target that has left the candidates but still passes the filter is kept for
+/// TimeToKeepTargetInterface seconds, then dropped.
 /// </summary>
 [TaskCategory("Belvaren"), TaskDescription("Returns success if a NEW target was found, otherwise returns failure")]
 public class HitpointTargetFilter : TargetFilter
